@@ -86,7 +86,7 @@ public class ASCannonLaser : FPBaseObject
 			// stretched sprite.
 			hbTouch.right = chargeTime * 100;
 
-			if (direction == Direction.Left)
+			if (direction == FPDirection.FACING_LEFT)
 				scale.x *= -1;
 		}
 

@@ -121,16 +121,15 @@ public class ASColumn : FPBaseObject
 			}
 		}
 
-		// The root never moves, so this difference is always zero and riders get no push from the
-		// moving pieces.
-		Vector2 lastPos = position;
+		// Measured on the piece the riders stand on, the only part that moves.
+		Vector2 lastPos = colliderPlatform.transform.position;
 		for (int i = 0; i < numberOfPieces; i++)
 		{
 			float offset = (Mathf.Max(i * 32, Mathf.Min((i * 32) + yOffset, i * 128)));//Control piece movement
 			parts[i].transform.localPosition = new Vector3(0, 80 + offset, parts[i].transform.localPosition.z);
 		}
-		lastPos.x -= position.x;
-		lastPos.y -= position.y;
+		lastPos.x -= colliderPlatform.transform.position.x;
+		lastPos.y -= colliderPlatform.transform.position.y;
 
 		//Make player glued to top of platform
 		FPBaseObject player = null;

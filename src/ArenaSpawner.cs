@@ -83,9 +83,7 @@ public class ArenaSpawner : MonoBehaviour
 			// order must match the character checks below.
 			if (targetCharacter != FPCharacterID.LILAC)
 				bossPlayers[0].activationMode = FPActivationMode.ALWAYS_ACTIVE; // Lilac
-			// This second check reads the saved character, not targetCharacter, so with debug
-			// spawning it may not match the first check.
-			if (targetCharacter != FPCharacterID.CAROL && FPSaveManager.character != FPCharacterID.BIKECAROL)
+			if (targetCharacter != FPCharacterID.CAROL && targetCharacter != FPCharacterID.BIKECAROL)
 				bossPlayers[1].activationMode =FPActivationMode.ALWAYS_ACTIVE; // Carol
 			if (targetCharacter != FPCharacterID.MILLA)
 				bossPlayers[2].activationMode = FPActivationMode.ALWAYS_ACTIVE; // Milla
@@ -100,7 +98,7 @@ public class ArenaSpawner : MonoBehaviour
 
 				for(int i = 0; i < bossPlayers.Length; i++)
 				{
-					if(bossPlayers[i].activationMode != FPActivationMode.OUTSIDE_RADIUS_ONCE) // For some reason, don't spawn bosses if set to OUTSIDE_RADIUS_ONCE
+					if(bossPlayers[i].activationMode != FPActivationMode.NEVER_ACTIVE) // For some reason, don't spawn bosses if set to OUTSIDE_RADIUS_ONCE
 					{
 						bossPlayers[i].GetComponent<FPBossHud>().enabled = true;	
 						bossPlayers[i].GetComponent<FPBossHud>().healthBarOffset = new Vector2(-160 + (bossPlayerID * 160), 16);
@@ -127,7 +125,7 @@ public class ArenaSpawner : MonoBehaviour
 			{
 				// Rivals left at OUTSIDE_RADIUS_ONCE were not chosen above, so their sprite is
 				// hidden.
-				if(bossPlayers[i].activationMode == FPActivationMode.OUTSIDE_RADIUS_ONCE)
+				if(bossPlayers[i].activationMode == FPActivationMode.NEVER_ACTIVE)
 				{
 					bossPlayers[i].childSprite.gameObject.SetActive(false);
 				}

@@ -24,7 +24,7 @@ public class BSRotatingFlamethrower : FPBaseObject
         base.Start();
         // Registered as a stage object type and then hidden, so the stage decides when it becomes
         // active.
-        classID = FPStage.RegisterObjectType(gameObject, GetType().Name, FPCreateType.ACTIVATE_ON_CHECK_POINT);
+        classID = FPStage.RegisterObjectType(gameObject, GetType().Name, 0);
         objectID = classID;
         gameObject.SetActive(false);
     }

@@ -88,7 +88,7 @@ public class BarLift : FPBaseObject
         }
 
         base.Start();
-        classID = FPStage.RegisterObjectType(gameObject, GetType().Name, FPCreateType.ACTIVATE_ON_CHECK_POINT);
+        classID = FPStage.RegisterObjectType(gameObject, GetType().Name, 0);
         objectID = classID;
     }
 

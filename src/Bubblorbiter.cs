@@ -246,12 +246,12 @@ public class Bubblorbiter : FPBaseEnemy {
         if (FPCollision.CheckTerrainCircle(this, 24)) {
             // Shuffle debris sprites
             for (int i = 0; i < debrisSprites.Length; i++) {
-                Sprite temp = debrisSprites[i];
+                Sprite tempSprite = debrisSprites[i];
                 // Fisher-Yates shuffle: swapping only with index i or later keeps each order
                 // equally likely.
                 int rand = UnityEngine.Random.Range(i, debrisSprites.Length);
                 debrisSprites[i] = debrisSprites[rand];
-                debrisSprites[rand] = temp;
+                debrisSprites[rand] = tempSprite;
             }
             for (int i = 0; i < debrisSprites.Length; i++) {
                 Action_Debris(i);

@@ -20,7 +20,7 @@ public class Bush : FPBaseObject
     {
         angleStart = angle;
         base.Start();
-        classID = FPStage.RegisterObjectType(gameObject, GetType().Name, FPCreateType.ACTIVATE_ON_CHECK_POINT);
+        classID = FPStage.RegisterObjectType(gameObject, GetType().Name, 0);
         objectID = classID;
         gameObject.SetActive(false);
     }

@@ -185,10 +185,10 @@ public class DrakeFly : FPBaseEnemy
     {
         switch (DamageCheck())
         {
-            case DamageStatus.DAMAGED:
+            case DAMAGED:
                 flashTime = 2;
                 break;
-            case DamageStatus.KILLED:
+            case KILLED:
                 flashTime = 2;
                 // On death the segments are detached and scattered using half the head's velocity
                 // plus up to ±2 of random jitter. After this, body[i] no longer follows the head.
@@ -208,7 +208,7 @@ public class DrakeFly : FPBaseEnemy
                 // area, so it can still reach terrain or the cutoff.
                 activationMode = FPActivationMode.ALWAYS_ACTIVE;
                 break;
-            case DamageStatus.FROZEN:
+            case FROZEN:
                 // Health is forced to 1 so that the next hit on the frozen enemy kills it.
                 health = 1;
                 state = State_Frozen;

@@ -185,7 +185,7 @@ public class FPBaseEnemy : FPBaseObject {
 					float angle = Mathf.Atan2 (position.y - be.position.y, position.x - be.position.x);
 					SetDeath (Mathf.Cos (angle) * 12, Mathf.Sin (angle) * 12f + 4f);
 					// Both branches set the same spin, so facing has no effect for bomb kills.
-					if (direction == FPObjectDirection.LEFT) {
+					if (direction == FPDirection.FACING_LEFT) {
 						deathSpinSpeed = 8f;
 					} else {
 						deathSpinSpeed = 8f;
@@ -223,7 +223,7 @@ public class FPBaseEnemy : FPBaseObject {
 					// Melee kills spin according to facing, while projectile kills always use a
 					// negative spin. The magnitude is at least 8; for example, a knockback x of 10
 					// gives 15.
-					if (direction == FPObjectDirection.LEFT) {
+					if (direction == FPDirection.FACING_LEFT) {
 						deathSpinSpeed = Mathf.Max (Mathf.Abs (player.attackKnockback.x * 1.5f), 8f);
 					} else {
 						deathSpinSpeed = -Mathf.Max (Mathf.Abs (player.attackKnockback.x * 1.5f), 8f);
@@ -259,7 +259,7 @@ public class FPBaseEnemy : FPBaseObject {
 						FPStage.CreateStageObject (HitSpark.classID, (fpb.position.x + centerWP.x * 3) * 0.25f + UnityEngine.Random.Range (-20f, 20f), (fpb.position.y + centerWP.y * 3) * 0.25f + UnityEngine.Random.Range (-20f, 20f));
 						if (health <= 0) {
 							SetDeath (fpb.attackKnockback.x, 4.5f + fpb.attackKnockback.y);
-							if (direction == FPObjectDirection.LEFT) {
+							if (direction == FPDirection.FACING_LEFT) {
 								deathSpinSpeed = Mathf.Max (Mathf.Abs (fpb.attackKnockback.x * 1.5f), 8f);
 							} else {
 								deathSpinSpeed = -Mathf.Max (Mathf.Abs (fpb.attackKnockback.x * 1.5f), 8f);
@@ -292,7 +292,7 @@ public class FPBaseEnemy : FPBaseObject {
 					// Only on a kill does this source spawn a spark; a hit that does not kill
 					// leaves no spark.
 					FPStage.CreateStageObject (HitSpark.classID, (be.position.x + centerWP.x * 2) * 0.33333333f + UnityEngine.Random.Range (-20f, 20f), (be.position.y + centerWP.y * 2) * 0.33333333f + UnityEngine.Random.Range (-20f, 20f));
-					if (direction == FPObjectDirection.LEFT) {
+					if (direction == FPDirection.FACING_LEFT) {
 						deathSpinSpeed = Mathf.Max (Mathf.Abs (be.attackKnockback.x * 1.5f), 8f);
 					} else {
 						deathSpinSpeed = -Mathf.Max (Mathf.Abs (be.attackKnockback.x * 1.5f), 8f);
@@ -323,7 +323,7 @@ public class FPBaseEnemy : FPBaseObject {
 				FPStage.CreateStageObject (HitSpark.classID, (cjd.position.x + centerWP.x * 2) * 0.33333333f + UnityEngine.Random.Range (-20f, 20f), (cjd.position.y + centerWP.y * 2) * 0.33333333f + UnityEngine.Random.Range (-20f, 20f));
 				if (health <= 0) {
 					SetDeath (cjd.attackKnockback.x, 4.5f + cjd.attackKnockback.y);
-					if (direction == FPObjectDirection.LEFT) {
+					if (direction == FPDirection.FACING_LEFT) {
 						deathSpinSpeed = Mathf.Max (Mathf.Abs (cjd.attackKnockback.x * 1.5f), 8f);
 					} else {
 						deathSpinSpeed = -Mathf.Max (Mathf.Abs (cjd.attackKnockback.x * 1.5f), 8f);
@@ -351,7 +351,7 @@ public class FPBaseEnemy : FPBaseObject {
 				FPStage.CreateStageObject (HitSpark.classID, (ms.position.x + centerWP.x * 2) * 0.33333333f + UnityEngine.Random.Range (-20f, 20f), (ms.position.y + centerWP.y * 2) * 0.33333333f + UnityEngine.Random.Range (-20f, 20f));
 				if (health <= 0) {
 					SetDeath (ms.attackKnockback.x, 4.5f + ms.attackKnockback.y);
-					if (direction == FPObjectDirection.LEFT) {
+					if (direction == FPDirection.FACING_LEFT) {
 						deathSpinSpeed = Mathf.Max (Mathf.Abs (ms.attackKnockback.x * 1.5f), 8f);
 					} else {
 						deathSpinSpeed = -Mathf.Max (Mathf.Abs (ms.attackKnockback.x * 1.5f), 8f);

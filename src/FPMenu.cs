@@ -29,7 +29,7 @@ public class FPMenu : MonoBehaviour {
 		Application.targetFrameRate = FPSaveManager.targetFPS;
 	}
 
-	void UpdateMenuInput()
+	public static void UpdateMenuInput()
 	{
 		//Button Inputs
 		float axisValue = Input.GetAxisRaw("Horizontal");

@@ -320,7 +320,7 @@ public partial class FPPlayer : FPBase360
 		if(childAnimator != null)
 			childAnimator.speed = newSpeed;
 	}
-	void ApplyGroundForces()
+	protected void ApplyGroundForces()
 	{
 		// While input is locked the player only slides along the slope, and no steering or
 		// stopping applies.
@@ -493,7 +493,7 @@ public partial class FPPlayer : FPBase360
 			}
 		}
 	}
-	void ApplyAirForces()
+	protected void ApplyAirForces()
 	{
 		// Air drag applies only while rising slower than 6, and only above horizontal speed 3,
 		// taking about 3% per frame.
@@ -530,7 +530,7 @@ public partial class FPPlayer : FPBase360
 		else if(input.right && !directionLock)
 			direction = FPDirection.FACING_RIGHT;
 	}
-	void ApplyGravityForce()
+	protected void ApplyGravityForce()
 	{
 		// Gravity is paused during hit stun; falls are capped at speed 24.
 		if(hitStun <= 0)
@@ -541,7 +541,7 @@ public partial class FPPlayer : FPBase360
 		quadrant = 0;
 		RotatePlayerUpright();
 	}
-	void ApplyWaterForces()
+	protected void ApplyWaterForces()
 	{
 		// In water the jump ability is reset, so it cannot be carried out of the water.
 		jumpAbilityFlag = false;
@@ -578,7 +578,7 @@ public partial class FPPlayer : FPBase360
 				velocity.y = -3.0f;
 		}
 	}
-	void RotatePlayerUpright()
+	protected void RotatePlayerUpright()
 	{
 		// Angle turns 6 degrees per frame toward 0 or 360, whichever side of 180 it is on, and
 		// stops there.

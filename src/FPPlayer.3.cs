@@ -478,7 +478,7 @@ public partial class FPPlayer
 		AttackModifier ();
 	}
 	
-	private void AttackStats_CarolPunch ()
+	protected void AttackStats_CarolPunch ()
 	{
 		attackPower = 3;
 		attackHitstun = 4;
@@ -525,7 +525,7 @@ public partial class FPPlayer
 		AttackModifier ();
 	}
 	
-	private void AttackStats_CarolRoll ()
+	protected void AttackStats_CarolRoll ()
 	{
 		attackPower = 2;
 		attackHitstun = 3;

@@ -171,7 +171,7 @@ public partial class FPPlayer : FPBase360 {
     public Vector2 jumpDiscStart;
     [HideInInspector]
     public Vector2 jumpDiscEnd;
-    private bool combo;
+    protected bool combo;
     // Tags for checking what groups of enemies have been bonused already
     private Vector2 bonusPosition;
     [HideInInspector]
@@ -182,7 +182,7 @@ public partial class FPPlayer : FPBase360 {
     private float rpm;
     [HideInInspector]
     public float millaCubeEnergy;
-    private bool useSpecialItem;
+    protected bool useSpecialItem;
     [HideInInspector]
     public bool isTalking;
     [HideInInspector]
@@ -518,10 +518,9 @@ public partial class FPPlayer : FPBase360 {
         {
             for (int i = 0; i < potions.Length; i++)
             {
-                // The switch tests the potion's value, not its index, so case 0 only fires when
-                // the stored count is 0, and then adds 0 lives. Case 2 likewise fires only for a
-                // value of 2.
-                switch (potions[i])
+                // The switch tests the potion's slot (FPSaveManager.POTION_*): slot 0 adds a life
+                // per four units, slot 2 lowers the stock cost by 15 per unit.
+                switch (i)
                 {
                     case 0:
                         // Lives, crystals and health are granted only on a fresh start. A
@@ -553,12 +552,12 @@ public partial class FPPlayer : FPBase360 {
             jumpMultiplier = 1f + potions[7] * 0.04f;
         }
 
-        // Reads potions[2] even when the array is empty, so potions must hold at least three
-        // entries. Each level past a multiple of four takes off a quarter of extraLifeCost; for
-        // example, potions[2] = 6 and extraLifeCost = 100 take 2 * 100 * 0.25 = 50 crystals.
-        if (!FPStage.checkpointEnabled && potions[2] > 0)
+        // Reads potions[0] (the extra-stock slot) even when the array is empty, so potions must hold
+        // at least one entry. Each level past a multiple of four takes off a quarter of extraLifeCost; for
+        // example, potions[0] = 6 and extraLifeCost = 100 take 2 * 100 * 0.25 = 50 crystals.
+        if (!FPStage.checkpointEnabled && potions[0] > 0)
         {
-            crystals -= (int)((potions[2] % 4) * extraLifeCost * 0.25);
+            crystals -= (int)((potions[0] % 4) * extraLifeCost * 0.25);
         }
         #region powerups
         if (powerups.Length > 0)
@@ -589,12 +588,12 @@ public partial class FPPlayer : FPBase360 {
                             crystals -= 50;
                         }
                         break;
-                    // This does the same as CHEAPER_STOCKS: it lowers the cost by 50.
+                    // Each stock costs 50 crystals more.
                     case FPPowerup.PRICY_STOCKS:
-                        extraLifeCost -= 50;
+                        extraLifeCost += 50;
                         if (!FPStage.checkpointEnabled)
                         {
-                            crystals -= 50;
+                            crystals += 50;
                         }
                         break;
                     case FPPowerup.MAX_LIFE_UP:

@@ -563,6 +563,7 @@ public class FPResultsMenu : MonoBehaviour
 						// Fade out.
 						// Leave the stage completely.
 						FPStage.deltaTime = 1.0f;
+						FPSaveManager.SaveToFile(FPSaveManager.fileSlot);
 
 						// This needs an object named "Screen Transition" in the scene; without it,
 						// the Find call leaves nothing to get the component from.

@@ -163,6 +163,7 @@ public class FPSaveManager : MonoBehaviour
 		{
 			DontDestroyOnLoad(gameObject);
 			currentSave = this;
+			LoadFromFile(fileSlot);
 		}
 		else if (currentSave != this)
 		{
@@ -181,6 +182,7 @@ public class FPSaveManager : MonoBehaviour
 				if (health >= 0) targetPlayer.health = health;
 				targetPlayer.energy = energy;
 				targetPlayer.crystals = stageCrystals;
+				targetPlayer.cores = stageCores;
 				targetPlayer.totalCrystals = stageTotalCrystals;
 				targetPlayer.lives = lives;
 				targetPlayer.shieldID = shieldID;
@@ -834,7 +836,7 @@ public class FPSaveManager : MonoBehaviour
 		data.timeRecord = timeRecord;
 		data.challengeRecord = challengeRecord;
 		data.badges = badges;
-		data.inventory = inventory;
+		data.inventory = collectedPowerups;
 		data.lastMapLocation = lastMapLocation;
 		data.storyFlag = storyFlag;
 		data.arenaUnlock = arenaUnlock;
@@ -864,7 +866,7 @@ public class FPSaveManager : MonoBehaviour
 			timeRecord = data.timeRecord;
 			challengeRecord = data.challengeRecord;
 			badges = data.badges;
-			inventory = data.inventory;
+			collectedPowerups = data.inventory;
 			lastMapLocation = data.lastMapLocation;
 			storyFlag = data.storyFlag;
 			arenaUnlock = data.arenaUnlock;

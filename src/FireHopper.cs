@@ -190,7 +190,7 @@ public class FireHopper : FPBase360Enemy
                             // Fire damage accumulates by 0.5 for every frame of overlap while the
                             // player is not invincible.
                             player.healthDamage += 0.5f;
-                            player.damageType = FPDamageType.FIRE;
+                            player.damageType = FPResources.ELEMENT_FIRE;
                             player.Action_HitSpark(this);
                         }
                         
@@ -241,10 +241,10 @@ public class FireHopper : FPBase360Enemy
 
         switch (DamageCheck())
         {
-            case DamageStatus.DAMAGED:
+            case DAMAGED:
                 flashTime = 2;
                 break;
-            case DamageStatus.KILLED:
+            case KILLED:
                 flashTime = 2;
                 FPAudio.PlaySfx(sfxKO);
                 animator.Play("Destroyed");
@@ -277,7 +277,7 @@ public class FireHopper : FPBase360Enemy
                 // runs its own DamageCheck.
                 invincibility = 20;
                 break;
-            case DamageStatus.FROZEN:
+            case FROZEN:
                 // Health is forced to 1 so that the next hit on the frozen enemy kills it. The
                 // torches are dropped the same way as on death.
                 health = 1;
@@ -504,11 +504,11 @@ public class FireHopper : FPBase360Enemy
 
         switch (DamageCheck())
         {
-            case DamageStatus.KILLED:
+            case KILLED:
                 flashTime = 2;
                 FPAudio.PlaySfx(sfxKO);
                 break;
-            case DamageStatus.FROZEN:
+            case FROZEN:
                 health = 1;
                 state = State_Frozen;
                 animator.speed = 0;

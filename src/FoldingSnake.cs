@@ -83,7 +83,7 @@ public class FoldingSnake : FPBase360Enemy
 
         // classID is static, so every instance re-registers and overwrites it with the value the
         // stage returns.
-        classID = FPStage.RegisterObjectType(gameObject, GetType().Name, FPObjectTypeID.GENERIC);
+        classID = FPStage.RegisterObjectType(gameObject, GetType().Name, 0);
         objectID = classID;
         // Starts inactive; the stage's activation handling is left to switch it on.
         gameObject.SetActive(false);

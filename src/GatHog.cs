@@ -106,7 +106,7 @@ public class GatHog : FPBase360Enemy
 
         base.Start();
 
-        classID = FPStage.RegisterObjectType(gameObject, GetType().Name, FPObjectTypeID.GENERIC);
+        classID = FPStage.RegisterObjectType(gameObject, GetType().Name, 0);
         objectID = classID;
 	}
 	

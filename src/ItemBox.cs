@@ -820,8 +820,8 @@ public class ItemBox : FPBaseObject
 		is2.rotation = 180;
 		
 		FPAudio.PlayJingle(bgmPowerup);
-		// Reset right after starting the jingle.
-		FPAudio.currentJingle = 0;
+		// Recorded as the current jingle so the pause menu resumes it.
+		FPAudio.currentJingle = 10;
 	}
 	
 	private void Action_Bomb()

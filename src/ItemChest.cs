@@ -249,14 +249,6 @@ public class ItemChest : FPBaseObject {
 			// at 45 the label is shown once, and after 80 the item is granted.
 			if (timer > 80) {
 				switch (contents) {
-					// The CRYSTALS and GOLD_GEM cases cannot run in this branch, which only
-					// handles POWERUP and AUDIO_LOG.
-					case FPItemChestContent.CRYSTALS:
-						crystals = 50;
-						break;
-					case FPItemChestContent.GOLD_GEM:
-						targetPlayer.goldGems += 1;
-						break;
 					case FPItemChestContent.POWERUP:
 						// powerupType is used as an index, so every enum value must fit inside
 						// collectedPowerups.
@@ -294,6 +286,9 @@ public class ItemChest : FPBaseObject {
 						break;
 					case FPItemChestContent.CORES:
 						cores = 5;
+						break;
+					case FPItemChestContent.GOLD_GEM:
+						targetPlayer.goldGems += 1;
 						break;
 					case FPItemChestContent.RANDOM:
 						// Range with int arguments leaves out the upper bound, so this picks one

@@ -72,7 +72,7 @@ public class ItemGoalLine : FPBaseObject
     {
         base.Start();
         // Registered and hidden, so the stage activates it on checkpoint.
-        classID = FPStage.RegisterObjectType(gameObject, GetType().Name, FPCreateType.ACTIVATE_ON_CHECK_POINT);
+        classID = FPStage.RegisterObjectType(gameObject, GetType().Name, 0);
         objectID = classID;
         gameObject.SetActive(false);
     }

@@ -126,7 +126,7 @@ public class ItemGong : FPBaseEnemy
 			state();
 
 		//Flip Depending on direction
-		if (direction == FPArenaFace.LEFT)
+		if (direction == FPDirection.FACING_LEFT)
 		{
 			// Scale follows direction every frame, overriding any other scale.x set on it.
 			scale.x = -1;

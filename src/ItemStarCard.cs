@@ -59,7 +59,7 @@ public class ItemStarCard : FPBaseObject
 		base.Start();
 
 		//Register object with stage
-		classID = FPStage.RegisterObjectType (gameObject, GetType().Name, FPObjectGroup.PERMA_PICKUP);
+		classID = FPStage.RegisterObjectType (gameObject, GetType().Name, 4);
 		objectID = classID;
 	}
 

@@ -309,7 +309,7 @@ public class MenuArena : MonoBehaviour
 
 			// Destroy this object
 			Destroy(this.gameObject);
-		} else if (this.menuSelection == buttonCount - 1) {
+		} else if (this.menuSelection == 2) {
 			if (FPStage.menuInput.confirm || FPStage.menuInput.cancel) {
 
 				// Return to main menu

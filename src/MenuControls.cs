@@ -122,25 +122,25 @@ public class MenuControls : MonoBehaviour
 		if(FPStage.menuInput.down)
 		{
 			selectedRow = (selectedRow + 1) % totalButtons;
-			FPAudio.PlayMenuSfx(MSFX.SELECT);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 		
 		else if(FPStage.menuInput.up)
 		{
 			selectedRow = (selectedRow + totalButtons - 1) % totalButtons;
-			FPAudio.PlayMenuSfx(MSFX.SELECT);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 		
 		else if(FPStage.menuInput.right)
 		{
 			selectedColumn = (selectedColumn + 1) % optionCount;
-			FPAudio.PlayMenuSfx(MSFX.SELECT);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 		
 		else if(FPStage.menuInput.left)
 		{
 			selectedColumn = (selectedColumn + optionCount - 1) % optionCount;
-			FPAudio.PlayMenuSfx(MSFX.SELECT);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 		
 		buttonHighlight.GetComponent<SpriteRenderer>().enabled = true;
@@ -179,7 +179,7 @@ public class MenuControls : MonoBehaviour
 				controlSecondsLeft = 9;
 				controlTimer = 0;
 				state = State_ChangeKey;
-				FPAudio.PlayMenuSfx(MSFX.CONFIRM);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 				return;
 			}
 			
@@ -232,7 +232,7 @@ public class MenuControls : MonoBehaviour
 					buttonHighlight.GetComponent<SpriteRenderer>().sprite = highlightSprite[0];
 					genericTimer = 10.0f;
 					state = State_Main;
-					FPAudio.PlayMenuSfx(MSFX.CONFIRM);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 				}
 				else 
 				{
@@ -240,7 +240,7 @@ public class MenuControls : MonoBehaviour
 					buttonHighlight.GetComponent<SpriteRenderer>().sprite = highlightSprite[0];
 					genericTimer = 10.0f;
 					state = State_Main;
-					FPAudio.PlayMenuSfx(MSFX.CONFIRM);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 				}
 			}
 			else if (controlSecondsLeft <= 0)
@@ -252,7 +252,7 @@ public class MenuControls : MonoBehaviour
 				buttonHighlight.GetComponent<SpriteRenderer>().sprite = highlightSprite[0];
 				genericTimer = 10.0f;
 				state = State_Main;
-				FPAudio.PlayMenuSfx(MSFX.CONFIRM);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 			}
 		}
 	}
@@ -275,13 +275,13 @@ public class MenuControls : MonoBehaviour
 		if(FPStage.menuInput.down)
 		{
 			selectedOption = (selectedOption + 1) % optionCount;
-			FPAudio.PlayMenuSfx(MSFX.SELECT);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 		
 		else if(FPStage.menuInput.up)
 		{
 			selectedOption = (selectedOption + optionCount - 1) % optionCount;
-			FPAudio.PlayMenuSfx(MSFX.SELECT);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 		
 		
@@ -290,7 +290,7 @@ public class MenuControls : MonoBehaviour
 			pfTextbox.GetComponent<SpriteRenderer>().enabled = false;
 			selectedColumn = 0;
 			state = State_Main;
-			FPAudio.PlayMenuSfx(MSFX.SELECT);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 			return;
 		}
 		
@@ -299,7 +299,7 @@ public class MenuControls : MonoBehaviour
 			pfTextbox.GetComponent<SpriteRenderer>().enabled = false;
 			selectedColumn = 2;
 			state = State_Main;
-			FPAudio.PlayMenuSfx(MSFX.SELECT);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 			return;
 		}
 		
@@ -361,7 +361,7 @@ public class MenuControls : MonoBehaviour
 					break;
 				}
 			}
-			FPAudio.PlayMenuSfx(MSFX.CONFIRM);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 		}
 	}
 	

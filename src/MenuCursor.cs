@@ -35,7 +35,7 @@ public class MenuCursor : MonoBehaviour
     /// <summary>
     /// Restarts the select animation with a caller-chosen length instead of 30.
     /// </summary>
-    public void Refresh(float t)
+    public void Refresh(float t = 20)
     {
         optionSelected = true;
         timer = t;

@@ -127,7 +127,7 @@ public class MenuDisplay : MonoBehaviour
 			{
 				menuSelection += buttonCount;
 			}
-			FPAudio.PlayMenuSfx(MSFX.SELECT);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 		
 		else if(FPStage.menuInput.down)
@@ -137,7 +137,7 @@ public class MenuDisplay : MonoBehaviour
 			{
 				menuSelection -= buttonCount;
 			}
-			FPAudio.PlayMenuSfx(MSFX.SELECT);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 		
 		else if(FPStage.menuInput.cancel && menuSelection < buttonCount - 1)
@@ -146,7 +146,7 @@ public class MenuDisplay : MonoBehaviour
 			// from also confirming the exit below.
 			menuSelection = buttonCount - 1;
 			genericTimer = 10;
-			FPAudio.PlayMenuSfx(MSFX.SELECT);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 		
 
@@ -166,7 +166,7 @@ public class MenuDisplay : MonoBehaviour
 				{
 					// Clamped to 0..1 to match the two slider positions.
 					FPSaveManager.screenFiltering = (int)Mathf.Min(FPSaveManager.screenFiltering + 1, 1);
-					FPAudio.PlayMenuSfx(MSFX.CURSOR);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 					cursor.Refresh();
 					FPCamera.stageCamera.UpdateScreenFilter();
 					break;
@@ -176,7 +176,7 @@ public class MenuDisplay : MonoBehaviour
 					// Clamped to 1..4; the resolution is applied right away.
 					FPSaveManager.screenSize = (int)Mathf.Min(FPSaveManager.screenSize + 1, 4);
 					FPSaveManager.SetResolution(FPSaveManager.screenSize);
-					FPAudio.PlayMenuSfx(MSFX.CURSOR);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 					cursor.Refresh();
 					break;
 				}
@@ -184,14 +184,14 @@ public class MenuDisplay : MonoBehaviour
 				{
 					// Clamped to 0..3.
 					FPSaveManager.autoZoom = (int)Mathf.Min(FPSaveManager.autoZoom + 1, 3);
-					FPAudio.PlayMenuSfx(MSFX.CURSOR);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 					cursor.Refresh();
 					break;
 				}
 				case 3:
 				{
 					FPSaveManager.targetFPS = (int)Mathf.Min(FPSaveManager.screenFiltering + 300, 300);
-					FPAudio.PlayMenuSfx(MSFX.CURSOR);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 					cursor.Refresh();
 					Application.targetFrameRate = FPSaveManager.targetFPS;
 					break;
@@ -206,7 +206,7 @@ public class MenuDisplay : MonoBehaviour
 				case 0:
 				{
 					FPSaveManager.screenFiltering = (int)Mathf.Max(FPSaveManager.screenFiltering - 1, 0);
-					FPAudio.PlayMenuSfx(MSFX.CURSOR);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 					cursor.Refresh();
 					FPCamera.stageCamera.UpdateScreenFilter();
 					break;
@@ -216,21 +216,21 @@ public class MenuDisplay : MonoBehaviour
 					FPSaveManager.screenSize = (int)Mathf.Max(FPSaveManager.screenSize - 1, 1);
 					FPSaveManager.SetResolution(FPSaveManager.screenSize);
 					FPSaveManager.SavePrefs();
-					FPAudio.PlayMenuSfx(MSFX.CURSOR);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 					cursor.Refresh();
 					break;
 				}
 				case 2:
 				{
 					FPSaveManager.autoZoom = (int)Mathf.Max(FPSaveManager.autoZoom - 1, 0);
-					FPAudio.PlayMenuSfx(MSFX.CURSOR);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 					cursor.Refresh();
 					break;
 				}
 				case 3:
 				{
 					FPSaveManager.targetFPS = (int)Mathf.Max(FPSaveManager.screenFiltering - 300, 60);
-					FPAudio.PlayMenuSfx(MSFX.CURSOR);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 					cursor.Refresh();
 					Application.targetFrameRate = FPSaveManager.targetFPS;
 					break;
@@ -277,7 +277,7 @@ public class MenuDisplay : MonoBehaviour
 				// returns to the pause menu, if there is one.
 				if (sourceMenu != null)
 				{
-					FPAudio.PlayMenuSfx(MSFX.CONFIRM);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 					MenuSettings settingsMenuObj = (MenuSettings)Instantiate(sourceMenu);
 					settingsMenuObj.menuSelection = 2;
 					Destroy(this.gameObject);
@@ -292,7 +292,7 @@ public class MenuDisplay : MonoBehaviour
 					}
 					
 					Destroy(this.gameObject);
-					FPAudio.PlayMenuSfx(MSFX.CONFIRM);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 				}
 			}
 		}

@@ -17,6 +17,7 @@ public class MenuItemSelect : MonoBehaviour
 	public GameObject pfEquipSlot;
 	public GameObject itemWindow;
 	public MenuCursor menuCursor;
+	public GameObject sourceMenu;
 
 	public GameObject itemCursor;
 	FPHudDigit[] equipIcons;
@@ -293,6 +294,12 @@ public class MenuItemSelect : MonoBehaviour
 				currentSlot = maxSlots - 1;
 			}
 			FPAudio.PlayMenuSfx(11);
+		}
+		else if (FPStage.menuInput.cancel)
+		{
+			FPAudio.PlayMenuSfx(2);
+			Instantiate(sourceMenu);
+			Destroy(this.gameObject);
 		}
 
 		ItemName.textMesh.text = FPSaveManager.GetItemName((FPPowerup) itemIcons[currentSlot].digitValue);

@@ -200,10 +200,9 @@ public class MenuPhoto : MonoBehaviour {
 		}
 		menuButtons[menuSelection].sprite = menuSpritesSelected[menuSelection];
 		
-		// Index 2 is the album button here, shown with the lock sprite while the album is full.
-		// The lock itself only blocks the capture option.
+		// Index 1 is the capture button, shown with the lock sprite while the album is full.
 		if (locked)
-			menuButtons[2].sprite = lockSprite;
+			menuButtons[1].sprite = lockSprite;
 		
 		if (genericTimer > 0)
 			genericTimer -= FPStage.deltaTime;

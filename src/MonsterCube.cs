@@ -127,7 +127,7 @@ public class MonsterCube : FPBase360Enemy {
 
 		base.Start();
 
-		classID = FPStage.RegisterObjectType(this.gameObject, GetType().Name, FPObjectTypeCategory.ENEMY);
+		classID = FPStage.RegisterObjectType(this.gameObject, GetType().Name, 0);
 		objectID = classID;
 		this.gameObject.SetActive(false);
 	}
@@ -208,14 +208,14 @@ public class MonsterCube : FPBase360Enemy {
 				flashTime -= FPStage.deltaTime;
 				if(!flashing) {
 					for(int i = 0; i < parts.Length; i++)
-						parts[i].material = FPResources.material[(int)FPMaterial.BOSS_FLASH]; //We can't use a global shader here
+						parts[i].material = FPResources.material[FPResources.MATERIAL_FLASH]; //We can't use a global shader here
 
 					flashing = true;
 				}
 			}
 			else if(flashing && parts.Length > 0) {
 				for(int i = 0; i < parts.Length; i++)
-					parts[i].material = FPResources.material[(int)FPMaterial.DEFAULT];
+					parts[i].material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 
 				flashing = false;
 			}

@@ -119,11 +119,11 @@ public class PlayerBossCarol : PlayerBoss
 		// Object Interaction
 		switch (DamageCheck())
 		{
-			case FPAttackResult.HURT: flashTime = 2; break;
-			case FPAttackResult.ANGER:
+			case 1: flashTime = 2; break;
+			case 2:
 				activationMode = FPActivationMode.ALWAYS_ACTIVE;
 				break;
-			case FPAttackResult.FROZEN: state = State_Frozen; break;
+			case 4: state = State_Frozen; break;
 		}
 		// Cleared on every interaction, so freezing is never blocked for longer than a single
 		// frame.

@@ -138,13 +138,13 @@ public class PlayerBossNeera : PlayerBoss
 
         switch (DamageCheck())
         {
-            case (int)AttackType.REGULAR:
+            case 1:
 				flashTime = 2;
                 break;
-            case (int)AttackType.CANT_FLINCH:
+            case 2:
 				activationMode = FPActivationMode.ALWAYS_ACTIVE;
 				break;
-			case (int)AttackType.FREEZE:
+			case 4:
 				state = State_Frozen;
 				break;
         }

@@ -179,7 +179,7 @@ public class RGCliffPlatform : FPBaseObject
             // At 0 degrees the platform is travelDistance below the partner, at 90 it is level
             // beside it, and at 180 it is above it; direction picks the side of the swing.
             position.y = partner.position.y + Mathf.Cos(Mathf.Deg2Rad * moveTimer) * -travelDistance;
-            if (direction == FPDirection.LEFT)
+            if (direction == FPDirection.FACING_LEFT)
             {
                 position.x = partner.position.x + Mathf.Sin(Mathf.Deg2Rad * moveTimer) * -travelDistance;
             }

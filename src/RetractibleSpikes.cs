@@ -52,7 +52,7 @@ public class RetractibleSpikes : FPBaseObject
         hbSolid.enabled = true;
         base.Start();
         // Registered and then hidden until the stage activates it.
-        classID = FPStage.RegisterObjectType(gameObject, GetType().Name, FPCreateType.ACTIVATE_ON_CHECK_POINT);
+        classID = FPStage.RegisterObjectType(gameObject, GetType().Name, 0);
         objectID = classID;
         gameObject.SetActive(false);
     }

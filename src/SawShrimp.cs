@@ -156,11 +156,11 @@ public class SawShrimp : FPBase360Enemy
 	void InteractWithObjects()
 	{
 		int damage = DamageCheck();
-		if (damage == (int)DamageResult.DAMAGE)
+		if (damage == DAMAGED)
 		{
 			flashTime = 2;
 		}
-		else if (damage == (int)DamageResult.KILL)
+		else if (damage == KILLED)
 		{
 			flashTime = 2;
 			animator.Play("Destroyed");
@@ -171,7 +171,7 @@ public class SawShrimp : FPBase360Enemy
 			activationMode = FPActivationMode.ALWAYS_ACTIVE;
 			invincibility = 20;
 		}
-		else if (damage == (int)DamageResult.FREEZE)
+		else if (damage == FROZEN)
 		{
 			// Freezing sets health to 1, so the next damaging hit kills a frozen enemy.
 			health = 1;
@@ -194,7 +194,7 @@ public class SawShrimp : FPBase360Enemy
 				if (!flashing)
 				{
 					for(int p = 0; p < parts.Length; p++)
-						parts[p].material = FPResources.material[(int)Materials.WHITE];
+						parts[p].material = FPResources.material[FPResources.MATERIAL_FLASH];
 						
 					flashing = true;
 				}
@@ -202,7 +202,7 @@ public class SawShrimp : FPBase360Enemy
 			else if (flashing && parts.Length > 0)
 			{
 				for(int p = 0; p < parts.Length; p++)
-					parts[p].material = FPResources.material[(int)Materials.NORMAL];
+					parts[p].material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 					
 				flashing = false;
 			}
@@ -291,7 +291,7 @@ public class SawShrimp : FPBase360Enemy
 		    if (FPCollision.CheckOOBB(this, hbAttack, c, pl.hbTouch) && pl.invincibilityTime <= 0)
 		    {
 				pl.healthDamage += 0.5f;
-				pl.damageType = (int)DamageResult.INVINCIBLE_DAMAGE;
+				pl.damageType = FPResources.ELEMENT_METAL;
 				(pl).hurtKnockbackX = velocity.x * 0.7f;
 				(pl).hurtKnockbackY = 5;
 				(pl).Action_HitSpark(this);
@@ -382,11 +382,11 @@ public class SawShrimp : FPBase360Enemy
 		// The frozen flag guards against creating them again.
 		if (!frozen && freezeTimer > 0)
 		{
-			iceBlockBack = Instantiate(FPResources.childSprite[(int)ChildSprites.ICE_BLOCK_BACK]);
+			iceBlockBack = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
 			iceBlockBack.parentObject = this;
 			iceBlockBack.yOffset = 20;
 			iceBlockBack.zOffset = 8;
-			iceBlock = Instantiate(FPResources.childSprite[(int)ChildSprites.ICE_BLOCK]);
+			iceBlock = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
 			iceBlock.parentObject = this;
 			iceBlock.yOffset = 20;
 						
@@ -408,13 +408,13 @@ public class SawShrimp : FPBase360Enemy
 		angle -= deathSpinSpeed;
 		
 		int damage = DamageCheck();
-		if (damage == (int)DamageResult.KILL)
+		if (damage == KILLED)
 		{
 			flashTime = 2;
 			FPAudio.PlaySfx(sfxKO);
 			frozen = false;
 		}
-		else if (damage == (int)DamageResult.FREEZE)
+		else if (damage == FROZEN)
 		{
 			health = 1;
 			state = State_Frozen;

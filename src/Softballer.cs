@@ -125,11 +125,11 @@ public class Softballer : FPBaseEnemy
 	void InteractWithObjects()
 	{
 		int damage = DamageCheck();
-		if (damage == (int)DamageResult.DAMAGE)
+		if (damage == DAMAGED)
 		{
 			flashTime = 2;
 		}
-		else if (damage == (int)DamageResult.KILL)
+		else if (damage == KILLED)
 		{
 			flashTime = 2;
 			FPAudio.PlaySfx(sfxKO);
@@ -137,7 +137,7 @@ public class Softballer : FPBaseEnemy
 			activationMode = FPActivationMode.ALWAYS_ACTIVE;
 			invincibility = 20;
 		}
-		else if (damage == (int)DamageResult.FREEZE)
+		else if (damage == FROZEN)
 		{
 			health = 1;
 			state = State_Frozen;
@@ -157,14 +157,14 @@ public class Softballer : FPBaseEnemy
 				
 				if (!flashing)
 				{
-					render.material = FPResources.material[(int)Materials.WHITE];
+					render.material = FPResources.material[FPResources.MATERIAL_FLASH];
 						
 					flashing = true;
 				}
 			}
 			else if (flashing && GetComponentInParent<Renderer>() != null)
 			{
-				render.material = FPResources.material[(int)Materials.NORMAL];
+				render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 					
 				flashing = false;
 			}
@@ -282,10 +282,10 @@ public class Softballer : FPBaseEnemy
 	{
 		if (!frozen && freezeTimer > 0)
 		{
-			iceBlockBack = Instantiate(FPResources.childSprite[(int)ChildSprites.ICE_BLOCK_BACK]);
+			iceBlockBack = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
 			iceBlockBack.parentObject = this;
 			iceBlockBack.transform.localScale = new Vector3(1, 1.2f, 1);
-			iceBlock = Instantiate(FPResources.childSprite[(int)ChildSprites.ICE_BLOCK]);
+			iceBlock = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
 			iceBlock.parentObject = this;
 			iceBlock.transform.localScale = new Vector3(1, 1.2f, 1);
 			iceBlock.GetComponent<SpriteRenderer>().sortingOrder = 3;

@@ -165,7 +165,7 @@ public class SwordTrooper : FPBase360Enemy
         render = GetComponentInParent<Renderer>();
         base.Start();
 
-        classID = FPStage.RegisterObjectType(this.gameObject, this.GetType().Name, FPObjectTypeIDMode.STATIC);
+        classID = FPStage.RegisterObjectType(this.gameObject, this.GetType().Name, 0);
         objectID = classID;
     }
 
@@ -217,10 +217,10 @@ public class SwordTrooper : FPBase360Enemy
     {
         switch (DamageCheck())
         {
-            case (int)Interaction.NORMALHIT:
+            case DAMAGED:
                 flashTime = 2;
                 break;
-            case (int)Interaction.KILLED:
+            case KILLED:
                 flashTime = 2;
                 animator.Play("Destroyed");
                 FPAudio.PlaySfx(sfxKO);
@@ -230,7 +230,7 @@ public class SwordTrooper : FPBase360Enemy
                 activationMode = FPActivationMode.ALWAYS_ACTIVE;
                 invincibility = 20;
                 break;
-            case (int)Interaction.FROZENHIT:
+            case FROZEN:
                 // Health is set to 1 so the next killing hit can come while the enemy is frozen.
                 health = 1;
                 state = State_Frozen;
@@ -253,13 +253,13 @@ public class SwordTrooper : FPBase360Enemy
 
                 if (flashing == false)
                 {
-                    render.material = FPResources.material[(int)FPSMaterials.FLASH];
+                    render.material = FPResources.material[FPResources.MATERIAL_FLASH];
                     flashing = true;
                 }
             }
             else if (flashing == true && GetComponentInParent<Renderer>() != null)
             {
-                render.material = FPResources.material[(int)FPSMaterials.DEFAULT];
+                render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
                 flashing = false;
             }
         }
@@ -438,7 +438,7 @@ public class SwordTrooper : FPBase360Enemy
             if (FPCollision.CheckOOBB(this, hbAttack, target, c_player.hbTouch) && c_player.invincibilityTime <= 0)
             {
                 c_player.healthDamage += 0.5f;
-                c_player.damageType = (int)Interaction.PIERCINGHIT;
+                c_player.damageType = FPResources.ELEMENT_METAL;
                 if (direction == FPDirection.FACING_RIGHT)
                 {
                     c_player.hurtKnockbackX = 4;
@@ -520,10 +520,10 @@ public class SwordTrooper : FPBase360Enemy
             if (freezeTimer > 0)
             {
                 // Create ice block if we haven't yet
-                iceBlockBack = Instantiate(FPResources.childSprite[(int)FPSObjectChildSprites.BACK_ICE_BLOCK]);
+                iceBlockBack = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
                 iceBlockBack.parentObject = this;                iceBlockBack.yOffset = 6;
                 iceBlockBack.GetComponent<SpriteRenderer>().sortingOrder = -2;
-                iceBlock = Instantiate(FPResources.childSprite[(int)FPSObjectChildSprites.FRONT_ICE_BLOCK]);
+                iceBlock = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
                 iceBlock.parentObject = this;
                 iceBlock.yOffset = 6;
                 frozen = true;
@@ -545,12 +545,12 @@ public class SwordTrooper : FPBase360Enemy
         // and thaw, or freeze the body again.
         switch (DamageCheck())
         {
-            case (int)Interaction.KILLED:
+            case KILLED:
                 flashTime = 2;
                 FPAudio.PlaySfx(sfxKO);
                 frozen = false;
                 break;
-            case (int)Interaction.FROZENHIT:
+            case FROZEN:
                 health = 1;
                 state = State_Frozen;
                 animator.speed = 0;

@@ -83,7 +83,7 @@ public class TombstoneTurretus : FPBaseEnemy
         render = GetComponentInParent<Renderer>();
         base.Start();
 
-        classID = FPStage.RegisterObjectType(this.gameObject, this.GetType().Name, FPObjectTypeIDMode.STATIC);
+        classID = FPStage.RegisterObjectType(this.gameObject, this.GetType().Name, 0);
         objectID = classID;
     }
 
@@ -103,17 +103,17 @@ public class TombstoneTurretus : FPBaseEnemy
     {
         switch (DamageCheck())
         {
-            case (int)Interaction.NORMALHIT:
+            case DAMAGED:
                 flashTime = 2;
                 break;
-            case (int)Interaction.KILLED:
+            case KILLED:
                 flashTime = 2;
                 FPAudio.PlaySfx(sfxKO);
                 state = State_Death;
                 activationMode = FPActivationMode.ALWAYS_ACTIVE;
                 invincibility = 20;
                 break;
-            case (int)Interaction.FROZENHIT:
+            case FROZEN:
                 health = 1;
                 state = State_Frozen;
                 animator.speed = 0;
@@ -131,13 +131,13 @@ public class TombstoneTurretus : FPBaseEnemy
 
                 if (flashing == false)
                 {
-                    render.material = FPResources.material[(int)FPSMaterials.FLASH];
+                    render.material = FPResources.material[FPResources.MATERIAL_FLASH];
                     flashing = true;
                 }
             }
             else if (flashing == true && GetComponentInParent<Renderer>() != null)
             {
-                render.material = FPResources.material[(int)FPSMaterials.DEFAULT];
+                render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
                 flashing = false;
             }
         }
@@ -296,10 +296,10 @@ public class TombstoneTurretus : FPBaseEnemy
             if (freezeTimer > 0)
             {
                 // Create ice block if we haven't yet
-                iceBlockBack = Instantiate(FPResources.childSprite[(int)FPSObjectChildSprites.BACK_ICE_BLOCK]);
+                iceBlockBack = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
                 iceBlockBack.parentObject = this;                iceBlockBack.yOffset = 6;
                 iceBlockBack.GetComponent<SpriteRenderer>().sortingOrder = -2;
-                iceBlock = Instantiate(FPResources.childSprite[(int)FPSObjectChildSprites.FRONT_ICE_BLOCK]);
+                iceBlock = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
                 iceBlock.parentObject = this;
                 iceBlock.yOffset = 6;
                 frozen = true;

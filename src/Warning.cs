@@ -69,7 +69,7 @@ public class Warning : FPBaseObject
 		base.Start();
 		
 		// Set class ID + Register object type
-		classID = FPStage.RegisterObjectType(gameObject, this.GetType().Name, FPCullingLayer.CULLING_LAYER_OVERLAP); 		
+		classID = FPStage.RegisterObjectType(gameObject, this.GetType().Name, 16); 		
 		objectID = classID;
 	}
 

@@ -125,7 +125,7 @@ public class ZLBalloonAnchor : FPBaseEnemy
 		if (FPStage.objectsRegistered && state != null) state.Invoke();
 
 		// Update Sprite Direction
-		if (direction == FPDirection.LEFT)
+		if (direction == FPDirection.FACING_LEFT)
 		{
 			scale.x = -1;
 		}

@@ -83,7 +83,7 @@ public class ZLBaseballFlyer : FPBase360
 	private void Update()
 	{
 		// Update Sprite Direction
-		if (direction == FPDirection.LEFT)
+		if (direction == FPDirection.FACING_LEFT)
 		{
 			scale.x = -1;
 		}
@@ -172,7 +172,7 @@ public class ZLBaseballFlyer : FPBase360
 			{
 				launchTimer -= 360;
 			}
-			if (direction == FPDirection.LEFT)
+			if (direction == FPDirection.FACING_LEFT)
 			{
 				// Cosine sweeps the aim 30 degrees each way around 140 (left) or 40 (right); the
 				// left sweep mirrors the right one.
@@ -196,7 +196,7 @@ public class ZLBaseballFlyer : FPBase360
 			targetBat.transform.position = new Vector3(batX, batY, batZ);
 			targetBat.transform.rotation = Quaternion.Euler(0, 0, launchAngle - 180);
 
-			if (direction == FPDirection.LEFT)
+			if (direction == FPDirection.FACING_LEFT)
 			{
 				arrow.transform.localRotation = Quaternion.Euler(0, 0, 180 - launchAngle);
 			}
@@ -245,7 +245,7 @@ public class ZLBaseballFlyer : FPBase360
 	private void State_Swing()
 	{
 		float batDirection;
-		if (direction == FPDirection.LEFT)
+		if (direction == FPDirection.FACING_LEFT)
 		{
 			batDirection = 5;
 		}
@@ -451,7 +451,7 @@ public class ZLBaseballFlyer : FPBase360
 			targetBat.transform.position = new Vector3(batX, batY, batZ);
 		}
 
-		if (direction == FPDirection.LEFT)
+		if (direction == FPDirection.FACING_LEFT)
 		{
 			targetBat.transform.rotation = Quaternion.Euler(0, 0, Mathf.Max(launchAngle + 180 - (angleTimer * 22.5f), launchAngle - 90));
 		}

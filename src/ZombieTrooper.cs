@@ -645,12 +645,12 @@ public class ZombieTrooper : FPBase360Enemy {
 		// The ice blocks are created once, on the first frozen frame while freezeTimer is running.
 		// Sorting order -2 keeps the back block behind the body.
 		if (frozen == false && freezeTimer > 0) {
-			iceBlockBack = (FPChildSprite)UnityEngine.Object.Instantiate(FPResources.childSprite[(int)FPChildSpriteType.CHILD_SPRITE_ICEBLOCK2]);
+			iceBlockBack = (FPChildSprite)UnityEngine.Object.Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
 			iceBlockBack.parentObject = this;
 			iceBlockBack.yOffset = 6;
 			iceBlockBack.GetComponent<SpriteRenderer>().sortingOrder = -2;
 
-			iceBlock = (FPChildSprite)UnityEngine.Object.Instantiate(FPResources.childSprite[(int)FPChildSpriteType.CHILD_SPRITE_ICEBLOCK]);
+			iceBlock = (FPChildSprite)UnityEngine.Object.Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
 			iceBlock.parentObject = this;
 			iceBlock.yOffset = 6;
 			frozen = true;

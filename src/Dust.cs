@@ -1,0 +1,65 @@
+using UnityEngine;
+
+/// <summary>
+/// A puff of dust from skids, landings, wheels and exhausts. With a parentObject it stays at
+/// xOffset/yOffset from its owner, the offsets drifting with velocity; without one it drifts from
+/// where it was created. Returns to the pool when the animation ends.
+/// </summary>
+public class Dust : FPBaseObject {
+
+	public static int classID = -1;
+
+	[HideInInspector]
+	public FPBaseObject parentObject;
+	[HideInInspector]
+	public float xOffset;
+	[HideInInspector]
+	public float yOffset;
+
+	Animator animator;
+
+	// Use this for initialization
+	new void Start () {
+
+		animator = GetComponent<Animator>();
+
+		base.Start();
+		classID = FPStage.RegisterObjectType(gameObject, GetType().Name, 64);
+		this.objectID = classID;
+
+		// The template stays inactive; instances come from CreateStageObject.
+		gameObject.SetActive(false);
+	}
+
+	public override void ObjectCreated() {
+		activationMode = FPActivationMode.ALWAYS_ACTIVE;
+
+		// Cleared on reuse so a pooled puff doesn't follow the last owner.
+		parentObject = null;
+		xOffset = 0;
+		yOffset = 0;
+		velocity = new Vector2(0, 0);
+		scale = new Vector3(1, 1, 1);
+
+		animator.Play("Dust", -1, 0);
+	}
+
+	// Update is called once per frame
+	void Update () {
+
+		if (parentObject != null) {
+			xOffset += velocity.x * FPStage.deltaTime;
+			yOffset += velocity.y * FPStage.deltaTime;
+			position.x = parentObject.position.x + xOffset;
+			position.y = parentObject.position.y + yOffset;
+		}
+		else {
+			position.x += velocity.x * FPStage.deltaTime;
+			position.y += velocity.y * FPStage.deltaTime;
+		}
+
+		if (animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1) {
+			FPStage.DestroyStageObject(this);
+		}
+	}
+}

@@ -1,0 +1,32 @@
+// Stand-in for Unity's Color: a mutable RGBA struct of floats (0..1). Nothing is drawn with it.
+namespace UnityEngine
+{
+	public struct Color
+	{
+		public float r;
+		public float g;
+		public float b;
+		public float a;
+
+		public Color(float r, float g, float b, float a)
+		{
+			this.r = r;
+			this.g = g;
+			this.b = b;
+			this.a = a;
+		}
+
+		// Alpha is 1.
+		public Color(float r, float g, float b)
+		{
+			this.r = r;
+			this.g = g;
+			this.b = b;
+			this.a = 1f;
+		}
+
+		public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
+
+		public override string ToString() { return string.Format("RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
+	}
+}
