@@ -49,8 +49,8 @@ public class FPStage : MonoBehaviour {
 	public static bool timeEnabled;
 
 	/*Time*/
-	// deltaTime is 1 per 60 Hz frame times the game speed, and 0 while paused; frame and frameTime
-	// follow only the engine's clock, so menus keep counting while the stage is paused.
+	// deltaTime is 1 per 60 Hz frame times the game speed; frame and frameTime follow only the
+	// engine's clock.
 	public static float deltaTime = 1f;
 	public static float frame = 1f;
 	public static float frameTime = 1f / 60f;
@@ -144,13 +144,14 @@ public class FPStage : MonoBehaviour {
 		}
 
 		// Menus read their input themselves unless the stage is paused, when the pause menu and its
-		// submenus rely on this.
+		// submenus rely on this. The paused objects are disabled, so the time step keeps going for
+		// the menus, which count their timers with it.
+		deltaTime = frame * gameSpeed;
 		if (state == FPStageState.STATE_PAUSED) {
 			UpdateMenuInput();
 			return;
 		}
 
-		deltaTime = frame * gameSpeed;
 		platformTimer += deltaTime;
 		petalTimer += deltaTime;
 		// Petals show 4 frames, 6 ticks each.
@@ -378,8 +379,8 @@ public class FPStage : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Pausing stops the stage: deltaTime is 0 and the registered objects are disabled (they stay
-	/// shown) until the stage runs again, which also closes the pause menu.
+	/// Pausing stops the stage: the registered objects are disabled (they stay shown) and the clock
+	/// stops until the stage runs again, which also closes the pause menu.
 	/// </summary>
 	public static void SetStageRunning(bool running) {
 		if (running) {
@@ -394,7 +395,6 @@ public class FPStage : MonoBehaviour {
 			pauseMenuObj = null;
 		} else {
 			state = FPStageState.STATE_PAUSED;
-			deltaTime = 0;
 			for (int i = 1; i < objectTypeCount; i++) {
 				for (int j = 0; j < objectPool[i].totalObjectCount; j++) {
 					FPBaseObject obj = objectPool[i].list[j];
