@@ -5,7 +5,8 @@ using UnityEngine;
 /// The arena scenes, as their scene files would hold them. "ArenaMenu": the MenuSpawner opening the arena menu
 /// (FPSaveManager.menuToLoad 0) with its challenge select and item viewer. Scenes.Challenge: an arena floor
 /// between two walls, the player, the HUD and an ArenaSpawner whose challenges (FPSaveManager.currentArenaChallenge,
-/// as the challenge select sets it) are rounds of enemies beamed in, ending in the results menu.
+/// as the challenge select sets it) are rounds of enemies beamed in, ending in the results menu. HomeRunScene: the
+/// home run challenge (ArenaHomeRun), ending in the victory menu.
 /// Menu coordinates run right from x 0 and down from y 0 over 640 by 360.
 /// </summary>
 public static class ArenaScenes
@@ -103,12 +104,12 @@ public static class ArenaScenes
 		menu.menuSpritesRegular = Build.BlankSprites(captions.Length);
 		menu.menuSpritesSelected = Build.BlankSprites(captions.Length);
 
-		// Unlock requirements of each category's challenges (-1: always open, else an arenaUnlock flag). The
-		// battle challenges are the challenge select's; the other categories have no scenes here.
+		// Unlock requirements of each category's challenges (-1: always open, else an arenaUnlock flag): the
+		// challenge select's battles and the home run (HomeRun()); no boss battle or race scenes here.
 		menu.arenaUnlockRequirement = new int[challengeNames.Length];
 		for (int i = 0; i < challengeNames.Length; i++) menu.arenaUnlockRequirement[i] = -1;
 		menu.bossUnlockRequirement = new int[0];
-		menu.homeRunUnlockRequirement = new int[0];
+		menu.homeRunUnlockRequirement = new[] { -1 };
 		menu.raceUnlockRequirement = new int[0];
 
 		return Build.Prefab(menu);
@@ -413,7 +414,7 @@ public static class ArenaScenes
 
 	// ---- Home run ----
 
-	// The home run field: a long floor with gongs hanging over it; the launcher stands by the start, under the
+	// The home run field: a long floor with gongs hanging over it; the launcher hovers by the start, under the
 	// player. Three rounds: the player drops into the launcher, aims, is batted across the field (jump: out of it),
 	// and scores for each gong the flight knocks down and lands; then the field resets. After the last round the
 	// total and the record show, and the victory menu goes back to the arena menu.
@@ -439,8 +440,8 @@ public static class ArenaScenes
 		Solid("Left Wall", 0, ground, 64, 0);
 		Solid("Right Wall", HomeRunWidth - 64, ground, HomeRunWidth, 0);
 
-		// The player starts above the launcher and drops into it.
-		GameObject go = Build.Object("Player Spawn Point", 400, ground + 160);
+		// The launcher hovers over the floor by the start; the player starts above it and drops into it.
+		GameObject go = Build.Object("Player Spawn Point", 400, ground + 280);
 		PlayerSpawnPoint spawn = go.AddComponent<PlayerSpawnPoint>();
 		spawn.playerName = "Player 1";
 		spawn.characterMusic = new AudioClip[Enum.GetValues(typeof(FPCharacterID)).Length];
@@ -456,8 +457,8 @@ public static class ArenaScenes
 		ArenaCameraFlash flash = CrowdFlashes();
 
 		// The bat waits behind the launcher; the arrow (hidden until a player is caught) shows the aim.
-		GameObject bat = SpriteObject("Bat", 200, ground + 40, null, 200, 24);
-		GameObject flyerObject = Build.Object("Baseball Flyer", 400, ground + 32);
+		GameObject bat = SpriteObject("Bat", 200, ground + 160, null, 200, 24);
+		GameObject flyerObject = Build.Object("Baseball Flyer", 400, ground + 160);
 		ZLBaseballFlyer flyer = Build.Sprite<ZLBaseballFlyer>(flyerObject);
 		flyer.characterSprites = Build.BlankSprites(5);
 		flyerObject.GetComponent<SpriteRenderer>().sprite = flyer.characterSprites[0];

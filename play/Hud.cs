@@ -146,7 +146,7 @@ public static class Hud
 
 	// The FPResultsMenu prefab the star card, the goal line and the arena instantiate: the fourteen panels
 	// of objectList in the order of its PF_ constants, sliding in from the right by one view width.
-	public static FPResultsMenu ResultsMenu(bool challengeMode = false, int challengeID = 0)
+	public static FPResultsMenu ResultsMenu()
 	{
 		GameObject go = Build.Object("Results Menu");
 		FPResultsMenu menu = go.AddComponent<FPResultsMenu>();
@@ -172,15 +172,13 @@ public static class Hud
 		menu.pfHudDigit = Digit("Results Digit", 10, 0, 0).gameObject;
 		menu.pfHudPowerup = Digit("Results Powerup", PowerupCount, 0, 0).gameObject;
 
-		menu.challengeMode = challengeMode;
-		menu.challengeID = challengeID;
-		// Stage clear and challenge clear.
+		// Stage clear and challenge clear (the arena and the goal line set challengeMode on their copy).
 		menu.headerSprite = Build.BlankSprites(2);
 
 		menu.cursor = MenuCursorAt(root);
 		menu.pfButtons = new[] { SpriteObject("Button Continue", -200, -320, root) };
 		menu.pfTextBox = SpriteObject("Text Box", -100, -320, root);
-		Build.Text("Continue", menu.pfTextBox.transform, "Continue");
+		Label("Continue", "Continue", 0, 0, menu.pfTextBox.transform);
 		menu.menuSpritesRegular = Build.BlankSprites(1);
 		menu.menuSpritesSelected = Build.BlankSprites(1);
 		menu.xOffsetRegular = -80;
@@ -201,7 +199,7 @@ public static class Hud
 		menu.cursor = MenuCursorAt(root);
 		menu.pfButtons = new[] { SpriteObject("Button Continue", -200, -280, root) };
 		menu.pfTextBox = SpriteObject("Text Box", -100, -280, root);
-		Build.Text("Continue", menu.pfTextBox.transform, "Continue");
+		Label("Continue", "Continue", 0, 0, menu.pfTextBox.transform);
 		menu.menuSpritesRegular = Build.BlankSprites(1);
 		menu.menuSpritesSelected = Build.BlankSprites(1);
 		menu.xOffsetRegular = -80;

@@ -54,6 +54,8 @@ public static class Players
 		FPPlayer p = go.AddComponent<FPPlayer>();
 		p.characterID = id;
 		p.faction = "Player";
+		// Stages run left to right.
+		p.direction = FPDirection.FACING_RIGHT;
 
 		// Speeds in units per frame, as the water code sets them back on leaving the water.
 		p.topSpeed = 7.5f;

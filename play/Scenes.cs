@@ -41,6 +41,7 @@ public static class Scenes
 			case "ArenaMenu": ArenaScenes.ArenaMenu(); break;
 			case Stage: StageScene.Build(); break;
 			case Challenge: ArenaScenes.Challenge(); break;
+			case ArenaScenes.HomeRunScene: ArenaScenes.HomeRun(); break;
 		}
 	}
 }

@@ -96,10 +96,11 @@ public static class StageScene
 		Solid("Ground B", 1800, LowGround - 200, Width, HighGround);
 		Solid("Wall", Width - 64, HighGround, Width, -40);
 
-		// A one-way platform over the spring: jumped through from below, stood on from above.
-		go = global::Build.Object("Platform", 1200, -432);
+		// A one-way platform from above the spring to above the slope: sprung through from below, landed on
+		// from above.
+		go = global::Build.Object("Platform", 1320, -432);
 		go.tag = "Terrain Platform";
-		go.AddComponent<BoxCollider2D>().size = new Vector2(300, 16);
+		go.AddComponent<BoxCollider2D>().size = new Vector2(560, 16);
 		global::Build.Done(go);
 	}
 

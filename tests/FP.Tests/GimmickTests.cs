@@ -1,0 +1,352 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The stage gimmicks (J62-J72): each placed in play/'s running stage as its scene file would hold it, with
+/// the real player put on it and keys fed.
+/// </summary>
+public class GimmickTests
+{
+	// The player stands at the spawn point, (160, -568), on the low ground whose top is y = -600.
+	const float X = 160, Y = -568, Ground = -600;
+
+	// The stage of play/ once its title card has ended and the player has control.
+	static FPPlayer Playing()
+	{
+		Game.Start(Scenes.Stage);
+		Game.Until(() => FPStage.timeEnabled);
+		return Game.Player;
+	}
+
+	// A gimmick at (x, y) with a sprite renderer and an animator, its fields set, then shown.
+	static T Place<T>(float x, float y, Action<T> set) where T : Component
+	{
+		T gimmick = Build.Sprite<T>(Build.Object(typeof(T).Name, x, y));
+		set(gimmick);
+		Build.Done(gimmick.gameObject);
+		return gimmick;
+	}
+
+	// Makes the gimmick terrain: a box collider of that size with the terrain tag.
+	static void Terrain(Component gimmick, float width, float height, string tag = "Terrain Solid")
+	{
+		gimmick.gameObject.tag = tag;
+		gimmick.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(width, height);
+	}
+
+	static FPHitBox Box(float left, float top, float right, float bottom)
+	{
+		FPHitBox box = new FPHitBox();
+		box.left = left;
+		box.top = top;
+		box.right = right;
+		box.bottom = bottom;
+		box.enabled = true;
+		return box;
+	}
+
+	static void InState(FPObjectState expected, FPPlayer player)
+	{
+		Assert.Equal(expected.Method.Name, player.state.Method.Name);
+	}
+
+	[Fact]
+	public void WaterSlowsThePlayerAndAJumpInItSwims()
+	{
+		FPPlayer player = Playing();
+		FPWaterSquare water = Place<FPWaterSquare>(X, Ground, w =>
+		{
+			w.hbTouch = Box(-200, 300, 200, 0);
+			w.sfxSplash = Build.Clip("Splash");
+		});
+		Game.Run(2);
+		Assert.Same(water, player.targetWaterSurface);
+		Assert.Equal(6f, player.topSpeed);
+
+		Game.Press(KeyCode.Z);
+		InState(player.State_Swimming, player);
+		// Holding up swims up at no more than 4.
+		Game.Run(30, KeyCode.UpArrow);
+		InState(player.State_Swimming, player);
+		Assert.Equal(4f, player.velocity.y);
+	}
+
+	[Fact]
+	public void SwimmingOutOfTheWaterLaunchesThePlayerWithLandPhysics()
+	{
+		FPPlayer player = Playing();
+		Place<FPWaterSquare>(X, Ground, w =>
+		{
+			w.hbTouch = Box(-200, 80, 200, 0);
+			w.sfxSplash = Build.Clip("Splash");
+		});
+		Game.Run(2);
+		Game.Press(KeyCode.Z);
+		Game.Until(() => player.targetWaterSurface == null, 60, KeyCode.UpArrow);
+		InState(player.State_InAir, player);
+		Assert.Equal(9f, player.velocity.y);
+		Assert.Equal(10.5f, player.jumpStrength);
+	}
+
+	[Fact]
+	public void UpOnALadderClimbsIt()
+	{
+		FPPlayer player = Playing();
+		Place<FPLadderTrigger>(X + 8, Ground, l => l.ladderDimensions = Box(-16, 300, 16, 0));
+		Game.Run(20, KeyCode.UpArrow);
+		InState(player.State_LadderClimb, player);
+		// Snapped to the ladder's middle, climbing at climbingSpeed.
+		Assert.Equal(X + 8, player.position.x);
+		Assert.True(player.position.y > Y + 40, "climbed to " + player.position.y);
+		Assert.Equal(3f, player.velocity.y);
+	}
+
+	[Fact]
+	public void ALaddersTopLeadsOntoTheFloorAboveAndDownFromIt()
+	{
+		// The stage's one-way platform (x 1050 to 1350, top -424) is the floor above this ladder.
+		FPPlayer player = Playing();
+		player.position = new Vector2(1100, Y);
+		Place<FPLadderTrigger>(1100, Ground, l => l.ladderDimensions = Box(-16, 176, 16, 0));
+		Game.Until(() => player.state == player.State_LadderTop, 120, KeyCode.UpArrow);
+		Game.Run(30);
+		InState(player.State_Ground, player);
+		Assert.Equal("Platform", player.colliderGround.name);
+		Assert.Equal(-424f + player.halfHeight, player.position.y, 1);
+
+		// Down on the strip above the ladder climbs back down through the platform.
+		Game.Run(20, KeyCode.DownArrow);
+		InState(player.State_LadderClimb, player);
+		Assert.True(player.position.y < -424f - 30, "at " + player.position.y);
+	}
+
+	[Fact]
+	public void JumpingOntoABarHangsFromItAndJumpLetsGo()
+	{
+		FPPlayer player = Playing();
+		FPBarTrigger bar = Place<FPBarTrigger>(X, Y + 100, b =>
+		{
+			b.barDimensions = Box(-64, 8, 64, -40);
+			b.sfxBar = Build.Clip("Bar");
+		});
+		Game.Until(() => player.state == player.State_Hanging, 90, KeyCode.Z);
+		Game.Run(10);
+		InState(player.State_Hanging, player);
+		Assert.Equal(new Vector2(X, Y + 100 - 32), player.position);
+
+		Game.Press(KeyCode.Z);
+		InState(player.State_InAir, player);
+		Assert.True(player.velocity.y > 0);
+		Assert.Null(player.targetGimmick);
+		// barTimer keeps the player from grabbing the bar again at once.
+		Game.Run(5);
+		Assert.NotEqual(player.State_Hanging, player.state);
+	}
+
+	[Fact]
+	public void ShimmyingAlongASlidingBarStopsAtItsEnd()
+	{
+		FPPlayer player = Playing();
+		FPBarTrigger bar = Place<FPBarTrigger>(X, Y + 100, b =>
+		{
+			b.barDimensions = Box(-100, 8, 100, -40);
+			b.allowSliding = true;
+			b.sfxBar = Build.Clip("Bar");
+		});
+		Game.Until(() => player.state == player.State_Hanging, 90, KeyCode.Z);
+		Game.Run(60, KeyCode.RightArrow);
+		InState(player.State_Hanging, player);
+		Assert.Equal("Hanging", player.currentAnimation);
+		Assert.True(player.hangingRightEdge);
+		Assert.Equal(X + 80, player.position.x, 0);
+	}
+
+	[Fact]
+	public void SpeedGateFillsTheBonusBarPlaysItsJingleAndShrinksAway()
+	{
+		FPPlayer player = Playing();
+		GameObject orb = Build.Object("Speed Gate Orb");
+		orb.AddComponent<SpriteRenderer>();
+		orb.AddComponent<FPChildSprite>();
+		Build.Prefab(orb);
+		SpeedGate gate = Place<SpeedGate>(X + 40, Y, g =>
+		{
+			g.gateWidth = 32;
+			g.gateHeight = 64;
+			g.childOrbs = new[] { orb.GetComponent<FPChildSprite>(), orb.GetComponent<FPChildSprite>(), orb.GetComponent<FPChildSprite>() };
+			g.orbSprites = Build.BlankSprites(3);
+			g.flashSprite = Build.BlankSprite();
+			g.hbTouch = Box(-16, 64, 16, -64);
+			g.sfxGate = Build.Clip("Gate");
+			g.bgmSpeedGate = Build.Clip("SpeedGate", 5);
+		});
+		Game.Until(() => player.bonusBarTimer > 0, 60, KeyCode.RightArrow);
+		// Full, less this frame's drain.
+		Assert.Equal(100f, player.bonusBarTimer, 0);
+		Assert.Equal(9, FPAudio.currentJingle);
+		FPChildSprite[] orbs = gate.childOrbs;
+		Game.Run(45);
+		Assert.False(gate.gameObject.activeSelf);
+		Assert.All(orbs, o => Assert.True(o == null));
+	}
+
+	[Fact]
+	public void SpringLaunchesThePlayerWhoStepsOnIt()
+	{
+		FPPlayer player = Playing();
+		Place<Spring>(X + 60, Ground + 6, s =>
+		{
+			Terrain(s, 32, 12);
+			s.springStrength = 16;
+			s.sfxLauncher = Build.Clip("Spring");
+			s.springFrames = Build.BlankSprites(6);
+		});
+		Game.Until(() => player.velocity.y > 0, 60, KeyCode.RightArrow);
+		InState(player.State_InAir, player);
+		Assert.Equal(16f, player.velocity.y);
+		Assert.Equal("Spring", player.currentAnimation);
+	}
+
+	[Fact]
+	public void SideSpringThrowsARunnerBackAndLocksTheInput()
+	{
+		// At 90 degrees the spring faces left; the player walks into its face.
+		FPPlayer player = Playing();
+		Place<Spring>(X + 60, Ground + 32, s =>
+		{
+			Terrain(s, 16, 64);
+			s.angle = 90;
+			s.springStrength = 12;
+			s.sfxLauncher = Build.Clip("Spring");
+			s.springFrames = Build.BlankSprites(6);
+		});
+		Game.Until(() => player.groundVel < 0, 60, KeyCode.RightArrow);
+		Assert.Equal(-12f, player.groundVel);
+		Assert.Equal(16f, player.inputLock);
+		Assert.Equal(FPDirection.FACING_LEFT, player.direction);
+		// Right is still held, yet the player runs left.
+		Game.Run(10, KeyCode.RightArrow);
+		Assert.True(player.position.x < X, "at " + player.position.x);
+	}
+
+	[Fact]
+	public void MovingPlatformCarriesItsRider()
+	{
+		FPPlayer player = Playing();
+		FPMovingPlatform platform = Place<FPMovingPlatform>(X, Y + 100, p =>
+		{
+			Terrain(p, 96, 16);
+			p.platformType = FPPlatformTypes.LINEAR;
+			p.platformSpeed = 2;
+			p.amplitudeX = 100;
+		});
+		Game.Run(1);
+		player.position = platform.position + new Vector2(0, 60);
+		Game.Until(() => player.colliderGround == platform.GetComponent<Collider2D>(), 30);
+		float offset = player.position.x - platform.position.x;
+		float start = platform.position.x;
+		Game.Run(30);
+		Assert.Equal(platform.GetComponent<Collider2D>(), player.colliderGround);
+		Assert.True(Mathf.Abs(platform.position.x - start) > 20, "the platform stood still");
+		Assert.Equal(offset, player.position.x - platform.position.x, 1);
+	}
+
+	[Fact]
+	public void PipeTunnelCarriesThePlayerRoundItsCurveAndShootsItOut()
+	{
+		// Entered from the left 100 below the centre, a quarter circle up, out of the mouth 100 right of it.
+		FPPlayer player = Playing();
+		player.position = new Vector2(X, Y + 200);
+		PipeTunnel pipe = Place<PipeTunnel>(X + 100, Y + 300, p =>
+		{
+			p.hbPipeEntry = Box(-120, -80, -80, -120);
+			p.hbPipeExit = Box(80, 40, 120, 0);
+			p.entryAngle = 0;
+			p.exitAngle = 270;
+			p.curveLength = 90;
+			p.curveRadius = 100;
+			p.sfxEntry = Build.Clip("PipeEntry");
+			p.sfxExit = Build.Clip("PipeExit");
+		});
+		Game.Run(3);
+		InState(player.State_Ball, player);
+		Game.Until(() => player.state != player.State_Ball, 60);
+		InState(player.State_InAir, player);
+		Assert.Equal(18f, player.velocity.y);
+		Assert.Equal(pipe.position.x + 100, player.position.x, 0);
+		Assert.True(player.position.y > pipe.position.y + 40);
+	}
+
+	[Fact]
+	public void PushingABlockMovesIt()
+	{
+		FPPlayer player = Playing();
+		FPPushBlock block = Place<FPPushBlock>(X + 70, Ground + 32, b =>
+		{
+			Terrain(b, 64, 64);
+			b.halfWidth = 32;
+			b.halfHeight = 32;
+			b.sfxPush = Build.Clip("Push");
+			b.sfxSlam = Build.Clip("Slam");
+		});
+		Game.Run(60, KeyCode.RightArrow);
+		Assert.True(block.position.x > X + 100, "block at " + block.position.x);
+		Assert.Equal("Pushing", player.currentAnimation);
+		// The player stays against the block's left side.
+		Assert.Equal(block.position.x - 32 - player.halfWidth, player.position.x, 0);
+	}
+
+	[Fact]
+	public void BuzzSawHurtsThePlayerOnceUntilTheInvincibilityEnds()
+	{
+		FPPlayer player = Playing();
+		Place<SABuzzSaw>(X, Y, s => s.hbTouch = Box(-24, 24, 24, -24));
+		Game.Until(() => player.state == player.State_Hurt, 10);
+		float health = player.health;
+		Assert.True(health < 7);
+		Game.Run(20);
+		Assert.Equal(health, player.health);
+	}
+
+	[Theory]
+	[InlineData(false, true)]
+	[InlineData(true, false)]
+	public void DragonBoostBreaksABreakableUnlessItOnlyBreaksScripted(bool scriptedBreakOnly, bool breaks)
+	{
+		FPPlayer player = Playing();
+		FPBreakable block = Place<FPBreakable>(X + 120, Y, b =>
+		{
+			b.scriptedBreakOnly = scriptedBreakOnly;
+			b.hbSolid = Box(-24, 24, 24, -24);
+			b.sfxBreak = Build.Clip("Break");
+			b.debrisSprites = Build.BlankSprites(4);
+		});
+		// Turned towards it, the player charges and boosts.
+		Game.Run(1, KeyCode.RightArrow);
+		Game.Run(60, KeyCode.C);
+		Assert.Equal(breaks, !block.gameObject.activeSelf);
+		Assert.Equal(breaks ? 4 : 0, UnityEngine.Object.FindObjectsOfType<Debris>().Length);
+	}
+
+	[Fact]
+	public void ObjectSpawnerReleasesOneWaitingObjectEachDelay()
+	{
+		Playing();
+		ParentActivator[] waiting = new ParentActivator[2];
+		for (int i = 0; i < 2; i++)
+			waiting[i] = Place<ParentActivator>(X + 60 * i, Y, o => o.activationMode = FPActivationMode.NEVER_ACTIVE);
+		Place<ObjectSpawner>(X, Y, s =>
+		{
+			s.spawnDelay = 30;
+			s.objectList = waiting;
+		});
+		Game.Run(3);
+		Assert.All(waiting, o => Assert.False(o.gameObject.activeSelf));
+		Game.Run(30);
+		Assert.True(waiting[0].gameObject.activeSelf);
+		Assert.False(waiting[1].gameObject.activeSelf);
+		Game.Run(30);
+		Assert.True(waiting[1].gameObject.activeSelf);
+	}
+}
