@@ -59,7 +59,7 @@ public static class ArenaScenes
 		Transform root = go.transform;
 
 		string[] captions = { "Battle Challenges", "Boss Battles", "Exit", "Home Run", "Races", "Items" };
-		menu.pfTextBox = SpriteObject("Text Box", -300, 1000, root, 240, 64);
+		menu.pfTextBox = Build.SpriteObject("Text Box", -300, 1000, root, 240, 64);
 		menu.description = Build.Text("Description", menu.pfTextBox.transform,
 			"Fight waves of enemies<br>in the arena.",
 			"Fight the bosses again.",
@@ -91,7 +91,7 @@ public static class ArenaScenes
 				labels[i] = Build.Text("Progress", button.transform, "");
 				labels[i].transform.localPosition = new Vector3(60, -12, -1);
 			}
-			menu.shadow[i] = SpriteObject("Shadow", 0, 0, button.transform, 200, 48).GetComponent<SpriteRenderer>();
+			menu.shadow[i] = Build.SpriteObject("Shadow", 0, 0, button.transform, 200, 48).GetComponent<SpriteRenderer>();
 			menu.shadow[i].transform.localPosition = new Vector3(4, -4, 1);
 			menu.shadow[i].enabled = false;
 			menu.pfButtons[i] = Build.Done(button);
@@ -124,10 +124,10 @@ public static class ArenaScenes
 		Transform root = go.transform;
 
 		menu.challengeListPanel = Build.Done(Build.Object("Challenge List", 40, -60, root));
-		menu.highlight = SpriteObject("Highlight", 0, 0, menu.challengeListPanel.transform, 240, 32);
+		menu.highlight = Build.SpriteObject("Highlight", 0, 0, menu.challengeListPanel.transform, 240, 32);
 		menu.highlight.transform.localPosition = new Vector3(100, -20, 1);
 
-		menu.infoPanel = SpriteObject("Info Panel", 0, 0, root, 280, 240);
+		menu.infoPanel = Build.SpriteObject("Info Panel", 0, 0, root, 280, 240);
 		menu.infoPanel.transform.localPosition = new Vector3(460, -160, 1);
 		menu.textDescription = Build.Text("Description", menu.infoPanel.transform, challengeDescriptions);
 		menu.textDescription.transform.localPosition = new Vector3(-120, 100, -1);
@@ -153,7 +153,7 @@ public static class ArenaScenes
 		}
 		menu.menuSpritesRegular = Build.BlankSprites(captions.Length);
 		menu.menuSpritesSelected = Build.BlankSprites(captions.Length);
-		menu.pfTextBox = SpriteObject("Text Box", -300, 1000, root, 200, 32);
+		menu.pfTextBox = Build.SpriteObject("Text Box", -300, 1000, root, 200, 32);
 
 		GameObject label = Build.Object("Challenge Label");
 		label.AddComponent<MeshRenderer>();
@@ -195,8 +195,8 @@ public static class ArenaScenes
 		menu.pfItemSlot = Build.Prefab(SpritePrefab("Item Slot", 40, 40));
 		menu.pfEquipSlot = Build.Prefab(SpritePrefab("Equip Slot", 40, 40));
 
-		menu.itemWindow = SpriteObject("Item Window", 320, -100, root, 480, 96);
-		menu.itemCursor = SpriteObject("Item Cursor", 0, 0, root, 44, 44);
+		menu.itemWindow = Build.SpriteObject("Item Window", 320, -100, root, 480, 96);
+		menu.itemCursor = Build.SpriteObject("Item Cursor", 0, 0, root, 44, 44);
 		GameObject cursor = Build.Object("Cursor", 0, 0, root);
 		menu.menuCursor = Build.Sprite<MenuCursor>(cursor);
 		Build.Done(cursor);
@@ -234,14 +234,14 @@ public static class ArenaScenes
 		menu.potionHighlight = new SpriteRenderer[10];
 		for (int i = 0; i < 10; i++)
 		{
-			GameObject cell = SpriteObject("Potion Slot", 0, 0, menu.bottle.transform, 16, 8);
+			GameObject cell = Build.SpriteObject("Potion Slot", 0, 0, menu.bottle.transform, 16, 8);
 			cell.transform.localPosition = new Vector3(0, i * 8, 0);
 			menu.potionSlot[i] = cell.GetComponent<SpriteRenderer>();
-			GameObject highlight = SpriteObject("Potion Highlight", 0, 0, menu.bottle.transform, 16, 8);
+			GameObject highlight = Build.SpriteObject("Potion Highlight", 0, 0, menu.bottle.transform, 16, 8);
 			highlight.transform.localPosition = new Vector3(0, i * 8, -1);
 			menu.potionHighlight[i] = highlight.GetComponent<SpriteRenderer>();
 		}
-		menu.marble = SpriteObject("Marble", 0, 0, menu.bottle.transform, 8, 8);
+		menu.marble = Build.SpriteObject("Marble", 0, 0, menu.bottle.transform, 8, 8);
 		menu.marble.transform.localPosition = new Vector3(0, 88, 0);
 		int potionSprites = FPSaveManager.activePotions.Length + 1;
 		menu.spriteBottom = Build.BlankSprites(potionSprites);
@@ -263,32 +263,15 @@ public static class ArenaScenes
 		stage.targetTimeInSeconds = 60;
 		stage.playerList = Players.Prefabs();
 
-		FPCamera camera = GameObject.Find("Stage Camera").GetComponent<FPCamera>();
-		ParallaxLayer playfield = new ParallaxLayer();
-		playfield.layerMask = StageLayerIDs.FG_PLANE;
-		playfield.xSize = Width;
-		playfield.ySize = Height;
-		camera.parallaxLayers = new[] { playfield };
+		Common.Playfield(Width, Height);
 
 		// The floor between two walls.
-		Solid("Floor", 0, Ground - 200, Width, Ground);
-		Solid("Left Wall", 0, Ground, 64, 0);
-		Solid("Right Wall", Width - 64, Ground, Width, 0);
+		Build.Solid("Floor", 0, Ground - 200, Width, Ground);
+		Build.Solid("Left Wall", 0, Ground, 64, 0);
+		Build.Solid("Right Wall", Width - 64, Ground, Width, 0);
 
-		GameObject go = Build.Object("Player Spawn Point", 200, Ground + 32);
-		PlayerSpawnPoint spawn = go.AddComponent<PlayerSpawnPoint>();
-		spawn.playerName = "Player 1";
-		spawn.characterMusic = new AudioClip[Enum.GetValues(typeof(FPCharacterID)).Length];
-		for (int i = 0; i < spawn.characterMusic.Length; i++)
-			spawn.characterMusic[i] = Build.Clip("Arena Theme " + (FPCharacterID)i, 60);
-		spawn.character = FPCharacterID.LILAC;
-		spawn.powerups = new FPPowerup[3];
-		spawn.potions = new int[8];
-		Build.Done(go);
-
-		// The HUD finds "Player 1", so it comes after the spawn point.
-		FPHudMaster hud = Hud.StageHud();
-		GameObject.Find("Screen Transition").GetComponent<FPScreenTransition>().stageHud = hud;
+		PlayerSpawnPoint spawn = Common.SpawnPoint(200, Ground + 32, "Arena Theme");
+		FPHudMaster hud = Common.StageHud();
 
 		ArenaCameraFlash flash = CrowdFlashes();
 		Spawner(spawn, hud, flash);
@@ -301,8 +284,8 @@ public static class ArenaScenes
 	// The crowd in the stands behind the floor, with the camera flashes that grow with its excitement.
 	static ArenaCameraFlash CrowdFlashes()
 	{
-		GameObject back = SpriteObject("Crowd Back", Width / 2, -300, null, (int)Width, 120);
-		GameObject front = SpriteObject("Crowd Front", Width / 2, -420, null, (int)Width, 120);
+		GameObject back = Build.SpriteObject("Crowd Back", Width / 2, -300, null, (int)Width, 120);
+		GameObject front = Build.SpriteObject("Crowd Front", Width / 2, -420, null, (int)Width, 120);
 
 		GameObject go = Build.Object("Camera Flashes", Width / 2, -360);
 		ArenaCameraFlash flash = go.AddComponent<ArenaCameraFlash>();
@@ -386,9 +369,9 @@ public static class ArenaScenes
 		mantis.health = 5;
 		mantis.halfWidth = 16;
 		mantis.halfHeight = 32;
-		mantis.hbWeakpoint = Box(-20, 28, 20, -32);
-		mantis.hbAttack = Box(-56, 16, -8, -16);
-		mantis.walkRange = Box(-100, 0, 100, 0);
+		mantis.hbWeakpoint = Build.Box(-20, 28, 20, -32);
+		mantis.hbAttack = Build.Box(-56, 16, -8, -16);
+		mantis.walkRange = Build.Box(-100, 0, 100, 0);
 		mantis.maxWalkSpeed = 1.5f;
 		mantis.moveDirection = 1;
 		mantis.sfxWalk = Build.Clip("MantisWalk", 0.2f);
@@ -428,36 +411,20 @@ public static class ArenaScenes
 		stage.stageName = "Home Run";
 		stage.playerList = Players.Prefabs();
 
-		FPCamera camera = GameObject.Find("Stage Camera").GetComponent<FPCamera>();
-		ParallaxLayer playfield = new ParallaxLayer();
-		playfield.layerMask = StageLayerIDs.FG_PLANE;
-		playfield.xSize = HomeRunWidth;
-		playfield.ySize = HomeRunHeight;
-		camera.parallaxLayers = new[] { playfield };
+		Common.Playfield(HomeRunWidth, HomeRunHeight);
 
 		float ground = -HomeRunHeight + 120;
-		Solid("Floor", 0, ground - 200, HomeRunWidth, ground);
-		Solid("Left Wall", 0, ground, 64, 0);
-		Solid("Right Wall", HomeRunWidth - 64, ground, HomeRunWidth, 0);
+		Build.Solid("Floor", 0, ground - 200, HomeRunWidth, ground);
+		Build.Solid("Left Wall", 0, ground, 64, 0);
+		Build.Solid("Right Wall", HomeRunWidth - 64, ground, HomeRunWidth, 0);
 
 		// The launcher hovers over the floor by the start; the player starts above it and drops into it.
-		GameObject go = Build.Object("Player Spawn Point", 400, ground + 280);
-		PlayerSpawnPoint spawn = go.AddComponent<PlayerSpawnPoint>();
-		spawn.playerName = "Player 1";
-		spawn.characterMusic = new AudioClip[Enum.GetValues(typeof(FPCharacterID)).Length];
-		for (int i = 0; i < spawn.characterMusic.Length; i++)
-			spawn.characterMusic[i] = Build.Clip("Home Run Theme " + (FPCharacterID)i, 60);
-		spawn.character = FPCharacterID.LILAC;
-		spawn.powerups = new FPPowerup[3];
-		spawn.potions = new int[8];
-		Build.Done(go);
-
-		FPHudMaster hud = Hud.StageHud();
-		GameObject.Find("Screen Transition").GetComponent<FPScreenTransition>().stageHud = hud;
+		Common.SpawnPoint(400, ground + 280, "Home Run Theme");
+		FPHudMaster hud = Common.StageHud();
 		ArenaCameraFlash flash = CrowdFlashes();
 
 		// The bat waits behind the launcher; the arrow (hidden until a player is caught) shows the aim.
-		GameObject bat = SpriteObject("Bat", 200, ground + 160, null, 200, 24);
+		GameObject bat = Build.SpriteObject("Bat", 200, ground + 160, null, 200, 24);
 		GameObject flyerObject = Build.Object("Baseball Flyer", 400, ground + 160);
 		ZLBaseballFlyer flyer = Build.Sprite<ZLBaseballFlyer>(flyerObject);
 		flyer.characterSprites = Build.BlankSprites(5);
@@ -465,11 +432,11 @@ public static class ArenaScenes
 		flyer.direction = FPDirection.FACING_RIGHT;
 		flyer.halfWidth = 24;
 		flyer.halfHeight = 32;
-		flyer.hbTouch = Box(-24, 32, 24, -32);
-		flyer.hbAttack = Box(-40, 40, 40, -40);
+		flyer.hbTouch = Build.Box(-24, 32, 24, -32);
+		flyer.hbAttack = Build.Box(-40, 40, 40, -40);
 		flyer.hbAttack.enabled = false;
 		flyer.targetBat = bat;
-		GameObject arrow = SpriteObject("Arrow", 0, 0, flyerObject.transform, 64, 8);
+		GameObject arrow = Build.SpriteObject("Arrow", 0, 0, flyerObject.transform, 64, 8);
 		arrow.transform.localPosition = new Vector3(0, 0, -1);
 		arrow.SetActive(false);
 		flyer.arrow = arrow;
@@ -477,7 +444,7 @@ public static class ArenaScenes
 		flyer.sfxHitWall = Build.Clip("HitWall", 0.5f);
 		Build.Done(flyerObject);
 
-		go = Build.Object("Home Run", 320, -180);
+		GameObject go = Build.Object("Home Run", 320, -180);
 		ArenaHomeRun homeRun = go.AddComponent<ArenaHomeRun>();
 		homeRun.challengeID = 71;
 		homeRun.score = new int[3];
@@ -504,7 +471,7 @@ public static class ArenaScenes
 		record.AddComponent<MeshRenderer>();
 		homeRun.hudRecord = record.AddComponent<TextMesh>();
 		Build.Done(record);
-		homeRun.hudNewRecord = SpriteObject("Hud New Record", 440, -180, go.transform, 64, 16);
+		homeRun.hudNewRecord = Build.SpriteObject("Hud New Record", 440, -180, go.transform, 64, 16);
 		homeRun.hudNewRecord.SetActive(false);
 		Build.Done(go);
 
@@ -527,7 +494,7 @@ public static class ArenaScenes
 		go.GetComponent<SpriteRenderer>().sprite = Build.BlankSprite(48, 48);
 		gong.faction = "Enemy";
 		gong.health = 20;
-		gong.hbWeakpoint = Box(-24, 24, 24, -24);
+		gong.hbWeakpoint = Build.Box(-24, 24, 24, -24);
 		gong.homeRunParent = homeRun;
 		gong.pointsToGive = points;
 		gong.sfxKO = Build.Clip("GongKO");
@@ -537,33 +504,6 @@ public static class ArenaScenes
 	}
 
 	// ---- pieces ----
-
-	static void Solid(string name, float left, float bottom, float right, float top)
-	{
-		GameObject go = Build.Object(name, (left + right) * 0.5f, (bottom + top) * 0.5f);
-		go.tag = "Terrain Solid";
-		go.AddComponent<BoxCollider2D>().size = new Vector2(right - left, top - bottom);
-		Build.Done(go);
-	}
-
-	static FPHitBox Box(float left, float top, float right, float bottom)
-	{
-		FPHitBox box = new FPHitBox();
-		box.left = left;
-		box.top = top;
-		box.right = right;
-		box.bottom = bottom;
-		box.enabled = true;
-		return box;
-	}
-
-	// A blank sprite object of that size, under parent when given.
-	static GameObject SpriteObject(string name, float x, float y, Transform parent, int width = 16, int height = 16)
-	{
-		GameObject go = Build.Object(name, x, y, parent);
-		go.AddComponent<SpriteRenderer>().sprite = Build.BlankSprite(width, height);
-		return Build.Done(go);
-	}
 
 	// A blank sprite object to be made a prefab.
 	static GameObject SpritePrefab(string name, int width, int height)

@@ -84,4 +84,33 @@ public static class Build
 		Done(go);
 		return text;
 	}
+
+	// A hit box with its edges as offsets from the owner, switched on.
+	public static FPHitBox Box(float left, float top, float right, float bottom)
+	{
+		FPHitBox box = new FPHitBox();
+		box.left = left;
+		box.top = top;
+		box.right = right;
+		box.bottom = bottom;
+		box.enabled = true;
+		return box;
+	}
+
+	// A solid box of terrain between two corners.
+	public static void Solid(string name, float left, float bottom, float right, float top)
+	{
+		GameObject go = Object(name, (left + right) * 0.5f, (bottom + top) * 0.5f);
+		go.tag = "Terrain Solid";
+		go.AddComponent<BoxCollider2D>().size = new Vector2(right - left, top - bottom);
+		Done(go);
+	}
+
+	// A blank sprite object of that size, under parent when given.
+	public static GameObject SpriteObject(string name, float x, float y, Transform parent, int width = 16, int height = 16)
+	{
+		GameObject go = Object(name, x, y, parent);
+		go.AddComponent<SpriteRenderer>().sprite = BlankSprite(width, height);
+		return Done(go);
+	}
 }

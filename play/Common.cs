@@ -97,4 +97,38 @@ public static class Common
 		ready.spriteGo.name = "Go";
 		return Build.Prefab(ready);
 	}
+
+	// The camera's playfield layer, whose size gives the camera its bounds.
+	public static FPCamera Playfield(float width, float height)
+	{
+		FPCamera camera = GameObject.Find("Stage Camera").GetComponent<FPCamera>();
+		ParallaxLayer playfield = new ParallaxLayer();
+		playfield.layerMask = StageLayerIDs.FG_PLANE;
+		playfield.xSize = width;
+		playfield.ySize = height;
+		camera.parallaxLayers = new[] { playfield };
+		return camera;
+	}
+
+	// Where "Player 1" appears, with a theme for each character.
+	public static PlayerSpawnPoint SpawnPoint(float x, float y, string music)
+	{
+		GameObject go = Build.Object("Player Spawn Point", x, y);
+		PlayerSpawnPoint spawn = go.AddComponent<PlayerSpawnPoint>();
+		spawn.playerName = "Player 1";
+		spawn.characterMusic = new AudioClip[System.Enum.GetValues(typeof(FPCharacterID)).Length];
+		for (int i = 0; i < spawn.characterMusic.Length; i++)
+			spawn.characterMusic[i] = Build.Clip(music + " " + (FPCharacterID)i, 60);
+		Build.Done(go);
+		return spawn;
+	}
+
+	// The stage HUD, which finds "Player 1" (so it comes after the spawn point) and which the title
+	// card shows.
+	public static FPHudMaster StageHud()
+	{
+		FPHudMaster hud = Hud.StageHud();
+		GameObject.Find("Screen Transition").GetComponent<FPScreenTransition>().stageHud = hud;
+		return hud;
+	}
 }

@@ -111,7 +111,7 @@ public static class Hud
 		menu.lockSprite = Build.BlankSprite();
 		// Small, medium and large.
 		menu.textBoxSprites = Build.BlankSprites(3);
-		menu.pfTextBox = SpriteObject("Text Box", 500, -110, root);
+		menu.pfTextBox = Build.SpriteObject("Text Box", 500, -110, root);
 
 		menu.pfPlayerInfo = Build.Text("Player Info", root);
 		menu.pfPlayerInfo.transform.position = new Vector3(420, -40, 0);
@@ -122,7 +122,7 @@ public static class Hud
 		menu.itemIcon = new FPHudDigit[3];
 		for (int i = 0; i < menu.pfItemBox.Length; i++)
 		{
-			menu.pfItemBox[i] = SpriteObject("Item Box", 400 + i * 40, -300, root);
+			menu.pfItemBox[i] = Build.SpriteObject("Item Box", 400 + i * 40, -300, root);
 			menu.itemIcon[i] = Digit("Item Icon", PowerupCount, 0, 0);
 		}
 
@@ -130,7 +130,7 @@ public static class Hud
 		menu.potionSlot = new SpriteRenderer[10];
 		for (int i = 0; i < menu.potionSlot.Length; i++)
 		{
-			menu.potionSlot[i] = SpriteObject("Potion Slot", 600, -330 + i * 8, root).GetComponent<SpriteRenderer>();
+			menu.potionSlot[i] = Build.SpriteObject("Potion Slot", 600, -330 + i * 8, root).GetComponent<SpriteRenderer>();
 		}
 		int potionSprites = FPSaveManager.activePotions.Length + 1;
 		menu.spriteBottom = Build.BlankSprites(potionSprites);
@@ -154,20 +154,20 @@ public static class Hud
 		const float x = 640;
 
 		menu.objectList = new GameObject[14];
-		menu.objectList[FPResultsMenu.PF_HEADER] = SpriteObject("Header", x + 320, -60, root);
+		menu.objectList[FPResultsMenu.PF_HEADER] = Build.SpriteObject("Header", x + 320, -60, root);
 		menu.objectList[FPResultsMenu.PF_TIMETEXT] = Label("Time Text", "TIME", x + 160, -110, root);
-		menu.objectList[FPResultsMenu.PF_TIMEPANEL] = SpriteObject("Time Panel", x + 360, -110, root);
-		menu.objectList[FPResultsMenu.PF_NEWTIMERECORD] = SpriteObject("New Time Record", x + 520, -110, root);
+		menu.objectList[FPResultsMenu.PF_TIMEPANEL] = Build.SpriteObject("Time Panel", x + 360, -110, root);
+		menu.objectList[FPResultsMenu.PF_NEWTIMERECORD] = Build.SpriteObject("New Time Record", x + 520, -110, root);
 		menu.objectList[FPResultsMenu.PF_GEMSTEXT] = Label("Gems Text", "CRYSTALS", x + 160, -160, root);
-		menu.objectList[FPResultsMenu.PF_GEMSPANEL] = SpriteObject("Gems Panel", x + 360, -160, root);
-		menu.objectList[FPResultsMenu.PF_LIVESPANEL] = SpriteObject("Lives Panel", x + 160, -200, root);
-		menu.objectList[FPResultsMenu.PF_LIVESBONUS] = SpriteObject("Lives Bonus", x + 400, -200, root);
-		menu.objectList[FPResultsMenu.PF_ITEMPANELA] = SpriteObject("Item Panel A", x + 140, -240, root);
-		menu.objectList[FPResultsMenu.PF_ITEMPANELB] = SpriteObject("Item Panel B", x + 180, -240, root);
-		menu.objectList[FPResultsMenu.PF_ITEMPANELC] = SpriteObject("Item Panel C", x + 220, -240, root);
-		menu.objectList[FPResultsMenu.PF_ITEMBONUS] = SpriteObject("Item Bonus", x + 400, -240, root);
+		menu.objectList[FPResultsMenu.PF_GEMSPANEL] = Build.SpriteObject("Gems Panel", x + 360, -160, root);
+		menu.objectList[FPResultsMenu.PF_LIVESPANEL] = Build.SpriteObject("Lives Panel", x + 160, -200, root);
+		menu.objectList[FPResultsMenu.PF_LIVESBONUS] = Build.SpriteObject("Lives Bonus", x + 400, -200, root);
+		menu.objectList[FPResultsMenu.PF_ITEMPANELA] = Build.SpriteObject("Item Panel A", x + 140, -240, root);
+		menu.objectList[FPResultsMenu.PF_ITEMPANELB] = Build.SpriteObject("Item Panel B", x + 180, -240, root);
+		menu.objectList[FPResultsMenu.PF_ITEMPANELC] = Build.SpriteObject("Item Panel C", x + 220, -240, root);
+		menu.objectList[FPResultsMenu.PF_ITEMBONUS] = Build.SpriteObject("Item Bonus", x + 400, -240, root);
 		menu.objectList[FPResultsMenu.PF_TOTALTEXT] = Label("Total Text", "TOTAL", x + 160, -280, root);
-		menu.objectList[FPResultsMenu.PF_TOTALPANEL] = SpriteObject("Total Panel", x + 360, -280, root);
+		menu.objectList[FPResultsMenu.PF_TOTALPANEL] = Build.SpriteObject("Total Panel", x + 360, -280, root);
 
 		menu.pfHudDigit = Digit("Results Digit", 10, 0, 0).gameObject;
 		menu.pfHudPowerup = Digit("Results Powerup", PowerupCount, 0, 0).gameObject;
@@ -176,8 +176,8 @@ public static class Hud
 		menu.headerSprite = Build.BlankSprites(2);
 
 		menu.cursor = MenuCursorAt(root);
-		menu.pfButtons = new[] { SpriteObject("Button Continue", -200, -320, root) };
-		menu.pfTextBox = SpriteObject("Text Box", -100, -320, root);
+		menu.pfButtons = new[] { Build.SpriteObject("Button Continue", -200, -320, root) };
+		menu.pfTextBox = Build.SpriteObject("Text Box", -100, -320, root);
 		Label("Continue", "Continue", 0, 0, menu.pfTextBox.transform);
 		menu.menuSpritesRegular = Build.BlankSprites(1);
 		menu.menuSpritesSelected = Build.BlankSprites(1);
@@ -197,8 +197,8 @@ public static class Hud
 
 		menu.challengeMode = challengeMode;
 		menu.cursor = MenuCursorAt(root);
-		menu.pfButtons = new[] { SpriteObject("Button Continue", -200, -280, root) };
-		menu.pfTextBox = SpriteObject("Text Box", -100, -280, root);
+		menu.pfButtons = new[] { Build.SpriteObject("Button Continue", -200, -280, root) };
+		menu.pfTextBox = Build.SpriteObject("Text Box", -100, -280, root);
 		Label("Continue", "Continue", 0, 0, menu.pfTextBox.transform);
 		menu.menuSpritesRegular = Build.BlankSprites(1);
 		menu.menuSpritesSelected = Build.BlankSprites(1);
@@ -253,14 +253,6 @@ public static class Hud
 		digit.digitFrames = Build.BlankSprites(frames);
 		spriteRenderer.sprite = digit.digitFrames[0];
 		return digit;
-	}
-
-	// A blank sprite object under parent.
-	static GameObject SpriteObject(string name, float x, float y, Transform parent)
-	{
-		GameObject go = Build.Object(name, x, y, parent);
-		go.AddComponent<SpriteRenderer>().sprite = Build.BlankSprite();
-		return Build.Done(go);
 	}
 
 	// A TextMesh showing text under parent.

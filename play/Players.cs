@@ -82,8 +82,8 @@ public static class Players
 		p.potions = new int[8];
 
 		// The body is halfWidth 12 by halfHeight 32 (FPBase360's defaults).
-		p.hbTouch = Box(-12, 28, 12, -32);
-		p.hbHurt = Box(-12, 28, 12, -32);
+		p.hbTouch = Build.Box(-12, 28, 12, -32);
+		p.hbHurt = Build.Box(-12, 28, 12, -32);
 		p.hbAttack = new FPHitBox();
 
 		if (hasChildSprite) p.childSprite = ChildSprite(name);
@@ -158,17 +158,6 @@ public static class Players
 		return clips;
 	}
 
-	static FPHitBox Box(float left, float top, float right, float bottom)
-	{
-		FPHitBox box = new FPHitBox();
-		box.left = left;
-		box.top = top;
-		box.right = right;
-		box.bottom = bottom;
-		box.enabled = true;
-		return box;
-	}
-
 	// ---- controllers: the clips' events and attack boxes ----
 
 	// The attack box is out from `from` to `to` (normalized time) of the state's clip; from 0 to -1 it stays
@@ -185,7 +174,7 @@ public static class Players
 	// Some states are entered by Animator.Play rather than SetPlayerAnimation; their clips keep the box in.
 	static void NoAttack(RuntimeAnimatorController c)
 	{
-		foreach (string state in new[] { "Idle", "FightStance", "Crouching_Loop", "Jumping" })
+		foreach (string state in new[] { "Idle", "FightStance", "Crouching_Loop" })
 			c.AddEvent(state, 0, "SetAttackBox", new FPHitBox());
 	}
 
@@ -205,12 +194,17 @@ public static class Players
 	static RuntimeAnimatorController LilacController()
 	{
 		RuntimeAnimatorController c = Controller("Lilac Animator");
+		// Her guard clips end while guardTime is still within the blink window (above 10).
+		foreach (string guard in new[] { "Guard", "GuardRun", "GuardAir" })
+			c.SetLength(guard, 0.4f);
 		NoAttack(c);
-		Attack(c, Box(4, 24, 56, -24), 0.1f, 0.7f, "HairWhip1", "HairWhip2", "HairWhip3", "AirAttack", "AirAttack2", "AirAttack3");
-		Attack(c, Box(-8, 56, 40, -24), 0.05f, 0.8f, "Uppercut");
-		Attack(c, Box(4, 0, 56, -32), 0.1f, 0.7f, "CrouchAttack");
-		Attack(c, Box(-36, 28, 36, -32), 0, -1, "Cyclone", "Dragonboost", "Blink");
-		Attack(c, Box(-16, 0, 28, -44), 0, -1, "Divekick", "Divekick2");
+		Attack(c, Build.Box(4, 24, 56, -24), 0.1f, 0.7f, "HairWhip1", "HairWhip2", "HairWhip3", "AirAttack", "AirAttack2", "AirAttack3");
+		Attack(c, Build.Box(-8, 56, 40, -24), 0.05f, 0.8f, "Uppercut");
+		Attack(c, Build.Box(4, 0, 56, -32), 0.1f, 0.7f, "CrouchAttack");
+		Attack(c, Build.Box(-36, 28, 36, -32), 0, -1, "Cyclone", "Dragonboost");
+		// The blink dash lasts 4 ticks; its clip plays on in the air after it.
+		Attack(c, Build.Box(-36, 28, 36, -32), 0, 0.15f, "Blink");
+		Attack(c, Build.Box(-16, 0, 28, -44), 0, -1, "Divekick", "Divekick2");
 		// The uppercut leaves the ground part way through its swing (Action_SoftJump keeps it moving
 		// forward when the clip is "Uppercut").
 		c.AddEvent("Uppercut", 0.2f, "Action_SoftJump");
@@ -222,12 +216,12 @@ public static class Players
 		c.defaultState = "Idle";
 		NoAttack(c);
 		string[] strikes = { "Punch1", "Punch2", "Punch3", "AttackUp", "AttackDown", "CrouchAttack", "WildClaw", "WildClawAir" };
-		Attack(c, Box(4, 20, 48, -20), 0.1f, 0.7f, "Punch1", "Punch2", "Punch3");
-		Attack(c, Box(-8, 56, 36, -16), 0.1f, 0.7f, "AttackUp");
-		Attack(c, Box(0, 0, 48, -44), 0.1f, 0.7f, "AttackDown");
-		Attack(c, Box(4, 0, 48, -32), 0.1f, 0.7f, "CrouchAttack");
-		Attack(c, Box(-24, 24, 44, -32), 0.1f, 0.8f, "WildClaw", "WildClawAir");
-		Attack(c, Box(-20, 20, 20, -32), 0, -1, "Rolling");
+		Attack(c, Build.Box(4, 20, 48, -20), 0.1f, 0.7f, "Punch1", "Punch2", "Punch3");
+		Attack(c, Build.Box(-8, 56, 36, -16), 0.1f, 0.7f, "AttackUp");
+		Attack(c, Build.Box(0, 0, 48, -44), 0.1f, 0.7f, "AttackDown");
+		Attack(c, Build.Box(4, 0, 48, -32), 0.1f, 0.7f, "CrouchAttack");
+		Attack(c, Build.Box(-24, 24, 44, -32), 0.1f, 0.8f, "WildClaw", "WildClawAir");
+		Attack(c, Build.Box(-20, 20, 20, -32), 0, -1, "Rolling");
 		foreach (string state in strikes) c.AddEvent(state, 0.05f, "Action_PlaySoundCarolAttack");
 		return c;
 	}
@@ -236,10 +230,10 @@ public static class Players
 	{
 		c.defaultState = "Idle";
 		NoAttack(c);
-		Attack(c, Box(4, 20, 52, -20), 0.1f, 0.7f, "Punch1", "Punch2", "Punch3");
-		Attack(c, Box(-8, 56, 36, -16), 0.1f, 0.7f, "AttackUp");
-		Attack(c, Box(-24, 24, 52, -32), 0.1f, 0.8f, "WildClaw", "WildClawAir");
-		Attack(c, Box(-20, 20, 20, -32), 0, -1, "Rolling");
+		Attack(c, Build.Box(4, 20, 52, -20), 0.1f, 0.7f, "Punch1", "Punch2", "Punch3");
+		Attack(c, Build.Box(-8, 56, 36, -16), 0.1f, 0.7f, "AttackUp");
+		Attack(c, Build.Box(-24, 24, 52, -32), 0.1f, 0.8f, "WildClaw", "WildClawAir");
+		Attack(c, Build.Box(-20, 20, 20, -32), 0, -1, "Rolling");
 		foreach (string state in new[] { "Punch1", "Punch2", "Punch3", "AttackUp", "WildClaw", "WildClawAir" })
 			c.AddEvent(state, 0.05f, "Action_PlaySoundCarolAttack");
 		// On the bike the special throws the bike itself as the disc (State_Carol_JumpDiscThrow throws
@@ -252,8 +246,8 @@ public static class Players
 	{
 		RuntimeAnimatorController c = Controller("Milla Animator");
 		NoAttack(c);
-		Attack(c, Box(4, 24, 48, -24), 0.2f, 0.7f, "Attack1", "Attack2", "Attack3");
-		Attack(c, Box(-8, 24, 48, -24), 0.1f, 0.8f, "AirAttack");
+		Attack(c, Build.Box(4, 24, 48, -24), 0.2f, 0.7f, "Attack1", "Attack2", "Attack3");
+		Attack(c, Build.Box(-8, 24, 48, -24), 0.1f, 0.8f, "AirAttack");
 		// A held ground shield rests at the end of its aim clip; letting go plays the clip from the
 		// start (State_Milla_Shield), which fires a shield shot.
 		foreach (string state in new[] { "Shield_Up90", "Shield_Up45", "Shield_Down45", "Shield_Straight" })
@@ -265,10 +259,10 @@ public static class Players
 	{
 		RuntimeAnimatorController c = Controller("Neera Animator");
 		NoAttack(c);
-		Attack(c, Box(4, 24, 56, -24), 0.15f, 0.7f, "AttackNeutral", "AirAttackNeutral", "CrouchAttack");
-		Attack(c, Box(4, 24, 64, -24), 0.1f, 0.7f, "AttackForward", "AirAttackForward");
-		Attack(c, Box(-16, 64, 40, 0), 0.1f, 0.7f, "AttackUp", "AirAttackUp");
-		Attack(c, Box(-8, 0, 48, -48), 0.1f, 0.8f, "AttackDown", "AirAttackDown");
+		Attack(c, Build.Box(4, 24, 56, -24), 0.15f, 0.7f, "AttackNeutral", "AirAttackNeutral", "CrouchAttack");
+		Attack(c, Build.Box(4, 24, 64, -24), 0.1f, 0.7f, "AttackForward", "AirAttackForward");
+		Attack(c, Build.Box(-16, 64, 40, 0), 0.1f, 0.7f, "AttackUp", "AirAttackUp");
+		Attack(c, Build.Box(-8, 0, 48, -48), 0.1f, 0.8f, "AttackDown", "AirAttackDown");
 
 		AudioClip sfxFreeze = Build.Clip("sfxNeeraFreeze", 0.5f);
 		RuntimeAnimatorController iceShot = Build.Controller("NeeraIceShot");

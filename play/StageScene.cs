@@ -20,18 +20,10 @@ public static class StageScene
 		stage.stageID = 1;
 		stage.stageName = "Crystal Way";
 		stage.targetTimeInSeconds = 120;
-		// The title card allows pausing once it ends.
-		stage.disablePausing = true;
 		stage.playerList = Players.Prefabs();
 
-		// The camera's playfield layer, whose size gives the camera its bounds; falling below it is a KO.
-		FPCamera camera = GameObject.Find("Stage Camera").GetComponent<FPCamera>();
-		ParallaxLayer playfield = new ParallaxLayer();
-		playfield.layerMask = StageLayerIDs.FG_PLANE;
-		playfield.xSize = Width;
-		playfield.ySize = Height;
-		camera.parallaxLayers = new[] { playfield };
-		camera.enableFallingKO = true;
+		// Falling below the playfield is a KO.
+		Common.Playfield(Width, Height).enableFallingKO = true;
 
 		Terrain();
 		Items(stage);
@@ -42,10 +34,10 @@ public static class StageScene
 		mantis.health = 5;
 		mantis.halfWidth = 16;
 		mantis.halfHeight = 32;
-		mantis.hbWeakpoint = Box(-20, 28, 20, -32);
+		mantis.hbWeakpoint = global::Build.Box(-20, 28, 20, -32);
 		// The art faces left (scale.x 1 when facing left), so the punch reaches out to the left.
-		mantis.hbAttack = Box(-56, 16, -8, -16);
-		mantis.walkRange = Box(-100, 0, 100, 0);
+		mantis.hbAttack = global::Build.Box(-56, 16, -8, -16);
+		mantis.walkRange = global::Build.Box(-100, 0, 100, 0);
 		mantis.maxWalkSpeed = 1.5f;
 		mantis.moveDirection = 1;
 		mantis.sfxWalk = global::Build.Clip("MantisWalk", 0.2f);
@@ -59,26 +51,14 @@ public static class StageScene
 		go.AddComponent<SpriteRenderer>().sprite = global::Build.BlankSprite(16, 64);
 		FPCheckpoint checkpoint = go.AddComponent<FPCheckpoint>();
 		checkpoint.checkpointType = FPCheckpointType.RIGHT;
-		checkpoint.hbTouch = Box(-8, 96, 8, -64);
+		checkpoint.hbTouch = global::Build.Box(-8, 96, 8, -64);
 		checkpoint.sfxCheckpoint = global::Build.Clip("Checkpoint");
 		global::Build.Done(go);
 
 		// The player, as the main menu's character choice (FPSaveManager.character) says.
-		go = global::Build.Object("Player Spawn Point", 160, LowGround + 32);
-		PlayerSpawnPoint spawn = go.AddComponent<PlayerSpawnPoint>();
-		spawn.playerName = "Player 1";
-		spawn.characterMusic = new AudioClip[5];
-		foreach (FPCharacterID id in new[] { FPCharacterID.LILAC, FPCharacterID.CAROL, FPCharacterID.BIKECAROL, FPCharacterID.MILLA, FPCharacterID.NEERA })
-			spawn.characterMusic[(int)id] = global::Build.Clip("Stage Theme " + id, 60);
-		spawn.character = FPCharacterID.LILAC;
-		spawn.powerups = new FPPowerup[3];
-		spawn.potions = new int[8];
-		global::Build.Done(go);
-
-		// The HUD finds "Player 1", so it comes after the spawn point (it gives the star card its stageHud);
-		// the pool templates after the HUD.
-		FPHudMaster hud = Hud.StageHud();
-		GameObject.Find("Screen Transition").GetComponent<FPScreenTransition>().stageHud = hud;
+		// The HUD gives the star card its stageHud; the pool templates come after it.
+		Common.SpawnPoint(160, LowGround + 32, "Stage Theme");
+		Common.StageHud();
 		Effects.Templates();
 		stage.pauseMenu = Hud.PauseMenu();
 		return stage;
@@ -87,14 +67,14 @@ public static class StageScene
 	static void Terrain()
 	{
 		// Low ground, then a slope rising 160 over 400, then high ground up to the wall.
-		Solid("Ground A", 0, LowGround - 200, 1400, LowGround);
+		global::Build.Solid("Ground A", 0, LowGround - 200, 1400, LowGround);
 		GameObject go = global::Build.Object("Slope", 1400, LowGround);
 		go.tag = "Terrain Solid";
 		go.AddComponent<PolygonCollider2D>().points = new[] {
 			new Vector2(0, -200), new Vector2(400, -200), new Vector2(400, HighGround - LowGround), new Vector2(0, 0) };
 		global::Build.Done(go);
-		Solid("Ground B", 1800, LowGround - 200, Width, HighGround);
-		Solid("Wall", Width - 64, HighGround, Width, -40);
+		global::Build.Solid("Ground B", 1800, LowGround - 200, Width, HighGround);
+		global::Build.Solid("Wall", Width - 64, HighGround, Width, -40);
 
 		// A one-way platform from above the spring to above the slope: sprung through from below, landed on
 		// from above.
@@ -200,23 +180,4 @@ public static class StageScene
 		return obj;
 	}
 
-	// A solid box of terrain between two corners.
-	static void Solid(string name, float left, float bottom, float right, float top)
-	{
-		GameObject go = global::Build.Object(name, (left + right) * 0.5f, (bottom + top) * 0.5f);
-		go.tag = "Terrain Solid";
-		go.AddComponent<BoxCollider2D>().size = new Vector2(right - left, top - bottom);
-		global::Build.Done(go);
-	}
-
-	static FPHitBox Box(float left, float top, float right, float bottom)
-	{
-		FPHitBox box = new FPHitBox();
-		box.left = left;
-		box.top = top;
-		box.right = right;
-		box.bottom = bottom;
-		box.enabled = true;
-		return box;
-	}
 }

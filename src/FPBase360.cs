@@ -85,8 +85,9 @@ public class FPBase360 : FPBaseObject {
 		groundedByMovement = onGround;
 	}
 
-	void MoveOnGround() {
-		float distance = groundVel * FPStage.deltaTime;
+	// share: the part of the frame's movement left to make (less than 1 after landing part way).
+	void MoveOnGround(float share = 1f) {
+		float distance = groundVel * FPStage.deltaTime * share;
 		int steps = (int)Mathf.Floor(Mathf.Abs(distance) / STEP) + 1;
 		float side = groundVel > 0f ? 1f : (groundVel < 0f ? -1f : 0f);
 		for (int i = 0; i < steps; i++) {
@@ -147,6 +148,7 @@ public class FPBase360 : FPBaseObject {
 						position.x -= s * (halfWidth - d);
 					if (velocity.x * s > 0f) {
 						colliderWall = c;
+						groundVel = 0f;
 						velocity.x = 0f;
 						move.x = 0f;
 					}
@@ -168,6 +170,13 @@ public class FPBase360 : FPBaseObject {
 				groundVel = velocity.x * a.x + velocity.y * a.y;
 				colliderGround = c;
 				onGround = true;
+				// The rest of the move goes on along the ground; velocity keeps its value this frame.
+				if (i < steps - 1) {
+					Vector2 landing = velocity;
+					MoveOnGround((steps - 1 - i) / (float)steps);
+					if (onGround)
+						velocity = landing;
+				}
 				return;
 			}
 		}

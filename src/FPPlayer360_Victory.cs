@@ -617,9 +617,9 @@ public partial class FPPlayer : FPBase360
 			this.state = new FPObjectState(this.State_Lilac_DivekickPt2);
 			this.attackStats = new FPObjectState(this.AttackStats_Divekick);
 			this.Action_PlaySoundUninterruptable(this.sfxDivekick2);
+			// The kick keeps its stats: the next state does not set them again.
+			return;
 		}
-		// This overwrites the Divekick stats set above, so the tick of the switch does no
-		// dive-kick damage; the next state does not set them again.
 		this.attackStats = new FPObjectState(this.AttackStats_Idle);
 	}
 	

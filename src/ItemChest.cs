@@ -179,10 +179,11 @@ public class ItemChest : FPBaseObject {
 	}
 
     void BoxHit(FPPlayer playerClassRef) {
+        // Every chest grants to the player who opened it (a gold gem included).
+        targetPlayer = playerClassRef;
         // Only POWERUP and AUDIO_LOG chests lock the player into the item-get pose and show a
         // floating item sprite.
         if (contents == FPItemChestContent.POWERUP || contents == FPItemChestContent.AUDIO_LOG) {
-            targetPlayer = playerClassRef;
 			playerClassRef.genericTimer = 0;
 			playerClassRef.state = playerClassRef.State_ItemGet;
 			if (item != null) {

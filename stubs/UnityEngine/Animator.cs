@@ -1,6 +1,6 @@
 // Stand-in for Unity's Animator: keeps the current state by name and its normalized time, which each engine
-// step advances by speed * Time.deltaTime / clipLength (every state's clip lasting `clipLength` seconds,
-// since no clips exist), fires the controller's animation events, and keeps float parameters. It has no
+// step advances by speed * Time.deltaTime over the state's clip length (`clipLength` seconds unless the
+// controller gives the state another, since no clips exist), fires the controller's animation events, and keeps float parameters. It has no
 // layers, transitions, blending or clips, and moves and draws nothing.
 using System;
 using System.Collections.Generic;
@@ -132,7 +132,7 @@ namespace UnityEngine
 				return;
 			float from = m_FireFrom;
 			bool inclusive = m_StartPending;
-			m_Time += m_Speed * Time.deltaTime / clipLength;
+			m_Time += m_Speed * Time.deltaTime / (m_Controller != null ? m_Controller.Length(m_State) : clipLength);
 			m_FireFrom = m_Time;
 			m_StartPending = false;
 			if (m_Controller != null)

@@ -1,5 +1,5 @@
-// Part of the Unity stand-in (not a Unity type): the CRC-32 (IEEE, as in PNG and zlib) that PNG chunks
-// need and that Animator.StringToHash uses to hash state names.
+// Part of the Unity stand-in (not a Unity type): the CRC-32 (IEEE, as in PNG and zlib) that
+// Animator.StringToHash uses to hash state names.
 namespace UnityEngine
 {
 	internal static class Crc32

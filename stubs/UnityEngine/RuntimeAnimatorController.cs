@@ -1,6 +1,6 @@
 // Stand-in for Unity's RuntimeAnimatorController: an animator controller asset. It has no states, clips or
 // transitions; the host (play/, tests) gives it what the Animator stand-in needs: animation events
-// (AddEvent), state tags (SetStateTag) and the state entered when it is assigned (defaultState).
+// (AddEvent), clip lengths (SetLength), state tags (SetStateTag) and the state entered when it is assigned (defaultState).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -26,6 +26,7 @@ namespace UnityEngine
 
 		internal readonly List<Event> m_Events = new List<Event>();
 		readonly Dictionary<string, string> m_Tags = new Dictionary<string, string>();
+		readonly Dictionary<string, float> m_Lengths = new Dictionary<string, float>();
 
 		// Host-facing: when the state's normalizedTime reaches `normalizedTime` (at the start of the state
 		// for 0), the Animator calls the parameterless `method` on every MonoBehaviour of its GameObject
@@ -55,6 +56,18 @@ namespace UnityEngine
 			while (i > 0 && m_Events[i - 1].normalizedTime > normalizedTime)
 				i--;
 			m_Events.Insert(i, e);
+		}
+
+		// Host-facing: the length in seconds of the state's clip (Animator.clipLength unless set).
+		public void SetLength(string state, float seconds)
+		{
+			m_Lengths[state] = seconds;
+		}
+
+		internal float Length(string state)
+		{
+			float seconds;
+			return state != null && m_Lengths.TryGetValue(state, out seconds) ? seconds : Animator.clipLength;
 		}
 
 		// Host-facing: gives the state a tag (AnimatorStateInfo.tagHash is then its hash, else 0).

@@ -106,7 +106,7 @@ public class BossTests
 	public void FreezeShotFreezesTheBossInAnIceBlock()
 	{
 		Game.Start(Scenes.Stage, FPCharacterID.NEERA);
-		PlayerBossNeera boss = Boss(400);
+		PlayerBossNeera boss = Boss(300);
 		Game.Until(() => FPStage.timeEnabled);
 		Game.Press(KeyCode.C, 0);
 		Game.Until(() => boss.frozen, 60);

@@ -1,0 +1,189 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Enemies and stage bosses (J73, J74) in play/'s running stage: its mantis, a pooled enemy shot, and a
+/// Herald placed on the high ground as a boss stage would hold it. The rival player bosses (J75) are in
+/// BossTests.
+/// </summary>
+public class EnemyTests
+{
+	// The stage of play/ once its title card has ended and the player has control.
+	static FPPlayer Playing()
+	{
+		Game.Start(Scenes.Stage);
+		Game.Until(() => FPStage.timeEnabled);
+		return Game.Player;
+	}
+
+	// The player on the high ground near the mantis (2150, -408) until the stage wakes it.
+	static Mantis AtTheMantis(FPPlayer player)
+	{
+		player.position = new Vector2(2080, StageScene.HighGround + 32);
+		Game.Until(() => Game.Find<Mantis>() != null, 120);
+		return Game.Find<Mantis>();
+	}
+
+	static int Count(int classID)
+	{
+		int n = 0;
+		FPBaseObject obj = null;
+		while (FPStage.ForEach(classID, ref obj)) n++;
+		return n;
+	}
+
+	static FPHitBox Box(float left, float top, float right, float bottom)
+	{
+		FPHitBox box = new FPHitBox();
+		box.left = left;
+		box.top = top;
+		box.right = right;
+		box.bottom = bottom;
+		box.enabled = true;
+		return box;
+	}
+
+	static GameObject Part(string name, Transform parent)
+	{
+		GameObject go = Build.Object(name, parent.position.x, parent.position.y, parent);
+		go.AddComponent<SpriteRenderer>().sprite = Build.BlankSprite();
+		return Build.Done(go);
+	}
+
+	// A Herald standing on the high ground at x with its torso, ball, weak point, crosshair, boss HUD and theme.
+	static Herald PlaceHerald(float x, float health)
+	{
+		GameObject go = Build.Object("Herald", x, StageScene.HighGround + 64);
+		Herald herald = Build.Sprite<Herald>(go);
+		go.GetComponent<SpriteRenderer>().sprite = Build.BlankSprite(64, 128);
+		herald.faction = "Enemy";
+		herald.health = health;
+		herald.halfWidth = 24;
+		herald.halfHeight = 64;
+		herald.hbBlock = Box(-24, 48, 24, -64);
+		herald.walkRange = Box(-400, 0, 400, 0);
+		herald.runSpeed = 6;
+		herald.jumpPower = 12;
+		herald.baseballThrowSpeed = 10;
+		herald.projectileAnimator = Build.Controller("Baseball");
+		herald.childTorso = Part("Torso", go.transform);
+		herald.childBaseball = Part("Baseball", go.transform);
+		GameObject weakpoint = Part("Weak Point", go.transform);
+		weakpoint.SetActive(false);
+		herald.childWeakpoint = weakpoint.AddComponent<BossWeakpoint>();
+		herald.childWeakpoint.faction = "Enemy";
+		herald.childWeakpoint.hbWeakpoint = Box(-24, 64, 24, -64);
+		Build.Done(weakpoint);
+		herald.crosshair = new[] { Part("Crosshair", go.transform), Part("Ring A", go.transform), Part("Ring B", go.transform) };
+		GameObject explosion = Build.Object("Boss Explosion");
+		explosion.AddComponent<SpriteRenderer>();
+		herald.deathExplosion = Build.Prefab(explosion);
+		herald.bgmBoss = Build.Clip("Herald Theme", 60);
+		herald.sfxExplode = new[] { Build.Clip("Explode1"), Build.Clip("Explode2"), Build.Clip("Explode3") };
+		herald.debrisSprites = Build.BlankSprites(4);
+		Hud.BossHud(go, herald, health, 4);
+		Build.Done(go);
+		return herald;
+	}
+
+	// Presses attack beside the enemy, facing it, until it has no health left.
+	static void AttackUntilDefeated(FPPlayer player, FPBase360Enemy enemy, float dy)
+	{
+		for (int i = 0; i < 20 && enemy.health > 0; i++)
+		{
+			player.position = new Vector2(enemy.position.x - 30, enemy.position.y + dy);
+			Game.Run(1, KeyCode.RightArrow);
+			Game.Press(KeyCode.X, 12);
+		}
+		Assert.True(enemy.health <= 0);
+	}
+
+	static AudioSource Music()
+	{
+		return GameObject.Find("Stage Audio").GetComponentsInChildren<AudioSource>()[0];
+	}
+
+	// ---- Regular enemies (J73) ----
+
+	// A hit takes its attack power off the mantis; the knockout flings it, and where it comes down it
+	// bursts into debris and an explosion and leaves a core.
+	[Fact]
+	public void AttacksWearDownTheMantisAndItsKnockoutLeavesACore()
+	{
+		FPPlayer player = Playing();
+		Mantis mantis = AtTheMantis(player);
+		player.position = new Vector2(mantis.position.x - 30, mantis.position.y);
+		Game.Run(1, KeyCode.RightArrow);
+		Game.Until(() => mantis.health < 5, 10, KeyCode.X);
+		Assert.Equal(5 - player.attackPower, mantis.health);
+
+		AttackUntilDefeated(player, mantis, 0);
+		Assert.Equal("State_Death", mantis.state.Method.Name);
+		Assert.Equal(0, Count(ItemCore.classID));
+		Game.Until(() => !mantis.gameObject.activeSelf, 120);
+		Assert.Equal(1, Count(ItemCore.classID));
+		Assert.True(Count(Debris.classID) >= 4);
+		Assert.Equal(1, Count(Explosion.classID));
+	}
+
+	// Standing in front of the mantis, the player is caught by its punch and knocked away from it.
+	[Fact]
+	public void MantisPunchHurtsThePlayerInFrontOfIt()
+	{
+		FPPlayer player = Playing();
+		Mantis mantis = AtTheMantis(player);
+		player.position = new Vector2(mantis.position.x + 30, mantis.position.y);
+		Game.Until(() => mantis.state.Method.Name == "State_Punch", 90);
+		Game.Until(() => player.health < player.healthMax, 40);
+		Assert.Equal("State_Hurt", player.state.Method.Name);
+		Assert.Equal(Mathf.Sign(player.position.x - mantis.position.x), Mathf.Sign(player.velocity.x));
+	}
+
+	// An enemy shot flying at the player hurts and bursts; one of the player's own side flies through.
+	[Theory]
+	[InlineData("Enemy", true)]
+	[InlineData("Player", false)]
+	public void EnemyShotHurtsThePlayerAndBursts(string faction, bool hurts)
+	{
+		FPPlayer player = Playing();
+		ProjectileBasic shot = (ProjectileBasic)FPStage.CreateStageObject(ProjectileBasic.classID, player.position.x - 80, player.position.y);
+		shot.faction = faction;
+		shot.velocity = new Vector2(8, 0);
+		Game.Run(15);
+		Assert.Equal(hurts, player.health < player.healthMax);
+		Assert.Equal(hurts, !shot.gameObject.activeSelf);
+		Assert.Equal(hurts, Count(WhiteBurst.classID) == 1);
+	}
+
+	// ---- Stage bosses (J74) ----
+
+	// The Herald sleeps until the player comes within 400; then its HUD moves in, it drops in and lands
+	// with its theme. Its defeat slows the game, stops the music, and after the explosions leaves the
+	// star card where it fell.
+	[Fact]
+	public void HeraldWakesWhenThePlayerComesNearAndItsDefeatDropsTheStarCard()
+	{
+		FPPlayer player = Playing();
+		Herald herald = PlaceHerald(2700, 6);
+		FPBossHud hud = herald.GetComponent<FPBossHud>();
+		player.position = new Vector2(2250, StageScene.HighGround + 32);
+		Game.Run(30);
+		Assert.Equal("State_Default", herald.state.Method.Name);
+		Assert.Equal(FPBossHud.STATE_HIDDEN, hud.state);
+
+		player.position = new Vector2(2350, StageScene.HighGround + 32);
+		Game.Run(2);
+		Assert.NotEqual(FPBossHud.STATE_HIDDEN, hud.state);
+		Game.Until(() => Music().clip == herald.bgmBoss && Music().isPlaying, 120);
+
+		AttackUntilDefeated(player, herald, -32);
+		Assert.Equal("State_Death", herald.state.Method.Name);
+		Assert.False(Music().isPlaying);
+		Assert.Equal(0.25f, FPStage.deltaTime);
+
+		Game.Until(() => !herald.gameObject.activeSelf, 600);
+		Assert.Contains(Object.FindObjectsOfType<ItemStarCard>(), card => Mathf.Abs(card.position.x - herald.position.x) < 1);
+		Assert.Equal(1f, FPStage.deltaTime);
+	}
+}
