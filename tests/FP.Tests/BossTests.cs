@@ -25,8 +25,8 @@ public class BossTests
 		boss.skidDeceleration = 0.5f;
 		boss.gravityStrength = -0.375f;
 		boss.jumpStrength = 10.5f;
-		boss.hbTouch = Box(-12, 28, 12, -32);
-		boss.hbHurt = Box(-12, 28, 12, -32);
+		boss.hbTouch = Build.Box(-12, 28, 12, -32);
+		boss.hbHurt = Build.Box(-12, 28, 12, -32);
 		boss.hbAttack = new FPHitBox();
 		boss.powerups = new FPPowerup[0];
 		boss.potions = new int[8];
@@ -41,17 +41,6 @@ public class BossTests
 		boss.jumpPoints = new FPBaseObject[0];
 		Build.Done(go);
 		return boss;
-	}
-
-	static FPHitBox Box(float left, float top, float right, float bottom)
-	{
-		FPHitBox box = new FPHitBox();
-		box.left = left;
-		box.top = top;
-		box.right = right;
-		box.bottom = bottom;
-		box.enabled = true;
-		return box;
 	}
 
 	// The stage is running and the boss, awake, has come within reach in front of the player.

@@ -23,17 +23,6 @@ public class CollisionTests
 		return obj;
 	}
 
-	static FPHitBox Box(float left, float top, float right, float bottom)
-	{
-		FPHitBox box = new FPHitBox();
-		box.left = left;
-		box.top = top;
-		box.right = right;
-		box.bottom = bottom;
-		box.enabled = true;
-		return box;
-	}
-
 	// Solid terrain on the layer of plane A: a box whose top is at y = -90, from x = -100 to 100.
 	static void Terrain()
 	{
@@ -105,7 +94,7 @@ public class CollisionTests
 	{
 		Game.Start("Empty");
 		FPBaseObject a = Obj(0, 0), b = Obj(30, 0);
-		FPHitBox reach = Box(0, 8, 28, -8), body = Box(-8, 8, 8, -8);
+		FPHitBox reach = Build.Box(0, 8, 28, -8), body = Build.Box(-8, 8, 8, -8);
 		Assert.True(FPCollision.CheckAABB(a, reach, b, body));
 		Assert.False(FPCollision.CheckAABB(a, body, b, body));
 		Assert.True(FPCollision.CheckAABB(a, 0, 8, 28, -8, b, body));
@@ -125,7 +114,7 @@ public class CollisionTests
 	{
 		Game.Start("Empty");
 		FPBaseObject stick = Obj(0, 0), target = Obj(20, 20);
-		FPHitBox length = Box(0, 2, 40, -2), small = Box(-4, 4, 4, -4);
+		FPHitBox length = Build.Box(0, 2, 40, -2), small = Build.Box(-4, 4, 4, -4);
 		Assert.False(FPCollision.CheckOOBB(stick, length, target, small));
 		stick.angle = 45;
 		Assert.True(FPCollision.CheckOOBB(stick, length, target, small));
@@ -143,7 +132,7 @@ public class CollisionTests
 	{
 		Game.Start("Empty");
 		FPBaseObject solid = Obj(0, 0), mover = Obj(x, y);
-		Assert.Equal(side, FPCollision.SolidAABB(solid, Box(-16, 16, 16, -16), mover, Box(-8, 8, 8, -8)));
+		Assert.Equal(side, FPCollision.SolidAABB(solid, Build.Box(-16, 16, 16, -16), mover, Build.Box(-8, 8, 8, -8)));
 		Assert.Equal(new Vector2(endX, endY), mover.position);
 	}
 
@@ -175,7 +164,7 @@ public class CollisionTests
 		Game.Start("Empty");
 		Terrain();
 		FPBaseObject obj = Obj(0, -60);
-		FPHitBox beam = Box(0, 4, 40, -4);
+		FPHitBox beam = Build.Box(0, 4, 40, -4);
 		Assert.False(FPCollision.CheckTerrainOOBB(obj, beam));
 		obj.angle = -90;
 		Assert.True(FPCollision.CheckTerrainOOBB(obj, beam));

@@ -33,17 +33,6 @@ public class EnemyTests
 		return n;
 	}
 
-	static FPHitBox Box(float left, float top, float right, float bottom)
-	{
-		FPHitBox box = new FPHitBox();
-		box.left = left;
-		box.top = top;
-		box.right = right;
-		box.bottom = bottom;
-		box.enabled = true;
-		return box;
-	}
-
 	static GameObject Part(string name, Transform parent)
 	{
 		GameObject go = Build.Object(name, parent.position.x, parent.position.y, parent);
@@ -61,8 +50,8 @@ public class EnemyTests
 		herald.health = health;
 		herald.halfWidth = 24;
 		herald.halfHeight = 64;
-		herald.hbBlock = Box(-24, 48, 24, -64);
-		herald.walkRange = Box(-400, 0, 400, 0);
+		herald.hbBlock = Build.Box(-24, 48, 24, -64);
+		herald.walkRange = Build.Box(-400, 0, 400, 0);
 		herald.runSpeed = 6;
 		herald.jumpPower = 12;
 		herald.baseballThrowSpeed = 10;
@@ -73,7 +62,7 @@ public class EnemyTests
 		weakpoint.SetActive(false);
 		herald.childWeakpoint = weakpoint.AddComponent<BossWeakpoint>();
 		herald.childWeakpoint.faction = "Enemy";
-		herald.childWeakpoint.hbWeakpoint = Box(-24, 64, 24, -64);
+		herald.childWeakpoint.hbWeakpoint = Build.Box(-24, 64, 24, -64);
 		Build.Done(weakpoint);
 		herald.crosshair = new[] { Part("Crosshair", go.transform), Part("Ring A", go.transform), Part("Ring B", go.transform) };
 		GameObject explosion = Build.Object("Boss Explosion");

@@ -35,17 +35,6 @@ public class GimmickTests
 		gimmick.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(width, height);
 	}
 
-	static FPHitBox Box(float left, float top, float right, float bottom)
-	{
-		FPHitBox box = new FPHitBox();
-		box.left = left;
-		box.top = top;
-		box.right = right;
-		box.bottom = bottom;
-		box.enabled = true;
-		return box;
-	}
-
 	static void InState(FPObjectState expected, FPPlayer player)
 	{
 		Assert.Equal(expected.Method.Name, player.state.Method.Name);
@@ -57,7 +46,7 @@ public class GimmickTests
 		FPPlayer player = Playing();
 		FPWaterSquare water = Place<FPWaterSquare>(X, Ground, w =>
 		{
-			w.hbTouch = Box(-200, 300, 200, 0);
+			w.hbTouch = Build.Box(-200, 300, 200, 0);
 			w.sfxSplash = Build.Clip("Splash");
 		});
 		Game.Run(2);
@@ -78,7 +67,7 @@ public class GimmickTests
 		FPPlayer player = Playing();
 		Place<FPWaterSquare>(X, Ground, w =>
 		{
-			w.hbTouch = Box(-200, 80, 200, 0);
+			w.hbTouch = Build.Box(-200, 80, 200, 0);
 			w.sfxSplash = Build.Clip("Splash");
 		});
 		Game.Run(2);
@@ -93,7 +82,7 @@ public class GimmickTests
 	public void UpOnALadderClimbsIt()
 	{
 		FPPlayer player = Playing();
-		Place<FPLadderTrigger>(X + 8, Ground, l => l.ladderDimensions = Box(-16, 300, 16, 0));
+		Place<FPLadderTrigger>(X + 8, Ground, l => l.ladderDimensions = Build.Box(-16, 300, 16, 0));
 		Game.Run(20, KeyCode.UpArrow);
 		InState(player.State_LadderClimb, player);
 		// Snapped to the ladder's middle, climbing at climbingSpeed.
@@ -108,7 +97,7 @@ public class GimmickTests
 		// The stage's one-way platform (x 1050 to 1350, top -424) is the floor above this ladder.
 		FPPlayer player = Playing();
 		player.position = new Vector2(1100, Y);
-		Place<FPLadderTrigger>(1100, Ground, l => l.ladderDimensions = Box(-16, 176, 16, 0));
+		Place<FPLadderTrigger>(1100, Ground, l => l.ladderDimensions = Build.Box(-16, 176, 16, 0));
 		Game.Until(() => player.state == player.State_LadderTop, 120, KeyCode.UpArrow);
 		Game.Run(30);
 		InState(player.State_Ground, player);
@@ -127,7 +116,7 @@ public class GimmickTests
 		FPPlayer player = Playing();
 		FPBarTrigger bar = Place<FPBarTrigger>(X, Y + 100, b =>
 		{
-			b.barDimensions = Box(-64, 8, 64, -40);
+			b.barDimensions = Build.Box(-64, 8, 64, -40);
 			b.sfxBar = Build.Clip("Bar");
 		});
 		Game.Until(() => player.state == player.State_Hanging, 90, KeyCode.Z);
@@ -150,7 +139,7 @@ public class GimmickTests
 		FPPlayer player = Playing();
 		FPBarTrigger bar = Place<FPBarTrigger>(X, Y + 100, b =>
 		{
-			b.barDimensions = Box(-100, 8, 100, -40);
+			b.barDimensions = Build.Box(-100, 8, 100, -40);
 			b.allowSliding = true;
 			b.sfxBar = Build.Clip("Bar");
 		});
@@ -177,7 +166,7 @@ public class GimmickTests
 			g.childOrbs = new[] { orb.GetComponent<FPChildSprite>(), orb.GetComponent<FPChildSprite>(), orb.GetComponent<FPChildSprite>() };
 			g.orbSprites = Build.BlankSprites(3);
 			g.flashSprite = Build.BlankSprite();
-			g.hbTouch = Box(-16, 64, 16, -64);
+			g.hbTouch = Build.Box(-16, 64, 16, -64);
 			g.sfxGate = Build.Clip("Gate");
 			g.bgmSpeedGate = Build.Clip("SpeedGate", 5);
 		});
@@ -260,8 +249,8 @@ public class GimmickTests
 		player.position = new Vector2(X, Y + 200);
 		PipeTunnel pipe = Place<PipeTunnel>(X + 100, Y + 300, p =>
 		{
-			p.hbPipeEntry = Box(-120, -80, -80, -120);
-			p.hbPipeExit = Box(80, 40, 120, 0);
+			p.hbPipeEntry = Build.Box(-120, -80, -80, -120);
+			p.hbPipeExit = Build.Box(80, 40, 120, 0);
 			p.entryAngle = 0;
 			p.exitAngle = 270;
 			p.curveLength = 90;
@@ -301,7 +290,7 @@ public class GimmickTests
 	public void BuzzSawHurtsThePlayerOnceUntilTheInvincibilityEnds()
 	{
 		FPPlayer player = Playing();
-		Place<SABuzzSaw>(X, Y, s => s.hbTouch = Box(-24, 24, 24, -24));
+		Place<SABuzzSaw>(X, Y, s => s.hbTouch = Build.Box(-24, 24, 24, -24));
 		Game.Until(() => player.state == player.State_Hurt, 10);
 		float health = player.health;
 		Assert.True(health < 7);
@@ -318,7 +307,7 @@ public class GimmickTests
 		FPBreakable block = Place<FPBreakable>(X + 120, Y, b =>
 		{
 			b.scriptedBreakOnly = scriptedBreakOnly;
-			b.hbSolid = Box(-24, 24, 24, -24);
+			b.hbSolid = Build.Box(-24, 24, 24, -24);
 			b.sfxBreak = Build.Clip("Break");
 			b.debrisSprites = Build.BlankSprites(4);
 		});

@@ -63,17 +63,6 @@ public class ItemTests
 		return Build.Done(go);
 	}
 
-	static FPHitBox HitBox(float left, float top, float right, float bottom)
-	{
-		FPHitBox box = new FPHitBox();
-		box.left = left;
-		box.top = top;
-		box.right = right;
-		box.bottom = bottom;
-		box.enabled = true;
-		return box;
-	}
-
 	// Turns right and attacks.
 	static void Attack()
 	{
@@ -326,7 +315,7 @@ public class ItemTests
 			s.gong = gong.AddComponent<BossWeakpoint>();
 			s.gong.faction = "Enemy";
 			s.gong.health = gongHealth;
-			s.gong.hbWeakpoint = HitBox(-16, 16, 16, -16);
+			s.gong.hbWeakpoint = Build.Box(-16, 16, 16, -16);
 			Build.Done(gong);
 			s.meter = Part(s, "Meter", 0, 32);
 			s.arrow = Part(s, "Arrow", 0, 32);
@@ -350,7 +339,7 @@ public class ItemTests
 		LargeBell bell = Place<LargeBell>(X + 40, Y + 120, b =>
 		{
 			b.faction = "Enemy";
-			b.hbWeakpoint = HitBox(-24, -96, 24, -144);
+			b.hbWeakpoint = Build.Box(-24, -96, 24, -144);
 			b.containsCrystals = true;
 			b.containsPetals = true;
 			b.sfxHit = Build.Clip("Bell");
@@ -375,12 +364,12 @@ public class ItemTests
 			c.skipIntro = true;
 			c.halfWidth = 24;
 			c.halfHeight = 32;
-			c.hbBlock = HitBox(-24, 32, 24, -32);
+			c.hbBlock = Build.Box(-24, 32, 24, -32);
 			c.laser = Part(c, "Laser");
 			GameObject weakpoint = Build.Object("Weak Point", X + 50, Y, c.transform);
 			c.childWeakpoint = weakpoint.AddComponent<BossWeakpoint>();
 			c.childWeakpoint.faction = "Enemy";
-			c.childWeakpoint.hbWeakpoint = HitBox(-16, 16, 16, -16);
+			c.childWeakpoint.hbWeakpoint = Build.Box(-16, 16, 16, -16);
 			Build.Done(weakpoint);
 			c.deathExplosion = Build.Prefab(Build.Object("Boss Explosion"));
 			c.parts = new Renderer[0];
