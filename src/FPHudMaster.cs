@@ -269,6 +269,8 @@ public class FPHudMaster : MonoBehaviour {
 			if (targetPlayer.IsPowerupActive(FPPowerup.MAX_LIFE_UP)) {
 				// The MAX_LIFE_UP powerup adds one extra petal slot beyond healthMax.
 				maxPetals = (int)targetPlayer.healthMax + 1;
+			} else if (targetPlayer.IsPowerupActive(FPPowerup.MAX_LIFE_DOWN)) {
+				maxPetals = (int)targetPlayer.healthMax - 1;
 			} else {
 				maxPetals = (int)targetPlayer.healthMax;
 			}

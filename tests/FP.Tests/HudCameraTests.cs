@@ -107,6 +107,7 @@ public class HudCameraTests : IDisposable
 	[Theory]
 	[InlineData(FPPowerup.NONE, 7)]
 	[InlineData(FPPowerup.MAX_LIFE_UP, 8)]
+	[InlineData(FPPowerup.MAX_LIFE_DOWN, 6)]
 	public void PetalsMatchTheMaximumHealth(FPPowerup powerup, int petals)
 	{
 		FPPlayer player = Playing(powerup);
