@@ -15,12 +15,15 @@ public static class ArenaScenes
 
 	// The challenges of the select, in list order; challenge i is ArenaSpawner.challenges[i] (challengeSpawnID)
 	// and keeps its record in FPSaveManager.challengeRecord[1 + i] (challengeID).
-	static readonly string[] challengeNames = { "Beam Brawl", "Double Trouble" };
+	static readonly string[] challengeNames = { "Beam Brawl", "Double Trouble", "Rival Team-Up" };
 	static readonly string[] challengeDescriptions = {
 		"One mantis is beamed into the arena. Defeat it to win.",
-		"Two rounds: a mantis, then two at once. Defeat them all to win."
+		"Two rounds: a mantis, then two at once. Defeat them all to win.",
+		"Your rivals join you against a mantis. Defeat it to win."
 	};
-	static readonly int[] challengeRewards = { 100, 200 };
+	static readonly int[] challengeRewards = { 100, 200, 150 };
+	// -1: always open; else the FPSaveManager.arenaUnlock flag that opens it (the team-up, once unlocked).
+	static readonly int[] challengeUnlock = { -1, -1, 0 };
 
 	// The home run challenge's scene (ArenaHomeRun): Scenes.Load builds it with HomeRun().
 	public const string HomeRunScene = "HomeRun";
@@ -107,7 +110,7 @@ public static class ArenaScenes
 		// Unlock requirements of each category's challenges (-1: always open, else an arenaUnlock flag): the
 		// challenge select's battles and the home run (HomeRun()); no boss battle or race scenes here.
 		menu.arenaUnlockRequirement = new int[challengeNames.Length];
-		for (int i = 0; i < challengeNames.Length; i++) menu.arenaUnlockRequirement[i] = -1;
+		for (int i = 0; i < challengeNames.Length; i++) menu.arenaUnlockRequirement[i] = challengeUnlock[i];
 		menu.bossUnlockRequirement = new int[0];
 		menu.homeRunUnlockRequirement = new[] { -1 };
 		menu.raceUnlockRequirement = new int[0];
@@ -169,7 +172,7 @@ public static class ArenaScenes
 		menu.challengeSpawnID = new int[challengeNames.Length];
 		for (int i = 0; i < challengeNames.Length; i++)
 		{
-			menu.challengeUnlockRequirement[i] = -1;
+			menu.challengeUnlockRequirement[i] = challengeUnlock[i];
 			menu.challengeScene[i] = Scenes.Challenge;
 			menu.challengeSpawnID[i] = i;
 		}
@@ -299,7 +302,8 @@ public static class ArenaScenes
 	}
 
 	// The spawner's box covers the floor between the walls. Challenge 0: one round of one mantis; challenge 1:
-	// a round of one, then a round of two. The enemies wait in the scene, never active, under the spawner.
+	// a round of one, then a round of two; challenge 2: one mantis, with the rivals other than the player's
+	// character on the player's side. The enemies wait in the scene, never active, under the spawner.
 	static ArenaSpawner Spawner(PlayerSpawnPoint spawn, FPHudMaster hud, ArenaCameraFlash flash)
 	{
 		GameObject go = Build.Object("Arena Spawner", Width / 2, Ground + 120);
@@ -324,7 +328,15 @@ public static class ArenaScenes
 			Round(Enemy("Mantis", 560, go.transform), Enemy("Mantis", 960, go.transform))
 		};
 		second.spawnDelay = new[] { 30f, 30f };
-		spawner.challenges = new[] { first, second };
+
+		ArenaSpawnList teamUp = new ArenaSpawnList();
+		teamUp.challengeID = 3;
+		teamUp.rewardCrystals = challengeRewards[2];
+		teamUp.spawnAllies = true;
+		teamUp.spawnAtStart = new FPBaseObject[0];
+		teamUp.roundObjectList = new[] { Round(Enemy("Mantis", 900, go.transform)) };
+		teamUp.spawnDelay = new[] { 30f };
+		spawner.challenges = new[] { first, second, teamUp };
 
 		// "Round 1/2": paragraph 0 comes before the count.
 		GameObject round = Build.Object("Hud Round", 320, -60);
@@ -338,12 +350,31 @@ public static class ArenaScenes
 		spawner.cameraFlashRef = flash;
 		spawner.spawnPoint = spawn;
 
-		// The rivals (Lilac, Carol, Milla, Neera) of challenges with allies; never active in these challenges.
+		// The rivals (Lilac, Carol, Milla, Neera) of challenges with allies. Carol and Neera fight (Fighter); Lilac
+		// and Milla have no rival class in this code (the damage checks name PlayerBossLilac and PlayerBossMilla,
+		// which it lacks), so theirs stay switched off.
+		PlayerBossCarol carol = Fighter(Rival<PlayerBossCarol>("Rival Carol", FPCharacterID.CAROL, go.transform), 760, Clips.PlayerBossCarol());
+		carol.sfxPounce = Build.Clip("Pounce", 0.3f);
+		carol.sfxWallCling = Build.Clip("WallCling", 0.3f);
+		carol.sfxRolling = Build.Clip("Rolling", 0.3f);
+		carol.sfxJumpDiscThrow = Build.Clip("JumpDiscThrow", 0.3f);
+		carol.sfxJumpDiscWarp = Build.Clip("JumpDiscWarp", 0.3f);
+		carol.sfxJumpDiscBurst = Build.Clip("JumpDiscBurst", 0.3f);
+		carol.walkRange = Build.Box(-640, 0, 400, 0);
+		carol.pursuitRange = 48;
+		Build.Done(carol.gameObject);
+		PlayerBossNeera neera = Fighter(Rival<PlayerBossNeera>("Rival Neera", FPCharacterID.NEERA, go.transform), 1040,
+			Players.Prefabs()[(int)FPCharacterID.NEERA].GetComponent<Animator>().runtimeAnimatorController);
+		neera.sfxSlam = Build.Clip("Slam", 0.3f);
+		neera.walkRange = Build.Box(-920, 0, 120, 0);
+		neera.pursuitRange = 48;
+		neera.jumpPoints = new FPBaseObject[0];
+		Build.Done(neera.gameObject);
 		spawner.bossPlayers = new PlayerBoss[] {
 			Rival<PlayerBoss>("Rival Lilac", FPCharacterID.LILAC, go.transform),
-			Rival<PlayerBossCarol>("Rival Carol", FPCharacterID.CAROL, go.transform),
+			carol,
 			Rival<PlayerBoss>("Rival Milla", FPCharacterID.MILLA, go.transform),
-			Rival<PlayerBossNeera>("Rival Neera", FPCharacterID.NEERA, go.transform)
+			neera
 		};
 
 		Build.Done(go);
@@ -383,7 +414,8 @@ public static class ArenaScenes
 		return mantis;
 	}
 
-	// A rival as placed in the scene, switched off: its object stays inactive, so it never starts.
+	// A rival as placed in the scene, switched off: its object stays inactive, so it never starts (Fighter and
+	// Build.Done make it one that fights).
 	static T Rival<T>(string name, FPCharacterID character, Transform parent) where T : PlayerBoss
 	{
 		GameObject go = Build.Object(name, Width / 2, Ground + 32, parent);
@@ -392,6 +424,48 @@ public static class ArenaScenes
 		T rival = go.AddComponent<T>();
 		rival.characterID = character;
 		rival.activationMode = FPActivationMode.NEVER_ACTIVE;
+		return rival;
+	}
+
+	// A rival that fights at x: the character's clips (attack boxes through Players.ClipCurves), the player's
+	// physics, hit boxes and voices, on the player's side unless the challenge makes it hostile, waking when the
+	// player is anywhere in the arena. Once active it registers and hides until the spawner activates it; its
+	// boss HUD waits switched off for a hostile challenge. The caller sets the subclass's fields, then Build.Done.
+	static T Fighter<T>(T rival, float x, RuntimeAnimatorController clips) where T : PlayerBoss
+	{
+		GameObject go = rival.gameObject;
+		go.transform.position = new Vector3(x, Ground + 32, 0);
+		go.GetComponent<Animator>().runtimeAnimatorController = clips;
+		go.AddComponent<Players.ClipCurves>();
+		FPPlayer character = Players.Prefabs()[(int)rival.characterID];
+		rival.faction = "Player";
+		rival.direction = FPDirection.FACING_LEFT;
+		rival.health = rival.healthMax = 40;
+		rival.topSpeed = 6;
+		rival.acceleration = 0.1f;
+		rival.deceleration = 0.1f;
+		rival.airAceleration = 0.2f;
+		rival.skidDeceleration = 0.5f;
+		rival.gravityStrength = -0.375f;
+		rival.jumpStrength = 10.5f;
+		rival.jumpRelease = 4.5f;
+		rival.hbTouch = Build.Box(-12, 28, 12, -32);
+		rival.hbHurt = Build.Box(-12, 28, 12, -32);
+		rival.hbAttack = new FPHitBox();
+		rival.powerups = new FPPowerup[0];
+		rival.potions = new int[8];
+		rival.sfxJump = character.sfxJump;
+		rival.sfxHurt = character.sfxHurt;
+		rival.sfxKO = character.sfxKO;
+		rival.sfxCarolAttack1 = character.sfxCarolAttack1;
+		rival.sfxCarolAttack2 = character.sfxCarolAttack2;
+		rival.sfxCarolAttack3 = character.sfxCarolAttack3;
+		rival.vaStart = character.vaStart;
+		rival.vaHit = character.vaHit;
+		rival.vaKO = character.vaKO;
+		rival.vaClear = character.vaClear;
+		rival.bossActivation = new Vector2(Width, Height);
+		Hud.BossHud(go, null, rival.healthMax, 4).enabled = false;
 		return rival;
 	}
 

@@ -219,6 +219,23 @@ public class ArenaTests : IDisposable
 		Assert.Equal(200, player.totalCrystals);
 	}
 
+	// The team-up (spawnAllies) brings in the rivals other than the player's character, Carol and Neera, on the
+	// player's side: they wake with the clock and beat the round's mantis while the player stands back.
+	[Fact]
+	public void TeamUpBringsTheOtherRivalsWhoBeatTheMantis()
+	{
+		FPPlayer player = Challenge(2);
+		PlayerBoss[] rivals = Game.Find<ArenaSpawner>().bossPlayers;
+		Game.Until(() => Game.Find<Mantis>() != null, 120);
+		Assert.False(rivals[0].gameObject.activeSelf);
+		Assert.True(rivals[1].gameObject.activeSelf && rivals[1].bossActivated);
+		Assert.True(rivals[3].gameObject.activeSelf && rivals[3].bossActivated);
+		Mantis mantis = Game.Find<Mantis>();
+		Game.Until(() => mantis.health <= 0, 600);
+		Game.Until(() => Game.Find<FPResultsMenu>() != null, 200);
+		Assert.Equal(new Vector2(200, ArenaScenes.Ground + 32), player.position);
+	}
+
 	// ---- Crowd flashes (J77) ----
 
 	// Camera flashes pop up in the stands and shrink away; when the clock stops the crowd cheers and they

@@ -3,9 +3,9 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Enemies and stage bosses (J73, J74) in play/'s running stage: its mantis, a pooled enemy shot, and a
-/// Herald placed on the high ground as a boss stage would hold it. The rival player bosses (J75) are in
-/// BossTests.
+/// Enemies and stage bosses (J73, J74) in play/'s running stage: its mantis, a pooled enemy shot, a
+/// Herald placed on the high ground as a boss stage would hold it, and a cannon that fires through its clip's
+/// event. The rival player bosses (J75) are in BossTests and ArenaTests.
 /// </summary>
 public class EnemyTests
 {
@@ -143,6 +143,28 @@ public class EnemyTests
 		Assert.Equal(hurts, player.health < player.healthMax);
 		Assert.Equal(hurts, !shot.gameObject.activeSelf);
 		Assert.Equal(hurts, Count(WhiteBurst.classID) == 1);
+	}
+
+	// The cannon's moves act through its clips (Clips.ASCannon): after its delay it charges, and each time its
+	// fire clip plays the clip's event shoots a laser along the cannon's aim; a burst of two replays it once.
+	[Fact]
+	public void CannonShootsALaserEachTimeItsFireClipPlays()
+	{
+		FPPlayer player = Playing();
+		GameObject go = Build.Object("ASCannon", player.position.x + 240, player.position.y);
+		ASCannon cannon = Build.Sprite<ASCannon>(go);
+		go.GetComponent<Animator>().runtimeAnimatorController = Clips.ASCannon();
+		cannon.angle = 180;
+		cannon.delay = 10;
+		cannon.numberOfShots = 2;
+		cannon.laserSpawnLocation = Part("Muzzle", go.transform).transform;
+		cannon.sfxCannon = Build.Clip("Cannon");
+		Build.Done(go);
+		Game.Until(() => Count(ASCannonLaser.classID) == 1, 80);
+		Assert.True(go.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("AS_shipcannon_fire"));
+		Game.Until(() => Count(ASCannonLaser.classID) == 2, 40);
+		FPBaseObject laser = null;
+		while (FPStage.ForEach(ASCannonLaser.classID, ref laser)) Assert.True(laser.velocity.x < 0);
 	}
 
 	// ---- Stage bosses (J74) ----

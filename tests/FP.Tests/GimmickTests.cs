@@ -313,7 +313,9 @@ public class GimmickTests
 		});
 		// Turned towards it, the player charges and boosts.
 		Game.Run(1, KeyCode.RightArrow);
-		Game.Run(60, KeyCode.C);
+		// Counted on the frame it breaks, before any debris falls out of view.
+		for (int i = 0; i < 60 && block.gameObject.activeSelf; i++)
+			Game.Run(1, KeyCode.C);
 		Assert.Equal(breaks, !block.gameObject.activeSelf);
 		Assert.Equal(breaks ? 4 : 0, UnityEngine.Object.FindObjectsOfType<Debris>().Length);
 	}

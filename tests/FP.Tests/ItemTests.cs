@@ -359,6 +359,7 @@ public class ItemTests
 		int cards = Count(ItemStarCard.classID);
 		Place<MonsterCube>(X + 80, Y, c =>
 		{
+			c.GetComponent<Animator>().runtimeAnimatorController = Clips.MonsterCube();
 			c.faction = "Enemy";
 			c.health = 3;
 			c.skipIntro = true;
