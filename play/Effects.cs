@@ -71,7 +71,7 @@ public static class Effects
 
 		ASCannonLaser laser = Make<ASCannonLaser>();
 		laser.speed = 10;
-		laser.hbTouch = Box(0, 100, 8, -8);
+		laser.hbTouch = Build.Box(0, 8, 100, -8);
 		Place(laser);
 
 		DelaySpark delaySpark = Make<DelaySpark>();
@@ -228,7 +228,7 @@ public static class Effects
 
 		ChargeBeam chargeBeam = Make<ChargeBeam>();
 		chargeBeam.speed = 10;
-		chargeBeam.hbTouch = Box(0, 100, 8, -8);
+		chargeBeam.hbTouch = Build.Box(0, 8, 100, -8);
 		chargeBeam.sfxBeam = Build.Clip("ChargeBeam");
 		Hide(chargeBeam);
 
@@ -373,17 +373,6 @@ public static class Effects
 	// An enabled hit box halfWidth by halfHeight around the centre, or with the given edges.
 	static FPHitBox Box(float halfWidth, float halfHeight)
 	{
-		return Box(-halfWidth, halfWidth, halfHeight, -halfHeight);
-	}
-
-	static FPHitBox Box(float left, float right, float top, float bottom)
-	{
-		FPHitBox box = new FPHitBox();
-		box.left = left;
-		box.right = right;
-		box.top = top;
-		box.bottom = bottom;
-		box.enabled = true;
-		return box;
+		return Build.Box(-halfWidth, halfHeight, halfWidth, -halfHeight);
 	}
 }
