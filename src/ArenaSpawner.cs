@@ -98,7 +98,7 @@ public class ArenaSpawner : MonoBehaviour
 
 				for(int i = 0; i < bossPlayers.Length; i++)
 				{
-					if(bossPlayers[i].activationMode != FPActivationMode.NEVER_ACTIVE) // For some reason, don't spawn bosses if set to OUTSIDE_RADIUS_ONCE
+					if(bossPlayers[i].activationMode != FPActivationMode.NEVER_ACTIVE) // Don't spawn bosses left at NEVER_ACTIVE
 					{
 						bossPlayers[i].GetComponent<FPBossHud>().enabled = true;	
 						bossPlayers[i].GetComponent<FPBossHud>().healthBarOffset = new Vector2(-160 + (bossPlayerID * 160), 16);
@@ -123,7 +123,7 @@ public class ArenaSpawner : MonoBehaviour
 		{
 			if(bossPlayers[i].childSprite != null)
 			{
-				// Rivals left at OUTSIDE_RADIUS_ONCE were not chosen above, so their sprite is
+				// Rivals left at NEVER_ACTIVE were not chosen above, so their sprite is
 				// hidden.
 				if(bossPlayers[i].activationMode == FPActivationMode.NEVER_ACTIVE)
 				{

@@ -71,7 +71,7 @@ public class ItemGoalLine : FPBaseObject
     void Start()
     {
         base.Start();
-        // Registered and hidden, so the stage activates it on checkpoint.
+        // Registered and hidden; the stage shows it while its activation range reaches the camera.
         classID = FPStage.RegisterObjectType(gameObject, GetType().Name, 0);
         objectID = classID;
         gameObject.SetActive(false);

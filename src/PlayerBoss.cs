@@ -131,8 +131,8 @@ public class PlayerBoss : FPPlayer {
 			}
 		}
 
-		// A direction of 0 means facing left, so the sprite is mirrored.
-		if (direction == 0) {
+		// Facing left, the sprite is mirrored.
+		if (direction == FPDirection.FACING_LEFT) {
 			scale.x = -1f;
 		} else {
 			scale.x = 1f;
@@ -368,7 +368,7 @@ public class PlayerBoss : FPPlayer {
 				g.gravityStrength = -0.7f;
 				g.debrisSprite = Resources.Load<Sprite> ("IceBlockDebris");
 			}
-			FPAudio.PlaySfx (9);
+			FPAudio.PlaySfx (FPAudio.SFX_GLASSBREAK);
 			cannotBeFrozen = true;
 		}
 	}

@@ -119,11 +119,11 @@ public class PlayerBossCarol : PlayerBoss
 		// Object Interaction
 		switch (DamageCheck())
 		{
-			case 1: flashTime = 2; break;
-			case 2:
+			case DAMAGED: flashTime = 2; break;
+			case KILLED:
 				activationMode = FPActivationMode.ALWAYS_ACTIVE;
 				break;
-			case 4: state = State_Frozen; break;
+			case FROZEN: state = State_Frozen; break;
 		}
 		// Cleared on every interaction, so freezing is never blocked for longer than a single
 		// frame.

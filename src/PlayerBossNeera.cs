@@ -138,13 +138,13 @@ public class PlayerBossNeera : PlayerBoss
 
         switch (DamageCheck())
         {
-            case 1:
+            case DAMAGED:
 				flashTime = 2;
                 break;
-            case 2:
+            case KILLED:
 				activationMode = FPActivationMode.ALWAYS_ACTIVE;
 				break;
-			case 4:
+			case FROZEN:
 				state = State_Frozen;
 				break;
         }
