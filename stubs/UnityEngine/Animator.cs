@@ -89,7 +89,7 @@ namespace UnityEngine
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
-			return new AnimatorStateInfo(m_State, m_Time, m_Controller != null ? m_Controller.TagHash(m_State) : 0);
+			return new AnimatorStateInfo(m_State, m_Time);
 		}
 
 		// True whenever a controller is assigned (the stand-in's controllers do not list their states).
@@ -105,13 +105,11 @@ namespace UnityEngine
 			return unchecked((int)Crc32.Compute(bytes, 0, bytes.Length));
 		}
 
-		// A parameter never set reads 0, except "AnimationSpeed", the game's speed multiplier, which reads 1.
+		// A parameter never set reads 0.
 		public float GetFloat(string name)
 		{
 			int i = m_ParamNames.IndexOf(name);
-			if (i >= 0)
-				return m_ParamValues[i];
-			return name == "AnimationSpeed" ? 1f : 0f;
+			return i >= 0 ? m_ParamValues[i] : 0f;
 		}
 
 		public void SetFloat(string name, float value)

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Debug: Log to standard output, LogWarning and LogError to standard error. No
+// Stand-in for Unity's Debug: Log to standard output, LogError to standard error. No
 // console window, no stack traces, no Assert/DrawLine.
 using System;
 
@@ -9,11 +9,6 @@ namespace UnityEngine
 		public static void Log(object message)
 		{
 			Console.WriteLine(message == null ? "Null" : message.ToString());
-		}
-
-		public static void LogWarning(object message)
-		{
-			Console.Error.WriteLine("Warning: " + (message == null ? "Null" : message.ToString()));
 		}
 
 		public static void LogError(object message)

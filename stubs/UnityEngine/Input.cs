@@ -1,6 +1,6 @@
 // Stand-in for Unity's legacy Input. There is no keyboard: the host says which keys are held with
 // SetHeldKeys, from the next frame on. GetKey is "held", GetKeyDown "held now and not in the previous
-// frame", GetKeyUp the reverse. Unity's default axes and buttons map onto keys: "Horizontal" left/right
+// frame". Unity's default axes and buttons map onto keys: "Horizontal" left/right
 // arrows and A/D, "Vertical" up/down arrows and W/S (-1, 0 or 1, no smoothing), "Confirm" Return, "Jump" Z
 // and Space, "Cancel" Escape, "Attack 1" X. Any other axis or button name throws, as in Unity.
 using System;
@@ -28,11 +28,6 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode key)
 		{
 			return s_Held.Contains(key) && !s_Previous.Contains(key);
-		}
-
-		public static bool GetKeyUp(KeyCode key)
-		{
-			return !s_Held.Contains(key) && s_Previous.Contains(key);
 		}
 
 		public static float GetAxisRaw(string axisName)

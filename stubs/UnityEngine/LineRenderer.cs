@@ -34,10 +34,5 @@ namespace UnityEngine
 			if (index >= 0 && index < m_Positions.Length)
 				m_Positions[index] = position;
 		}
-
-		public Vector3 GetPosition(int index)
-		{
-			return index >= 0 && index < m_Positions.Length ? m_Positions[index] : Vector3.zero;
-		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's PlayerPrefs: typed values by key, read lazily from the text file "playerprefs.txt"
+// Stand-in for Unity's PlayerPrefs: int and float values by key, read lazily from the text file "playerprefs.txt"
 // in Application.persistentDataPath (one "type<TAB>key<TAB>value" line each) and written back by Save().
 // A Get with a missing key, or a key of another type, returns the default, as in Unity.
 using System.Collections.Generic;
@@ -33,7 +33,6 @@ namespace UnityEngine
 							string key = Unescape(parts[1]);
 							if (parts[0] == "i") s_Values[key] = int.Parse(parts[2], CultureInfo.InvariantCulture);
 							else if (parts[0] == "f") s_Values[key] = float.Parse(parts[2], CultureInfo.InvariantCulture);
-							else if (parts[0] == "s") s_Values[key] = Unescape(parts[2]);
 						}
 					}
 				}
@@ -63,27 +62,6 @@ namespace UnityEngine
 			return Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
 		}
 
-		public static void SetString(string key, string value)
-		{
-			Values[key] = value;
-		}
-
-		public static string GetString(string key, string defaultValue)
-		{
-			object v;
-			return Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue;
-		}
-
-		public static bool HasKey(string key)
-		{
-			return Values.ContainsKey(key);
-		}
-
-		public static void DeleteAll()
-		{
-			Values.Clear();
-		}
-
 		public static void Save()
 		{
 			StringBuilder text = new StringBuilder();
@@ -91,8 +69,7 @@ namespace UnityEngine
 			{
 				string type, value;
 				if (pair.Value is int) { type = "i"; value = ((int)pair.Value).ToString(CultureInfo.InvariantCulture); }
-				else if (pair.Value is float) { type = "f"; value = ((float)pair.Value).ToString("R", CultureInfo.InvariantCulture); }
-				else { type = "s"; value = Escape((string)pair.Value); }
+				else { type = "f"; value = ((float)pair.Value).ToString("R", CultureInfo.InvariantCulture); }
 				text.Append(type).Append('\t').Append(Escape(pair.Key)).Append('\t').Append(value).Append('\n');
 			}
 			File.WriteAllText(FilePath, text.ToString());

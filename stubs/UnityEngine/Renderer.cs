@@ -1,5 +1,5 @@
 // Stand-in for Unity's Renderer: the material, visibility and sort order of something drawn, kept as data.
-// Nothing is drawn. `material` is the same object as `sharedMaterial` (no per-renderer copy is made).
+// Nothing is drawn.
 namespace UnityEngine
 {
 	public class Renderer : Component
@@ -12,12 +12,6 @@ namespace UnityEngine
 		{
 			get { return m_Enabled; }
 			set { m_Enabled = value; }
-		}
-
-		public Material sharedMaterial
-		{
-			get { return m_SharedMaterial; }
-			set { m_SharedMaterial = value; }
 		}
 
 		public Material material

@@ -1,6 +1,6 @@
 // Stand-in for Unity's RuntimeAnimatorController: an animator controller asset. It has no states, clips or
 // transitions; the host (play/, tests) gives it what the Animator stand-in needs: animation events
-// (AddEvent), clip lengths (SetLength), state tags (SetStateTag) and the state entered when it is assigned (defaultState).
+// (AddEvent), clip lengths (SetLength) and the state entered when it is assigned (defaultState).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -25,7 +25,6 @@ namespace UnityEngine
 		}
 
 		internal readonly List<Event> m_Events = new List<Event>();
-		readonly Dictionary<string, string> m_Tags = new Dictionary<string, string>();
 		readonly Dictionary<string, float> m_Lengths = new Dictionary<string, float>();
 
 		// Host-facing: when the state's normalizedTime reaches `normalizedTime` (at the start of the state
@@ -68,20 +67,6 @@ namespace UnityEngine
 		{
 			float seconds;
 			return state != null && m_Lengths.TryGetValue(state, out seconds) ? seconds : Animator.clipLength;
-		}
-
-		// Host-facing: gives the state a tag (AnimatorStateInfo.tagHash is then its hash, else 0).
-		public void SetStateTag(string state, string tag)
-		{
-			m_Tags[state] = tag;
-		}
-
-		internal int TagHash(string state)
-		{
-			string tag;
-			if (state != null && m_Tags.TryGetValue(state, out tag) && !string.IsNullOrEmpty(tag))
-				return Animator.StringToHash(tag);
-			return 0;
 		}
 	}
 }

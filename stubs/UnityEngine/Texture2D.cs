@@ -1,5 +1,5 @@
 // Stand-in for Unity's Texture2D: a CPU pixel buffer (8 bits per channel, rows from the bottom up, as
-// Unity) that can be read, written and encoded (see ImageConversion). Nothing is uploaded or drawn.
+// Unity) that can be written and encoded (see ImageConversion). Nothing is uploaded or drawn.
 using System;
 
 namespace UnityEngine
@@ -45,18 +45,6 @@ namespace UnityEngine
 			m_Pixels[i + 2] = ToByte(color.b);
 			// A texture without alpha keeps it opaque.
 			m_Pixels[i + 3] = m_Format == TextureFormat.RGB24 ? (byte)255 : ToByte(color.a);
-		}
-
-		// Coordinates outside the texture are clamped to its edge.
-		public Color GetPixel(int x, int y)
-		{
-			if (m_Width == 0 || m_Height == 0)
-				return new Color(0f, 0f, 0f, 0f);
-			x = Math.Min(Math.Max(x, 0), m_Width - 1);
-			y = Math.Min(Math.Max(y, 0), m_Height - 1);
-			int i = (y * m_Width + x) * 4;
-			float a = m_Format == TextureFormat.RGB24 ? 1f : m_Pixels[i + 3] / 255f;
-			return new Color(m_Pixels[i] / 255f, m_Pixels[i + 1] / 255f, m_Pixels[i + 2] / 255f, a);
 		}
 
 		// Nothing to upload: the pixels are already in place.
