@@ -7,12 +7,6 @@ using UnityEngine;
 /// </summary>
 public static class Clips
 {
-	// A looping clip fires its events on every loop: the stand-in's normalized time goes on past 1.
-	static void Looping(RuntimeAnimatorController c, string state, float time, string method, object parameter)
-	{
-		for (int loop = 0; loop < 120; loop++) c.AddEvent(state, loop + time, method, parameter);
-	}
-
 	// The fire clip (replayed for each shot of a burst) lets the laser go.
 	public static RuntimeAnimatorController ASCannon()
 	{
@@ -29,10 +23,10 @@ public static class Clips
 		RuntimeAnimatorController c = Build.Controller("Lancer");
 		foreach (float step in new[] { 0f, 0.5f })
 		{
-			Looping(c, "Walking", step, "Movement", 1f);
-			Looping(c, "Walking", step, "BackMovement", 1f);
-			Looping(c, "Walking", step + 0.4f, "Movement", 0f);
-			Looping(c, "Walking", step + 0.4f, "BackMovement", 0f);
+			Players.Looping(c, "Walking", step, "Movement", 1f);
+			Players.Looping(c, "Walking", step, "BackMovement", 1f);
+			Players.Looping(c, "Walking", step + 0.4f, "Movement", 0f);
+			Players.Looping(c, "Walking", step + 0.4f, "BackMovement", 0f);
 		}
 		c.AddEvent("Flip", 0.05f, "SetDirection");
 		c.AddEvent("Flip", 0.3f, "Action_FireSpin", 0f);
@@ -48,8 +42,8 @@ public static class Clips
 	{
 		RuntimeAnimatorController c = Build.Controller("MonsterCube");
 		c.SetLength("Move1", 1);
-		Looping(c, "Move1", 0.25f, "Stomp", -64f);
-		Looping(c, "Move1", 0.75f, "Stomp", 64f);
+		Players.Looping(c, "Move1", 0.25f, "Stomp", -64f);
+		Players.Looping(c, "Move1", 0.75f, "Stomp", 64f);
 		c.SetLength("Move3", 2);
 		for (int loop = 0; loop < 120; loop++) c.AddEvent("Move3", loop + 0.5f, "Acid", loop % 2 == 0 ? -64f : 64f);
 		return c;
@@ -92,8 +86,8 @@ public static class Clips
 		c.AddEvent("Shooting", 0.6f, "Action_FireBlaster", 0f);
 		c.AddEvent("Shooting", 0.7f, "Action_FireBlaster", 10f);
 		c.AddEvent("Dual_Ground", 0, "Action_DualCrash");
-		for (int i = 0; i < 4; i++) Looping(c, "Dual_Ground", 0.125f + i * 0.25f, "Action_FireSkyBullet", i % 2 == 0 ? -24f : 24f);
-		for (int i = 0; i < 2; i++) Looping(c, "Dual_Air", 0.25f + i * 0.5f, "Action_FireDownBullet", i % 2 == 0 ? -24f : 24f);
+		for (int i = 0; i < 4; i++) Players.Looping(c, "Dual_Ground", 0.125f + i * 0.25f, "Action_FireSkyBullet", i % 2 == 0 ? -24f : 24f);
+		for (int i = 0; i < 2; i++) Players.Looping(c, "Dual_Air", 0.25f + i * 0.5f, "Action_FireDownBullet", i % 2 == 0 ? -24f : 24f);
 		c.AddEvent("Missile", 0.1f, "Action_RocketWarning");
 		c.AddEvent("Missile", 0.6f, "Action_FireRocket");
 		c.AddEvent("TopSpeed", 0.2f, "SetAnimationFlag");

@@ -179,7 +179,7 @@ public static class Players
 	}
 
 	// A looping clip fires its events on every loop: the stand-in's normalized time goes on past 1.
-	static void Looping(RuntimeAnimatorController c, string state, float time, string method, object parameter)
+	public static void Looping(RuntimeAnimatorController c, string state, float time, string method, object parameter)
 	{
 		for (int loop = 0; loop < 120; loop++) c.AddEvent(state, loop + time, method, parameter);
 	}
