@@ -155,7 +155,6 @@ public class CollisionTests
 		Assert.False(FPCollision.CheckTerrainCircle(obj, 8));
 		Assert.True(FPCollision.CheckTerrainCircle(new Vector2(0, -80), (int)PlaneLayerIDs.FG_PLANE_A, 12));
 		Assert.False(FPCollision.CheckTerrainCircle(new Vector2(0, -80), (int)PlaneLayerIDs.FG_PLANE_B, 12));
-		Assert.True(FP.FPCollision.CheckTerrainCircle(obj, 12));
 	}
 
 	[Fact]

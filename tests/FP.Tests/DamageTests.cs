@@ -78,20 +78,23 @@ public class DamageTests : IDisposable
 		Assert.NotEqual("State_Hurt", player.state.Method.Name);
 	}
 
-	// A guard (Space) blocks for its first 25 ticks.
+	// A guard (Space) blocks, with a flash, for its first 25 ticks; later, or with NO_GUARDING, the hit hurts.
 	[Theory]
-	[InlineData(5, 7f, "State_Guard")]
-	[InlineData(30, 5f, "State_Hurt")]
-	public void GuardBlocksHitsOnlyAtItsStart(int frames, float health, string state)
+	[InlineData(FPPowerup.NONE, 5, 7f, "State_Guard")]
+	[InlineData(FPPowerup.NONE, 30, 5f, "State_Hurt")]
+	[InlineData(FPPowerup.NO_GUARDING, 5, 5f, "State_Hurt")]
+	public void GuardBlocksHitsOnlyAtItsStart(FPPowerup powerup, int frames, float health, string state)
 	{
-		FPPlayer player = Playing();
+		FPPlayer player = Playing(powerup);
 		Game.Run(1, KeyCode.Space);
 		InState("State_Guard", player);
 		Game.Run(frames - 1);
+		int flashes = Count(GuardFlash.classID);
 		Hit(player, 2);
 		Game.Run(1);
 		Assert.Equal(health, player.health);
 		InState(state, player);
+		if (state == "State_Guard") Assert.Equal(flashes + 1, Count(GuardFlash.classID));
 	}
 
 	// Invincibility ignores a hit; easy guarding turns it into a guard.

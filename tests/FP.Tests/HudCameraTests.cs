@@ -103,7 +103,7 @@ public class HudCameraTests : IDisposable
 		Assert.InRange(Part("Hud Energy Icon").GetComponent<FPHudDigit>().digitValue, 0, 1);
 	}
 
-	// One petal per point of the player's maximum health.
+	// The player starts at full health, one petal per point of it (7, more or less with the maximum health items).
 	[Theory]
 	[InlineData(FPPowerup.NONE, 7)]
 	[InlineData(FPPowerup.MAX_LIFE_UP, 8)]
@@ -112,6 +112,7 @@ public class HudCameraTests : IDisposable
 	{
 		FPPlayer player = Playing(powerup);
 		Assert.Equal(petals, player.healthMax);
+		Assert.Equal(petals, player.health);
 		Assert.Equal(petals, Shown("Hud Life Petal", " ").Split(' ').Length);
 	}
 

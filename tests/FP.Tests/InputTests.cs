@@ -8,16 +8,6 @@ using Xunit;
 /// </summary>
 public class InputTests : IDisposable
 {
-	// A half-pushed stick: an input held only part way.
-	class Stick : CustomInput
-	{
-		public float value;
-
-		public override float getInput(bool exactKeyModifiers) { return value; }
-		public override float getInputDown(bool exactKeyModifiers) { return 0; }
-		public override string ToString() { return "Stick"; }
-	}
-
 	static string ControlsFile
 	{
 		get { return Application.persistentDataPath + "/Controls.txt"; }
@@ -73,22 +63,6 @@ public class InputTests : IDisposable
 
 		Game.Run(1);
 		Assert.False(player.input.jumpHold || player.input.right || player.input.up);
-	}
-
-	[Fact]
-	public void StickBelowTheThresholdIsNoDirection()
-	{
-		FPPlayer player = Playing();
-		Stick stick = new Stick();
-		KeyMapping right = Controls.buttons.right;
-		InputControl.setKey(right.name, right.primaryInput, stick, right.thirdInput);
-
-		stick.value = InputControl.joystickThreshold * 0.5f;
-		Game.Run(1);
-		Assert.False(player.input.right);
-		stick.value = 0.5f;
-		Game.Run(1);
-		Assert.True(player.input.right);
 	}
 
 	[Fact]

@@ -5,8 +5,8 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// Issue 10: the parts nothing joined — the save at the end of a stage, the checkpoint, the arena menu's exit, the
-/// item viewer's way back and the moves that act through animation events.
+/// Issue 10: the parts nothing joined — the save at the end of a stage, the checkpoint, the arena menu's exit and the
+/// item viewer's way back.
 /// </summary>
 public class JoinTests : IDisposable
 {
@@ -64,6 +64,7 @@ public class JoinTests : IDisposable
 		FPPlayer player = Game.Player;
 		int lives = player.lives;
 		player.totalCrystals = 30;
+		player.crystals = 40;
 		player.position = new Vector2(walk == KeyCode.RightArrow ? 2300 : 2500, StageScene.HighGround + 32);
 		Game.Run(2);
 		Game.Until(() => Mathf.Abs(player.position.x - 2400) > 40 && (player.position.x > 2400) == (walk == KeyCode.RightArrow)
@@ -77,6 +78,7 @@ public class JoinTests : IDisposable
 		Assert.Equal(recorded ? 2400 : 160, Game.Player.position.x, 0);
 		Assert.Equal(recorded ? lives - 1 : lives, Game.Player.lives);
 		Assert.Equal(recorded ? 30 : 0, Game.Player.totalCrystals);
+		Assert.Equal(recorded, Game.Player.crystals == 40);
 	}
 
 	// Cancel first moves to the exit button; a second cancel, or confirm there, leaves the arena menu.
@@ -109,22 +111,5 @@ public class JoinTests : IDisposable
 		Game.Press(KeyCode.Escape, 2);
 		Assert.Null(Game.Find<MenuItemSelect>());
 		Assert.NotNull(Game.Find<MenuArena>());
-	}
-
-	[Fact]
-	public void NeerasFreezeStateSpawnsHerFreezeShotThroughItsAnimation()
-	{
-		Game.Start(Scenes.Stage, FPCharacterID.NEERA);
-		Ready();
-		Game.Press(KeyCode.C, 0);
-		Assert.Equal("State_Neera_Freeze", Game.Player.state.Method.Name);
-		Assert.Null(Game.Find<NeeraFreeze>());
-
-		Game.Until(() => Game.Find<NeeraFreeze>() != null, 30);
-		NeeraFreeze shot = Game.Find<NeeraFreeze>();
-		Assert.Same(Game.Player, shot.parentObject);
-		Assert.Equal(Game.Player.faction, shot.faction);
-		Assert.True(shot.position.x > Game.Player.position.x);
-		Assert.Equal(0, Game.Player.energy);
 	}
 }

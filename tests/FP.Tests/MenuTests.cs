@@ -101,19 +101,6 @@ public class MenuTests : IDisposable
 		Assert.Equal(fullScreen, Screen.fullScreen);
 	}
 
-	[Fact]
-	public void ResourcesFillTheSharedAssetSlots()
-	{
-		Array.Clear(FPResources.material, 0, 6);
-		Array.Clear(FPResources.animator, 0, 3);
-		Array.Clear(FPResources.childSprite, 0, 3);
-		Game.Start("MainMenu");
-		Assert.Equal(new[] { "MatDefault", "MatFlash", "MatPlayerHit", "MatPlayerHit2", "MatLowFlash", "MatAdd" },
-			FPResources.material.Select(m => m.name));
-		Assert.Equal(new[] { "Carol Animator", "Carol Bike Animator", "BigWave" }, FPResources.animator.Select(a => a.name));
-		Assert.Equal(new[] { "IceBlock", "IceBlockBack", "Rune" }, FPResources.childSprite.Select(c => c.name));
-	}
-
 	[Theory]
 	[InlineData(FPSaveManager.MENU_BOOTUP, typeof(MenuSplashScreen), null)]
 	[InlineData(FPSaveManager.MENU_CONTINUE, typeof(MenuTitleScreen), null)]

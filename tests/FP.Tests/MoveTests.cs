@@ -135,34 +135,6 @@ public class MoveTests
 		Game.Until(() => State(player) == "State_Ground", 60);
 	}
 
-	// A hit is blocked while guardTime is above 15; later, or with NO_GUARDING, it hurts.
-	[Theory]
-	[InlineData(2, false, true)]
-	[InlineData(30, false, false)]
-	[InlineData(2, true, false)]
-	public void GuardBlocksHitsEarlyInTheGuard(int ticks, bool noGuarding, bool blocked)
-	{
-		FPPlayer player = Play(FPCharacterID.NEERA);
-		if (noGuarding) player.powerups = new[] { FPPowerup.NO_GUARDING };
-		Game.Run(1, KeyCode.Space);
-		Assert.Equal("State_Guard", State(player));
-		Game.Run(ticks);
-		float health = player.health;
-		int flashes = Count<GuardFlash>();
-		player.healthDamage = 1;
-		Game.Run(1);
-		if (blocked)
-		{
-			Assert.Equal(health, player.health);
-			Assert.Equal(flashes + 1, Count<GuardFlash>());
-		}
-		else
-		{
-			Assert.Equal(health - 1, player.health);
-			Assert.Equal("State_Hurt", State(player));
-		}
-	}
-
 	// J35: special held at full energy charges the Dragon Boost, which launches with a flame and drains
 	// energy.
 	[Fact]
@@ -432,19 +404,22 @@ public class MoveTests
 		Assert.Equal("Digging", player.currentAnimation);
 	}
 
-	// J39: special at full energy plays the freeze, whose clip fires the freeze shot; it uses all energy.
+	// J39: special at full energy plays the freeze, whose clip (not the state) fires the freeze shot of her
+	// faction; it uses all energy.
 	[Fact]
 	public void NeeraFreezeShot()
 	{
 		FPPlayer player = Play(FPCharacterID.NEERA);
 		Game.Run(1, KeyCode.C);
 		Assert.Equal("State_Neera_Freeze", State(player));
+		Assert.Equal(0, Count<NeeraFreeze>());
 		Game.Until(() => Count<NeeraFreeze>() == 1, 30);
 		NeeraFreeze freeze = Game.Find<NeeraFreeze>();
 		Assert.Same(player, freeze.parentObject);
+		Assert.Equal(player.faction, freeze.faction);
 		Assert.Equal(8, freeze.velocity.x);
 		Assert.True(freeze.position.x > player.position.x);
-		Assert.True(player.energy < 1);
+		Assert.Equal(0, player.energy);
 	}
 
 	// Neera's specials up and down: the freeze rays (6 energy each) and four ice walls.

@@ -9,7 +9,7 @@ using Xunit;
 
 /// <summary>
 /// FPSaveManager: the settings kept in PlayerPrefs, the progress file of a save slot and what it may hold,
-/// the run carried over a knockout, and the item bonus rules.
+/// and the item bonus rules.
 /// </summary>
 public class SaveTests : IDisposable
 {
@@ -155,29 +155,6 @@ public class SaveTests : IDisposable
 		Assert.Equal(7, FPSaveManager.timeRecord[1]);
 		// The save manager still owns the run.
 		Assert.NotNull(FPSaveManager.currentSave);
-	}
-
-	[Theory]
-	[InlineData(false)]
-	[InlineData(true)]
-	public void KnockoutRestartCarriesTheRunOverOnlyPastACheckpoint(bool checkpoint)
-	{
-		Game.Start(Scenes.Stage);
-		Game.Until(() => FPStage.timeEnabled);
-		FPPlayer player = Game.Player;
-		int lives = player.lives;
-		player.lives = lives + 3;
-		player.crystals = 40;
-		FPStage.checkpointEnabled = checkpoint;
-		FPStage.checkpointPos = player.position;
-		player.health = 0;
-		player.healthDamage = 1;
-
-		// The stage starts again with a new player: one life less than before, if it carries over.
-		Game.Until(() => Game.Player != null && Game.Player != player, 600);
-		Assert.Equal(Scenes.Stage, Game.Scene);
-		Assert.Equal(checkpoint ? lives + 2 : lives, Game.Player.lives);
-		Assert.Equal(checkpoint, Game.Player.crystals == 40);
 	}
 
 	[Theory]

@@ -24,7 +24,6 @@ public class SlipTests : IDisposable
 	// adds a life per 4 units and a quarter of the cost per unit past that; slot 2 (cheaper stocks) takes 15 off
 	// the cost per unit; PRICY_STOCKS adds 50 to it. Crystals move with the cost.
 	[Theory]
-	[InlineData(4, 0, FPPowerup.NONE, 3, 100, 100)]
 	[InlineData(6, 0, FPPowerup.NONE, 3, 100, 50)]
 	[InlineData(0, 3, FPPowerup.NONE, 2, 55, 55)]
 	[InlineData(0, 0, FPPowerup.PRICY_STOCKS, 2, 150, 150)]

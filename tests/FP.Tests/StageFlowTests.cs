@@ -161,8 +161,6 @@ public class StageFlowTests : IDisposable
 	[InlineData(FPPowerup.EXTRA_STOCK, "3 7/7 100/100 False")]
 	[InlineData(FPPowerup.MINUS_STOCK, "1 7/7 100/100 False")]
 	[InlineData(FPPowerup.STOCK_DRAIN, "0 7/7 100/100 False")]
-	[InlineData(FPPowerup.MAX_LIFE_UP, "2 8/8 100/100 False")]
-	[InlineData(FPPowerup.MAX_LIFE_DOWN, "2 6/6 100/100 False")]
 	[InlineData(FPPowerup.ONE_HIT_KO, "2 0/7 100/100 False")]
 	[InlineData(FPPowerup.CHEAPER_STOCKS, "2 7/7 50/50 False")]
 	[InlineData(FPPowerup.EXPENSIVE_STOCKS, "2 7/7 200/200 False")]
