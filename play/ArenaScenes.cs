@@ -22,8 +22,8 @@ public static class ArenaScenes
 		"Your rivals join you against a mantis. Defeat it to win."
 	};
 	static readonly int[] challengeRewards = { 100, 200, 150 };
-	// -1: always open; else the FPSaveManager.arenaUnlock flag that opens it (the team-up, once unlocked).
-	static readonly int[] challengeUnlock = { -1, -1, 0 };
+	// -1: always open; else the FPSaveManager.arenaUnlock flag that opens it (nothing here sets one).
+	static readonly int[] challengeUnlock = { -1, -1, -1 };
 
 	// The home run challenge's scene (ArenaHomeRun): Scenes.Load builds it with HomeRun().
 	public const string HomeRunScene = "HomeRun";

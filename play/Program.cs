@@ -7,9 +7,10 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 
 /// <summary>
-/// The start: dotnet run --project play -- [KEYFILE] [CHARACTER]. Each line of the key file (or of standard
+/// The start: dotnet run --project play -- [KEYFILE] [CHARACTER] [SCENE]. Each line of the key file (or of standard
 /// input) is "FRAMES KEY+KEY..." with KeyCode names (empty for none): those keys are held for that many
-/// frames. Whenever it changes, it prints what the player would see.
+/// frames. Whenever it changes, it prints what the player would see. SCENE (MainMenu by default) is the scene
+/// that starts, as Unity plays whichever scene is open.
 /// </summary>
 public static class Program
 {
@@ -20,7 +21,7 @@ public static class Program
 		if (args.Length > 1) FPSaveManager.character = (FPCharacterID)Enum.Parse(typeof(FPCharacterID), args[1], true);
 
 		Scenes.Install();
-		SceneManager.LoadScene("MainMenu");
+		SceneManager.LoadScene(args.Length > 2 ? args[2] : "MainMenu");
 
 		string shown = "";
 		string line;

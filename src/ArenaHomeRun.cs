@@ -195,8 +195,8 @@ public class ArenaHomeRun : MonoBehaviour
 						hudVictory.transform.position = new Vector3(Mathf.Max(hudVictory.transform.position.x - 50, 344), hudVictory.transform.position.y, hudVictory.transform.position.z);
 						hudVictory.text = totalScore.ToString();
 						hudRecord.text = FPSaveManager.challengeRecord[challengeID].ToString();
-						// This only shows the new-record marker. The saved record is not changed
-						// here.
+						// This only shows the new-record marker; the record is kept when the victory
+						// menu opens.
 						if (totalScore > FPSaveManager.challengeRecord[challengeID])
 						{
 							hudNewRecord.gameObject.SetActive(true);
@@ -206,6 +206,8 @@ public class ArenaHomeRun : MonoBehaviour
 							// victoryMenu is replaced by the new instance, and the timer stops at
 							// 200, so only one menu is created.
 							victoryMenu = Instantiate(victoryMenu);
+							FPSaveManager.challengeRecord[challengeID] = Mathf.Max(totalScore, FPSaveManager.challengeRecord[challengeID]);
+							FPSaveManager.SaveToFile(FPSaveManager.fileSlot);
 						}
 					}
 					break;

@@ -317,6 +317,14 @@ public class MenuArena : MonoBehaviour
 					FPStage.pauseMenuObj.SetActive(true);
 					FPStage.pauseMenuObj.GetComponent<FPPauseMenu>()
 						.ResetMenuPosition();
+				} else {
+					FPScreenTransition transitionControl = GameObject.Find("Screen Transition").GetComponent<FPScreenTransition>();
+					transitionControl.transitionType = FPTransitionTypes.WIPE;
+					transitionControl.transitionSpeed = 48;
+					transitionControl.sceneToLoad = "MainMenu";
+					FPSaveManager.menuToLoad = 2;
+					transitionControl.SetTransitionColor(0, 0, 0);
+					transitionControl.BeginTransition();
 				}
 				// Destroy takes effect at the end of the frame, so UpdateMenuPosition below still
 				// runs this frame.

@@ -82,7 +82,7 @@ public class ArenaTests : IDisposable
 		FPSaveManager.challengeRecord[2] = 4500;
 		ArenaMenu();
 		MenuArena menu = Game.Find<MenuArena>();
-		Assert.Equal("1/2", menu.labelArenaBattle.textMesh.text);
+		Assert.Equal("1/3", menu.labelArenaBattle.textMesh.text);
 		Assert.Equal("0/1", menu.labelHomeRun.textMesh.text);
 		Assert.Equal("0/0", menu.labelBossBattle.textMesh.text);
 
@@ -101,9 +101,10 @@ public class ArenaTests : IDisposable
 		MenuArenaChallengeSelect menu = ChallengeSelect();
 		Assert.Contains("Beam Brawl", Texts());
 		Assert.Contains("Double Trouble", Texts());
-		// The list runs from the last challenge up: down picks the first.
-		Assert.Equal("200", menu.textReward.textMesh.text);
-		Keys(KeyCode.DownArrow);
+		Assert.Contains("Rival Team-Up", Texts());
+		// The list runs from the last challenge down: up wraps round to the first.
+		Assert.Equal("150", menu.textReward.textMesh.text);
+		Keys(KeyCode.UpArrow);
 		Assert.Equal("100", menu.textReward.textMesh.text);
 
 		Keys(KeyCode.Return, KeyCode.Return);
@@ -120,6 +121,7 @@ public class ArenaTests : IDisposable
 	{
 		FPSaveManager.challengeRecord[2] = record;
 		MenuArenaChallengeSelect menu = ChallengeSelect();
+		Keys(KeyCode.DownArrow);
 		Assert.Equal(reward, menu.textReward.textMesh.text);
 		Assert.Equal(time, menu.textRecord.textMesh.text);
 		Assert.StartsWith("Two rounds", menu.textDescription.textMesh.text);
@@ -272,7 +274,8 @@ public class ArenaTests : IDisposable
 
 	// Three rounds: the player drops into the launcher and is batted across the field, scoring for the
 	// gongs the flight knocks down and lands; then the field is wiped back for the next round. After the
-	// last, the total and the record show beside the new-record mark, and the victory menu opens.
+	// last, the total and the record show beside the new-record mark, and the victory menu opens; the total
+	// is the new record, kept in the save file.
 	[Fact]
 	public void HomeRunRoundsScoreTheGongsAndEndInTheVictoryMenu()
 	{
@@ -304,6 +307,9 @@ public class ArenaTests : IDisposable
 		Assert.Equal(homeRun.score.Sum().ToString(), homeRun.hudVictory.text);
 		Assert.Equal("0", homeRun.hudRecord.text);
 		Assert.True(homeRun.hudNewRecord.activeSelf);
+		FPSaveManager.challengeRecord = new int[99];
+		FPSaveManager.LoadFromFile(FPSaveManager.fileSlot);
+		Assert.Equal(homeRun.score.Sum(), FPSaveManager.challengeRecord[71]);
 		Assert.Equal("1up Jingle", Channel(4).clip.name);
 	}
 

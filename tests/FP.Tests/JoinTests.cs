@@ -79,7 +79,8 @@ public class JoinTests : IDisposable
 		Assert.Equal(recorded ? 30 : 0, Game.Player.totalCrystals);
 	}
 
-	// Cancel first moves to the exit button; a second cancel, or confirm there, leaves the arena menu.
+	// Cancel first moves to the exit button; a second cancel, or confirm there, leaves the arena menu for the
+	// main menu's first menu.
 	[Theory]
 	[InlineData(KeyCode.Escape)]
 	[InlineData(KeyCode.Return)]
@@ -93,6 +94,7 @@ public class JoinTests : IDisposable
 		Assert.Null(Game.Find<MenuArena>());
 		Assert.Null(Game.Find<MenuItemSelect>());
 		Assert.Null(Game.Find<MenuArenaChallengeSelect>());
+		Game.Until(() => Game.Find<MenuDifficulty>() != null, 200);
 	}
 
 	[Fact]
