@@ -54,6 +54,8 @@ public static class Players
 		FPPlayer p = go.AddComponent<FPPlayer>();
 		p.characterID = id;
 		p.faction = "Player";
+		// Kept running out of view, so a KO below the stage plays out and restarts it.
+		p.activationMode = FPActivationMode.ALWAYS_ACTIVE;
 		// Stages run left to right.
 		p.direction = FPDirection.FACING_RIGHT;
 

@@ -122,6 +122,7 @@ public class ArenaHomeRun : MonoBehaviour
 						{
 							FPAudio.StopMusic();
 							FPAudio.PlayJingle(3);
+							FPAudio.currentJingle = 3;
 							state = STATE_COMPLETE;
 						}
 					}

@@ -319,6 +319,7 @@ public class ArenaSpawner : MonoBehaviour
 
 								FPAudio.StopMusic();
 								FPAudio.PlayJingle(3);
+								FPAudio.currentJingle = 3;
 							}
 							else
 							{

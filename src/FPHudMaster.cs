@@ -682,6 +682,7 @@ public class FPHudMaster : MonoBehaviour {
 			} else {
 				/* Restart the level. */
 				transition.sceneToLoad = SceneManager.GetActiveScene ().name;
+				FPStage.checkpointEnabled = true;
 			}
 
 			transition.SetTransitionColor(0,0,0);

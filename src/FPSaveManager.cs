@@ -728,6 +728,7 @@ public class FPSaveManager : MonoBehaviour
 			star2.descend = true;
 
 			FPAudio.PlayJingle(3);
+			FPAudio.currentJingle = 3;
 		}
 	}
 

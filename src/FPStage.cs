@@ -78,6 +78,7 @@ public class FPStage : MonoBehaviour {
 	static int objectTypeCount = 1;
 	static Dictionary<FPBaseObject, int> objectListPos = new Dictionary<FPBaseObject, int>();
 	static List<FPBaseObject> pausedObjects = new List<FPBaseObject>();
+	static int menuInputFrame;
 
 	// stageListPos[i] tells where list[i] of a pool is.
 	const int IN_POOL = -1;			// Hidden, waiting in the pool (or destroyed).
@@ -103,6 +104,8 @@ public class FPStage : MonoBehaviour {
 		pauseMenuObj = null;
 		pausedObjects.Clear();
 		FPMenu.menuInput.autoTimer = new float[4];
+		menuInputFrame = 0;
+		Application.targetFrameRate = FPSaveManager.targetFPS;
 		lastScreenWidth = Screen.width;
 		lastScreenHeight = Screen.height;
 
@@ -421,7 +424,11 @@ public class FPStage : MonoBehaviour {
 		Time.timeScale = scale;
 	}
 
+	// Every menu alive calls this in its Update; the input advances once a frame.
 	public static void UpdateMenuInput() {
+		if (menuInputFrame == Time.frameCount)
+			return;
+		menuInputFrame = Time.frameCount;
 		FPMenu.UpdateMenuInput();
 	}
 

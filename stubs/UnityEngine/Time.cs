@@ -6,6 +6,11 @@ namespace UnityEngine
 	{
 		public static float timeScale { get; set; } = 1;
 
+		public static int frameCount
+		{
+			get { return EngineHost.frameCount; }
+		}
+
 		public static float deltaTime
 		{
 			get { return timeScale / 60f; }

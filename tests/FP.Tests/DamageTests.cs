@@ -187,6 +187,17 @@ public class DamageTests : IDisposable
 		Assert.Equal("", player.buttonPromptAction);
 	}
 
+	// Out of view below the stage the KO plays out, and the stage starts again with a life less.
+	[Fact]
+	public void FallingKnockoutRestartsTheStageWithALifeLess()
+	{
+		FPPlayer player = Playing();
+		int lives = player.lives;
+		player.position = new Vector2(160, -900);
+		Game.Until(() => Game.Player != null && Game.Player != player, 600);
+		Assert.Equal(lives - 1, Game.Player.lives);
+	}
+
 	// ---- Regeneration (J43) ----
 
 	// On every tenth second the regeneration item heals half a point and each regeneration potion a

@@ -53,7 +53,7 @@ public class JoinTests : IDisposable
 	}
 
 	// The checkpoint (x 2400) records only when passed going right; a knockout then restarts there with the lives
-	// and crystals the player had, one life less. Not passed, the stage starts afresh.
+	// and crystals the player had, one life less. Not passed, the restart is at the spawn, with them too.
 	[Theory]
 	[InlineData(KeyCode.RightArrow, true)]
 	[InlineData(KeyCode.LeftArrow, false)]
@@ -75,8 +75,8 @@ public class JoinTests : IDisposable
 		Game.Until(() => Game.Player != null && Game.Player != player, 600);
 		Game.Run(20);
 		Assert.Equal(recorded ? 2400 : 160, Game.Player.position.x, 0);
-		Assert.Equal(recorded ? lives - 1 : lives, Game.Player.lives);
-		Assert.Equal(recorded ? 30 : 0, Game.Player.totalCrystals);
+		Assert.Equal(lives - 1, Game.Player.lives);
+		Assert.Equal(30, Game.Player.totalCrystals);
 	}
 
 	// Cancel first moves to the exit button; a second cancel, or confirm there, leaves the arena menu.

@@ -190,6 +190,20 @@ public class MenuTests : IDisposable
 		Assert.Null(Game.Find<MenuDifficulty>());
 	}
 
+	// A down pressed while the difficulty menu is still leaving moves the stage select to Back.
+	[Fact]
+	public void DownPressedWhileTwoMenusAreAliveIsNotLost()
+	{
+		MainMenu(FPSaveManager.MENU_MAIN);
+		Game.Press(KeyCode.Z);
+		Game.Until(() => Game.Find<MenuStageSelect>() != null, 20);
+		Assert.NotNull(Game.Find<MenuDifficulty>());
+		Game.Press(KeyCode.DownArrow, 40);
+		Game.Press(KeyCode.Z, 2);
+		Assert.Null(Game.Find<MenuStageSelect>());
+		Assert.NotNull(Game.Find<MenuDifficulty>());
+	}
+
 	[Fact]
 	public void CustomItemsArePickedFromThePanel()
 	{

@@ -86,6 +86,7 @@ public class SaveTests : IDisposable
 		Assert.Empty(EngineHost.exceptions);
 		Assert.Equal(new object[] { 0.3f, 0.1f, 0.4f, 1, 1, 3, 60 }, Settings());
 		Assert.Equal(640, Screen.width);
+		Assert.Equal(60, Application.targetFrameRate);
 		Game.Run(1);
 		Assert.Equal(0.1f, Game.Find<FPAudio>().GetComponentsInChildren<AudioSource>()[0].volume, 3);
 	}
@@ -160,7 +161,7 @@ public class SaveTests : IDisposable
 	[Theory]
 	[InlineData(false)]
 	[InlineData(true)]
-	public void KnockoutRestartCarriesTheRunOverOnlyPastACheckpoint(bool checkpoint)
+	public void KnockoutRestartCarriesTheRunOverWithOrWithoutACheckpoint(bool checkpoint)
 	{
 		Game.Start(Scenes.Stage);
 		Game.Until(() => FPStage.timeEnabled);
@@ -173,11 +174,11 @@ public class SaveTests : IDisposable
 		player.health = 0;
 		player.healthDamage = 1;
 
-		// The stage starts again with a new player: one life less than before, if it carries over.
+		// The stage starts again with a new player: one life less than before.
 		Game.Until(() => Game.Player != null && Game.Player != player, 600);
 		Assert.Equal(Scenes.Stage, Game.Scene);
-		Assert.Equal(checkpoint ? lives + 2 : lives, Game.Player.lives);
-		Assert.Equal(checkpoint, Game.Player.crystals == 40);
+		Assert.Equal(lives + 2, Game.Player.lives);
+		Assert.Equal(40, Game.Player.crystals);
 	}
 
 	[Theory]

@@ -121,4 +121,20 @@ public class SlipTests : IDisposable
 		Assert.True(channel[4].isPlaying);
 		Assert.False(channel[0].isPlaying);
 	}
+
+	[Fact]
+	public void OneUpJinglePausesWithTheStageAndResumesAfter()
+	{
+		Game.Start(Scenes.Stage);
+		Ready();
+		Game.Player.crystals = 1;
+		Game.Until(() => Game.Player.lives == 3, 60, KeyCode.RightArrow);
+		AudioSource[] channel = GameObject.Find("Stage Audio").GetComponentsInChildren<AudioSource>();
+		Game.Press(KeyCode.Return, 10);
+		Assert.False(channel[4].isPlaying);
+
+		Game.Press(KeyCode.Escape, 10);
+		Assert.True(channel[4].isPlaying);
+		Assert.False(channel[0].isPlaying);
+	}
 }
