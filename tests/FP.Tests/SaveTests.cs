@@ -86,6 +86,7 @@ public class SaveTests : IDisposable
 		Assert.Empty(EngineHost.exceptions);
 		Assert.Equal(new object[] { 0.3f, 0.1f, 0.4f, 1, 1, 3, 60 }, Settings());
 		Assert.Equal(640, Screen.width);
+		Assert.Equal(60, Application.targetFrameRate);
 		Game.Run(1);
 		Assert.Equal(0.1f, Game.Find<FPAudio>().GetComponentsInChildren<AudioSource>()[0].volume, 3);
 	}
