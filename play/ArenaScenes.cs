@@ -465,7 +465,9 @@ public static class ArenaScenes
 		rival.vaKO = character.vaKO;
 		rival.vaClear = character.vaClear;
 		rival.bossActivation = new Vector2(Width, Height);
-		Hud.BossHud(go, null, rival.healthMax, 4).enabled = false;
+		FPBossHud bossHud = Hud.BossHud(go, null, rival.healthMax, 4);
+		bossHud.targetPlayerBoss = rival;
+		bossHud.enabled = false;
 		return rival;
 	}
 

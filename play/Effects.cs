@@ -170,6 +170,8 @@ public static class Effects
 		projectile.explodeType = FPExplodeType.WHITEBURST;
 		// A shot bursts after two seconds rather than flying on for good.
 		projectile.explodeTimer = 120;
+		// Shots launched upward (turrets' lobs, Neera's ice walls) arc down as the other lobbed shots do.
+		projectile.gravityStrength = -0.3f;
 		projectile.destroyOnHit = true;
 		projectile.hbTouch = Box(8, 8);
 		projectile.soundRange = 64;
@@ -201,6 +203,7 @@ public static class Effects
 		Hide(pellerBomb);
 
 		AcidBall acidBall = Make<AcidBall>();
+		acidBall.faction = "Enemy";
 		acidBall.gravityStrength = -0.3f;
 		acidBall.hbTouch = Box(10, 10);
 		acidBall.halfWidth = 8;

@@ -248,16 +248,14 @@ public static class Players
 		NoAttack(c);
 		Attack(c, Build.Box(4, 24, 48, -24), 0.2f, 0.7f, "Attack1", "Attack2", "Attack3");
 		Attack(c, Build.Box(-8, 24, 48, -24), 0.1f, 0.8f, "AirAttack");
-		// A held ground shield rests at the end of its aim clip; letting go plays the clip from the
-		// start (State_Milla_Shield), which fires a shield shot.
-		foreach (string state in new[] { "Shield_Up90", "Shield_Up45", "Shield_Down45", "Shield_Straight" })
-			c.AddEvent(state, 0.2f, "Action_MillaShieldSpawn");
 		return c;
 	}
 
 	static RuntimeAnimatorController NeeraController()
 	{
 		RuntimeAnimatorController c = Controller("Neera Animator");
+		// Her crouch attack waits for the crouch clip to lead into its loop.
+		c.SetNext("Crouching", "Crouching_Loop");
 		NoAttack(c);
 		Attack(c, Build.Box(4, 24, 56, -24), 0.15f, 0.7f, "AttackNeutral", "AirAttackNeutral", "CrouchAttack");
 		Attack(c, Build.Box(4, 24, 64, -24), 0.1f, 0.7f, "AttackForward", "AirAttackForward");

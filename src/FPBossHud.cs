@@ -28,6 +28,8 @@ public class FPBossHud : MonoBehaviour
 
 	// Targeting
 	public FPBase360Enemy targetBoss;
+	// A rival (a player as a boss) is targeted here instead.
+	public PlayerBoss targetPlayerBoss;
 	
 	void Start()
 	{
@@ -75,10 +77,11 @@ public class FPBossHud : MonoBehaviour
 	void LateUpdate ()
 	{
 		// With no boss assigned, nothing is shown or updated.
-		if(targetBoss == null)
+		if(targetBoss == null && targetPlayerBoss == null)
 		{
 			return;
 		}
+		float bossHealth = targetBoss != null ? targetBoss.health : targetPlayerBoss.health;
 
 		for(int i = 0; i < hudLifePetals.Length; i++)
 		{
@@ -97,22 +100,22 @@ public class FPBossHud : MonoBehaviour
 			case STATE_NORMAL:
 			{
 				// move hudHealth towards the boss health
-				if(hudHealth < targetBoss.health + 1)
+				if(hudHealth < bossHealth + 1)
 				{
 					// Move Bar and Health Up Faster than Tracking boss health
 					hudHealth += 4 * FPStage.deltaTime;
-					if(hudHealth > targetBoss.health + 1)
+					if(hudHealth > bossHealth + 1)
 					{
-						hudHealth = targetBoss.health + 1;
+						hudHealth = bossHealth + 1;
 					}
 				}
-				else if(hudHealth > targetBoss.health + 1)
+				else if(hudHealth > bossHealth + 1)
 				{
 					// The bar drains at a quarter of its refill speed, so losses show gradually.
 					hudHealth -= 1 * FPStage.deltaTime;
-					if(hudHealth < targetBoss.health + 1)
+					if(hudHealth < bossHealth + 1)
 					{
-						hudHealth = targetBoss.health + 1;
+						hudHealth = bossHealth + 1;
 					}
 				}
 
@@ -205,7 +208,7 @@ public class FPBossHud : MonoBehaviour
 			// hudHealth settles one point above the boss health, so any difference from health + 1
 			// means the bar is still moving. While it differs, every petal and the base use the
 			// flash material and shake.
-			if(hudHealth != targetBoss.health + 1)
+			if(hudHealth != bossHealth + 1)
 			{
                 // Set flashing petals
                 if (!isHudPetalFlashing[i])
@@ -236,7 +239,7 @@ public class FPBossHud : MonoBehaviour
 		}
 
 		// Update state if boss dies
-		if(targetBoss.health <= 0)
+		if(bossHealth <= 0)
 		{
 			if(stopTimerOnDeath)
 			{

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Defines a conveyor zone with hbTouch and pushSpeed. It does not move anything itself.
+/// A conveyor zone: players touching hbTouch are carried by pushSpeed along the zone's angle.
 /// </summary>
 public class FPConveyor : FPBaseObject
 {
@@ -51,6 +51,14 @@ public class FPConveyor : FPBaseObject
 
     void Update()
     {
-
+        FPBaseObject obj = null;
+        while (FPStage.ForEach(FPPlayer.classID, ref obj))
+        {
+            if (FPCollision.CheckOOBB(this, hbTouch, obj, ((FPPlayer)obj).hbTouch))
+            {
+                obj.position.x += Mathf.Cos(Mathf.Deg2Rad * angle) * pushSpeed * FPStage.deltaTime;
+                obj.position.y += Mathf.Sin(Mathf.Deg2Rad * angle) * pushSpeed * FPStage.deltaTime;
+            }
+        }
     }
 }

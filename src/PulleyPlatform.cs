@@ -238,6 +238,8 @@ public class PulleyPlatform : FPBaseObject {
 
         }
 
+        WeightShift();
+
     }
 
     private void WeightShift() {

@@ -32,8 +32,7 @@ public class ZLEnterprise : FPBaseObject
 	{
 		state = new FPObjectState(State_Default);
 
-		// localRotation.z is a quaternion component, not an angle in degrees.
-		startAngle = transform.localRotation.z;
+		startAngle = transform.localRotation.eulerAngles.z;
 
 		base.Start ();
 

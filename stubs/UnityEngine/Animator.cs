@@ -1,7 +1,7 @@
 // Stand-in for Unity's Animator: keeps the current state by name and its normalized time, which each engine
 // step advances by speed * Time.deltaTime over the state's clip length (`clipLength` seconds unless the
 // controller gives the state another, since no clips exist), fires the controller's animation events, and keeps float parameters. It has no
-// layers, transitions, blending or clips, and moves and draws nothing.
+// layers, blending or clips, and no transitions but those the controller gives at a clip's end; it moves and draws nothing.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -137,6 +137,9 @@ namespace UnityEngine
 			m_StartPending = false;
 			if (m_Controller != null)
 				FireEvents(m_State, Math.Min(from, m_Time), Math.Max(from, m_Time), inclusive);
+			string next = m_Controller != null && !m_StartPending && m_Time >= 1f ? m_Controller.Next(m_State) : null;
+			if (next != null)
+				StartState(next, 0f);
 		}
 
 		// Calls the events of the state whose time lies in (from, to], or [from, to] when the state has just

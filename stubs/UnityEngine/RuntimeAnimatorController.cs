@@ -27,6 +27,7 @@ namespace UnityEngine
 		internal readonly List<Event> m_Events = new List<Event>();
 		readonly Dictionary<string, string> m_Tags = new Dictionary<string, string>();
 		readonly Dictionary<string, float> m_Lengths = new Dictionary<string, float>();
+		readonly Dictionary<string, string> m_Next = new Dictionary<string, string>();
 
 		// Host-facing: when the state's normalizedTime reaches `normalizedTime` (at the start of the state
 		// for 0), the Animator calls the parameterless `method` on every MonoBehaviour of its GameObject
@@ -68,6 +69,19 @@ namespace UnityEngine
 		{
 			float seconds;
 			return state != null && m_Lengths.TryGetValue(state, out seconds) ? seconds : Animator.clipLength;
+		}
+
+		// Host-facing: once the state's clip has played through (normalizedTime 1), the Animator goes on to
+		// `next` (a transition at exit time 1, without blending).
+		public void SetNext(string state, string next)
+		{
+			m_Next[state] = next;
+		}
+
+		internal string Next(string state)
+		{
+			string next;
+			return state != null && m_Next.TryGetValue(state, out next) ? next : null;
 		}
 
 		// Host-facing: gives the state a tag (AnimatorStateInfo.tagHash is then its hash, else 0).

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -103,6 +104,28 @@ public class BossTests
 		Assert.Equal(100, boss.health);
 		Assert.NotNull(boss.iceBlock);
 		Assert.Equal(0, boss.animator.speed);
+	}
+
+	// Her boss HUD (on her, targeting her) slides in as she wakes, and its petals follow her health as the
+	// player hurts her.
+	[Fact]
+	public void BossHudSlidesInAsTheBossWakesAndFollowsItsHealth()
+	{
+		Game.Start(Scenes.Stage);
+		PlayerBossNeera boss = Boss(300);
+		FPBossHud hud = Hud.BossHud(boss.gameObject, null, 100, 4);
+		hud.targetPlayerBoss = boss;
+		Game.Until(() => FPStage.timeEnabled);
+		Game.Until(() => hud.state == FPBossHud.STATE_NORMAL, 60);
+		Assert.Equal(320, hud.pfHudBase.transform.position.x);
+		Game.Until(() => boss.position.x - Game.Player.position.x < 40, 120);
+		Game.Press(KeyCode.X, 0);
+		Game.Until(() => boss.health < 100, 20);
+		Game.Run(30);
+		// 97 of 100 left: the last of four petals (25 each, 5 a fill) shows 4.
+		Assert.Equal(97, boss.health);
+		FPHudDigit[] petals = Object.FindObjectsOfType<FPHudDigit>().Where(d => d.name == "Boss Hud Petal(Clone)").ToArray();
+		Assert.Equal(new[] { 5, 5, 5, 4 }, petals.Select(p => p.digitValue));
 	}
 
 	[Fact]

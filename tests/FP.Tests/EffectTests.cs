@@ -108,6 +108,19 @@ public class EffectTests
 		Assert.Equal(faction != player.faction, player.health < player.healthMax);
 	}
 
+	// Neera's down special throws four ice-wall shots up in a fan; they come down and raise their walls on the
+	// ground before her.
+	[Fact]
+	public void IceWallShotsComeDownAndRaiseTheirWallsOnTheGround()
+	{
+		Game.Start(Scenes.Stage, FPCharacterID.NEERA);
+		Game.Until(() => FPStage.timeEnabled);
+		Game.Run(1, KeyCode.DownArrow);
+		Game.Run(1, KeyCode.DownArrow, KeyCode.C);
+		Game.Until(() => Shown<NeeraIceWall>(NeeraIceWall.classID).Length == 4, 150);
+		Assert.All(Shown<NeeraIceWall>(NeeraIceWall.classID), w => Assert.InRange(w.position.y, StageScene.LowGround - 16, StageScene.LowGround + 16));
+	}
+
 	[Fact]
 	public void ChildSpriteFollowsThePlayerAndTurnsWithIt()
 	{

@@ -138,11 +138,32 @@ public class EnemyTests
 		FPPlayer player = Playing();
 		ProjectileBasic shot = (ProjectileBasic)FPStage.CreateStageObject(ProjectileBasic.classID, player.position.x - 80, player.position.y);
 		shot.faction = faction;
-		shot.velocity = new Vector2(8, 0);
-		Game.Run(15);
+		shot.velocity = new Vector2(16, 0);
+		Game.Run(8);
 		Assert.Equal(hurts, player.health < player.healthMax);
 		Assert.Equal(hurts, !shot.gameObject.activeSelf);
 		Assert.Equal(hurts, Count(WhiteBurst.classID) == 1);
+	}
+
+	// A zombie trooper drops acid as it jumps and spits more where it lands; its own acid does not hurt it.
+	[Fact]
+	public void ZombieTrooperIsNotHurtByItsOwnAcid()
+	{
+		Playing();
+		GameObject go = Build.Object("ZombieTrooper", 600, StageScene.LowGround + 32);
+		ZombieTrooper trooper = Build.Sprite<ZombieTrooper>(go);
+		trooper.faction = "Enemy";
+		trooper.health = 10;
+		trooper.halfWidth = 16;
+		trooper.halfHeight = 32;
+		trooper.hbWeakpoint = Build.Box(-16, 28, 16, -32);
+		trooper.jumpDelay = 10;
+		trooper.jumpVelocity = new Vector2(2, 8);
+		trooper.sfxRoar = new[] { Build.Clip("Roar") };
+		Build.Done(go);
+		Game.Until(() => trooper.state?.Method.Name == "State_Land" || trooper.health < 10, 120);
+		Assert.Equal(10, trooper.health);
+		Assert.True(Count(AcidBall.classID) > 2);
 	}
 
 	// The cannon's moves act through its clips (Clips.ASCannon): after its delay it charges, and each time its

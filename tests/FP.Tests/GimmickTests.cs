@@ -241,6 +241,56 @@ public class GimmickTests
 		Assert.Equal(offset, player.position.x - platform.position.x, 1);
 	}
 
+	// A rider's weight speeds the pulley up (weightForce 3): it reaches the top of its arc (its pivot's x) in
+	// about 45 ticks rather than the 90 it takes at platformSpeed 1.
+	[Fact]
+	public void PulleyPlatformSpeedsUpUnderItsRider()
+	{
+		FPPlayer player = Playing();
+		PulleyPlatform pulley = Place<PulleyPlatform>(X, Y + 100, p =>
+		{
+			Terrain(p, 96, 16);
+			p.amplitudeX = 64;
+			p.amplitudeY = 32;
+			p.platformSpeed = 1;
+			p.pulleySpeed = 1;
+			p.weightForce = 3;
+		});
+		Game.Run(1);
+		player.position = pulley.position + new Vector2(0, 40);
+		Game.Until(() => pulley.position.x <= X, 60);
+		Assert.Equal(pulley.GetComponent<Collider2D>(), player.colliderGround);
+	}
+
+	// Standing still in a flat conveyor that pushes 2 a tick, the player is carried 60 in 30 ticks.
+	[Fact]
+	public void ConveyorCarriesThePlayerStandingInIt()
+	{
+		FPPlayer player = Playing();
+		Place<FPConveyor>(X, Ground, c =>
+		{
+			c.hbTouch = Build.Box(-300, 16, 300, 0);
+			c.pushSpeed = 2;
+		});
+		Game.Run(30);
+		Assert.Equal(X + 30 * 2, player.position.x, 0);
+	}
+
+	// An arm placed turned by 90 degrees swings 15 either way of straight up.
+	[Fact]
+	public void PendulumCannonArmSwingsAboutTheAngleItIsPlacedAt()
+	{
+		Playing();
+		ZLEnterprise arm = Place<ZLEnterprise>(X, Y + 300, e =>
+		{
+			e.transform.localRotation = Quaternion.Euler(0, 0, 90);
+			e.type = ZLEnterpriseType.PENDULUM;
+			e.rotationSpeed = 3;
+		});
+		Game.Run(30);
+		Assert.InRange(arm.angle, 75f, 105f);
+	}
+
 	[Fact]
 	public void PipeTunnelCarriesThePlayerRoundItsCurveAndShootsItOut()
 	{

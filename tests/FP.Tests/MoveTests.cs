@@ -371,8 +371,8 @@ public class MoveTests
 		Assert.Equal(3, Count<Spark>());
 	}
 
-	// J38: special held raises Milla's shield in front of her; letting go fires it (and a shield shot
-	// from the clip).
+	// J38: special held raises Milla's shield in front of her; letting go fires it, the one shot of the
+	// release (replaying the aim clip fires no other).
 	[Fact]
 	public void MillaShieldAndShot()
 	{
@@ -385,7 +385,7 @@ public class MoveTests
 		Game.Run(1);
 		Assert.Equal("State_Milla_ShieldRelease", State(player));
 		Game.Run(10);
-		Assert.Equal(2, Count<MillaShield>());
+		Assert.Equal(1, Count<MillaShield>());
 		Assert.True(shield.position.x > player.position.x + shield.holdDistance + 50);
 	}
 
@@ -462,7 +462,7 @@ public class MoveTests
 		foreach (ProjectileBasic shot in Object.FindObjectsOfType<ProjectileBasic>())
 		{
 			if (shot.explodeType == FPExplodeType.ICEWALL) walls++;
-			else if (shot.velocity.y > 15) rays++;
+			else if (shot.velocity.y > 0) rays++;
 		}
 		if (aim == KeyCode.UpArrow)
 		{
@@ -485,6 +485,19 @@ public class MoveTests
 		Game.Run(30, KeyCode.X);
 		Assert.True(Count<ProjectileBasic>() >= 1);
 		Assert.Equal("AttackStats_NeeraNeutral", player.attackStats.Method.Name);
+	}
+
+	// Attack from a held crouch, once the crouch clip has led into its loop, is her crouch attack, which
+	// shoots on while held.
+	[Fact]
+	public void NeeraAttacksFromAHeldCrouch()
+	{
+		FPPlayer player = Play(FPCharacterID.NEERA);
+		Game.Run(40, KeyCode.DownArrow);
+		Game.Run(1, KeyCode.DownArrow, KeyCode.X);
+		Assert.Equal("CrouchAttack", player.currentAnimation);
+		Game.Until(() => player.currentAnimation == "CrouchAttack_Loop", 60, KeyCode.DownArrow, KeyCode.X);
+		Game.Until(() => Count<ProjectileBasic>() > 0, 30, KeyCode.DownArrow, KeyCode.X);
 	}
 
 	[Fact]
