@@ -104,7 +104,6 @@ public class FPStage : MonoBehaviour {
 		pauseMenuObj = null;
 		pausedObjects.Clear();
 		FPMenu.menuInput.autoTimer = new float[4];
-		menuInputFrame = 0;
 		Application.targetFrameRate = FPSaveManager.targetFPS;
 		lastScreenWidth = Screen.width;
 		lastScreenHeight = Screen.height;

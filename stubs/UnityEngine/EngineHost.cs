@@ -22,7 +22,8 @@ namespace UnityEngine
 		static bool s_Compact;
 		internal static bool s_InFrame;
 
-		// Frames run since the start (or the last Reset); counts the frame in progress.
+		// Frames run since the start (a Reset does not turn it back, as Unity's never goes back); counts the
+		// frame in progress.
 		public static int frameCount { get; private set; }
 
 		// Exceptions thrown by messages and engine steps (logged, not rethrown, as in Unity).
@@ -75,7 +76,7 @@ namespace UnityEngine
 
 		// Destroys every object (prefabs and kept ones too) and clears the scene, Resources, Input, the
 		// PlayerPrefs cache (read again from the file on next use), Time, Screen, Cursor, Application's
-		// quit flag, the frame count and the exceptions, for a fresh test.
+		// quit flag and the exceptions, for a fresh test.
 		public static void Reset()
 		{
 			foreach (GameObject go in s_Objects.ToArray()) DestroyNow(go);
@@ -84,7 +85,6 @@ namespace UnityEngine
 			s_PendingDestroy.Clear();
 			s_Compact = false;
 			s_InFrame = false;
-			frameCount = 0;
 			exceptions.Clear();
 			SceneManager.ResetState();
 			Resources.ResetState();
