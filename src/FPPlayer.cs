@@ -656,9 +656,11 @@ public partial class FPPlayer : FPBase360 {
         if (!FPStage.checkpointEnabled)
         {
          
-            // Only a fresh start records the spawn as the checkpoint, so a restart keeps the saved
-            // checkpoint.
+            // Only a fresh start records the spawn, with what the player holds there, as the checkpoint, so a
+            // restart keeps the saved checkpoint.
             FPStage.checkpointPos = position;
+            FPStage.checkpointTotalCrystals = totalCrystals;
+            FPStage.checkpointCores = cores;
 
         }
 

@@ -304,6 +304,29 @@ public class StageFlowTests : IDisposable
 		Assert.Equal(30, player.totalCrystals);
 	}
 
+	// A knockout before any checkpoint restarts at the spawn, which then stands as the checkpoint: returning there
+	// brings back what the player held at the spawn, not the totals an earlier run's checkpoint left.
+	[Fact]
+	public void ReturnToCheckpointAfterAnEarlyKnockoutBringsBackTheSpawnsTotals()
+	{
+		FPStage.checkpointTotalCrystals = 13;
+		FPStage.checkpointCores = 1;
+		FPPlayer player = Playing();
+		player.totalCrystals = 30;
+		player.health = 0;
+		player.healthDamage = 1;
+		Game.Until(() => Game.Player != null && Game.Player != player, 600);
+		player = Game.Player;
+		Game.Until(() => FPStage.timeEnabled);
+
+		Choose(KeyCode.DownArrow);
+		Game.Press(KeyCode.Z);
+		player = Reloaded(player);
+		Assert.Equal(160, player.position.x, 0);
+		Assert.Equal(0, player.cores);
+		Assert.Equal(0, player.totalCrystals);
+	}
+
 	[Fact]
 	public void RestartStartsTheStageOverFromTheBeginning()
 	{
