@@ -112,8 +112,8 @@ public class ASCannonLaser : FPBaseObject
 				fpPlayer.healthDamage += 2;
 				// Both knockback parts scale with velocity.x. A straight up or down shot has
 				// velocity.x near 0 and gives almost no knockback.
-				fpPlayer.hurtKnockbackX = Mathf.Cos(Mathf.Deg2Rad * angle) * velocity.x * .4f;
-				fpPlayer.hurtKnockbackY = Mathf.Sin(Mathf.Deg2Rad * angle) * velocity.x * .4f;
+				fpPlayer.hurtKnockbackX = Mathf.Cos(Mathf.Deg2Rad * angle) * Mathf.Abs(velocity.x) * .4f;
+				fpPlayer.hurtKnockbackY = Mathf.Sin(Mathf.Deg2Rad * angle) * Mathf.Abs(velocity.x) * .4f;
 				FPStage.CreateStageObject(HitSpark.classID, (fpPlayer.position.x + position.x) / 2 + UnityEngine.Random.Range(-20f, 20f), (fpPlayer.position.y + position.y) / 2 + UnityEngine.Random.Range(-20f, 20f));
 			}
 		}

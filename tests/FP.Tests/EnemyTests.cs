@@ -188,6 +188,19 @@ public class EnemyTests
 		while (FPStage.ForEach(ASCannonLaser.classID, ref laser)) Assert.True(laser.velocity.x < 0);
 	}
 
+	// A laser the cannon fires left (angle 180) knocks the player on along the shot, away from the cannon.
+	[Fact]
+	public void CannonLaserKnocksThePlayerAlongTheShot()
+	{
+		FPPlayer player = Playing();
+		ASCannonLaser laser = (ASCannonLaser)FPStage.CreateStageObject(ASCannonLaser.classID, player.position.x + 60, player.position.y);
+		laser.angle = 180;
+		laser.velocity = new Vector2(-laser.speed, 0);
+		Game.Until(() => player.health < player.healthMax, 30);
+		Assert.Equal("State_Hurt", player.state.Method.Name);
+		Assert.True(player.velocity.x < 0);
+	}
+
 	// ---- Stage bosses (J74) ----
 
 	// The Herald sleeps until the player comes within 400; then its HUD moves in, it drops in and lands
