@@ -45,6 +45,7 @@ public class BubblorbiterOrb : FPBaseObject {
 	public override void ObjectCreated () {
 		activationMode = FPActivationMode.ALWAYS_ACTIVE;
 		collision = false;
+		decay = 0;
 		state = State_Default;
 	}
 
@@ -87,6 +88,7 @@ public class BubblorbiterOrb : FPBaseObject {
 					p.hurtKnockbackX = velocity.x * 0.6f;
 					CreateExplosion();
 					FPAudio.PlaySfx(sfxExplode[Random.Range(0, sfxExplode.Length)]);
+					return;
 				}
 			}
 		}
@@ -94,6 +96,7 @@ public class BubblorbiterOrb : FPBaseObject {
 		if(collision) {
 			CreateExplosion();
 			FPAudio.PlaySfx(sfxExplode[Random.Range(0, sfxExplode.Length)]);
+			return;
 		}
 
 		// ignoreTerrain lets it pass through walls; otherwise it pops within a 12-unit radius of
