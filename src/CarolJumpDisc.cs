@@ -102,15 +102,13 @@ public class CarolJumpDisc : FPBase360
 			while (FPStage.ForEach(PlayerBoss.classID, ref _tempObj))
 			{
 				PlayerBoss _tempObject = (PlayerBoss)_tempObj;
-				// This compares parentObject, not parentBoss, so on the boss branch the match
-				// depends on parentObject holding that same boss.
-				if (parentObject == _tempObject) 
+				if (parentBoss == _tempObject) 
 				{
 					if (_tempObject.state == _tempObject.State_Hurt) 
 					{
 						parentHasWarped = false;
 					}
-					distanceFromParent = Mathf.Sqrt (Mathf.Pow ((parentObject.position.x + parentObject.velocity.x + parentObject.groundVel) - position.x, 2) + Mathf.Pow ((parentObject.position.y + parentObject.velocity.y) - position.y, 2));
+					distanceFromParent = Mathf.Sqrt (Mathf.Pow ((parentBoss.position.x + parentBoss.velocity.x + parentBoss.groundVel) - position.x, 2) + Mathf.Pow ((parentBoss.position.y + parentBoss.velocity.y) - position.y, 2));
 					if (Mathf.Abs (distanceFromParent) > 360f && state != State_Return) {
 						startPoint = new Vector2 (position.x, position.y);
 						genericTimer = 0;
@@ -286,8 +284,8 @@ public class CarolJumpDisc : FPBase360
 			}
 		}
 		// The disc is removed on hitting terrain, on reaching the thrower (timer 1), or when
-		// parentObject is null; that last case includes every disc thrown by a boss.
-		if ((FPCollision.CheckTerrainCircle (this, halfWidth)) || genericTimer >= 1 || parentObject == null) 
+		// it has neither a parentObject nor a parentBoss.
+		if ((FPCollision.CheckTerrainCircle (this, halfWidth)) || genericTimer >= 1 || (parentObject == null && parentBoss == null)) 
 		{
 			parentObject = null;
 			parentBoss = null;

@@ -128,6 +128,21 @@ public class BossTests
 		Assert.Equal(new[] { 5, 5, 5, 4 }, petals.Select(p => p.digitValue));
 	}
 
+	// A jump disc thrown by the boss hangs, then flies back to the boss and bursts there.
+	[Fact]
+	public void JumpDiscThrownByTheBossFliesBackToIt()
+	{
+		Game.Start(Scenes.Stage);
+		PlayerBossNeera boss = Boss(560);
+		Game.Until(() => FPStage.timeEnabled);
+		CarolJumpDisc disc = (CarolJumpDisc)FPStage.CreateStageObject(CarolJumpDisc.classID, boss.position.x - 100, boss.position.y + 64);
+		disc.parentBoss = boss;
+		disc.faction = boss.faction;
+		Game.Until(() => disc.state == disc.State_Return, 90);
+		Game.Until(() => !disc.gameObject.activeSelf, 60);
+		Assert.True(Vector2.Distance(disc.position, boss.position) < 24);
+	}
+
 	[Fact]
 	public void BossIsKnockedOutWhenAHitTakesItsHealthToZero()
 	{
