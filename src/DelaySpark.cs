@@ -60,7 +60,7 @@ public class DelaySpark : FPBaseObject
 			launchTimer += FPStage.deltaTime;
 			// Roughly one bullet fires for every 6 units of time, on frames where the timer modulo
 			// 6 falls below 1. Very small deltaTime steps can fire more than one in a window.
-			if (Mathf.Repeat (launchTimer, 6) < 1f) 
+			if (Mathf.Repeat (launchTimer, 6) < 1f && launchCount < 9) 
 			{
 				ProjectileBasic bullet = (ProjectileBasic)FPStage.CreateStageObject (ProjectileBasic.classID, position.x, position.y);
 				bullet.animatorController = childAnimator;
