@@ -200,7 +200,7 @@ public class DrakeFly : FPBaseEnemy
                     body[i].velocity.y = velocity.y * 0.5f + UnityEngine.Random.Range(-2f, 2f);
                 }
                 // This gives the falling head a downward kick before State_Death applies its
-                // upward-accumulating gravity.
+                // downward-accumulating gravity.
                 velocity.y -= 3;
                 FPAudio.PlaySfx(sfxKO);
                 state = State_Death;
@@ -376,9 +376,9 @@ public class DrakeFly : FPBaseEnemy
 
     private void State_Death()
     {
-        // Positive y here counts as gravity, since the death arc speeds up along +y and the object
+        // Negative y here counts as gravity, since the death arc speeds up along -y and the object
         // is removed once y passes 100.
-        velocity.y += 0.2f * FPStage.deltaTime;
+        velocity.y -= 0.2f * FPStage.deltaTime;
 
         position.x += velocity.x * FPStage.deltaTime;
         position.y += velocity.y * FPStage.deltaTime;

@@ -201,6 +201,29 @@ public class EnemyTests
 		Assert.True(player.velocity.x < 0);
 	}
 
+	// A drake fly knocked out in the air falls to the ground, where it bursts and leaves a core.
+	[Fact]
+	public void DrakeFlyKnockedOutFallsAndLeavesACore()
+	{
+		FPPlayer player = Playing();
+		GameObject go = Build.Object("DrakeFly", player.position.x + 30, player.position.y);
+		DrakeFly drake = Build.Sprite<DrakeFly>(go);
+		drake.faction = "Enemy";
+		drake.health = 1;
+		drake.hbWeakpoint = Build.Box(-16, 16, 16, -16);
+		drake.body = new FPChildSprite[0];
+		drake.projectileAnimator = Build.Controller("DrakeFlyShot");
+		drake.sfxKO = Build.Clip("KO");
+		drake.sfxExplode = Build.Clip("Explode");
+		drake.debrisSprites = Build.BlankSprites(4);
+		Build.Done(go);
+		Game.Run(1, KeyCode.RightArrow);
+		Game.Until(() => drake.health <= 0, 30, KeyCode.X);
+		Game.Until(() => !drake.gameObject.activeSelf, 120);
+		Assert.Equal(1, Count(ItemCore.classID));
+		Assert.Equal(1, Count(Explosion.classID));
+	}
+
 	// ---- Stage bosses (J74) ----
 
 	// The Herald sleeps until the player comes within 400; then its HUD moves in, it drops in and lands
