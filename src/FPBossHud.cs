@@ -196,7 +196,7 @@ public class FPBossHud : MonoBehaviour
 			}
 
 			// Calculate # of petal pts for each digit
-			float petalDigitToPtsRatio = petalMaxPts / (hudLifePetals[i].digitFrames.Length - 1);
+			float petalDigitToPtsRatio = petalMaxPts / (float)(hudLifePetals[i].digitFrames.Length - 1);
 			// Set petal to digit value
 			hudLifePetals[i].SetDigitValue( (int)(numPetalPts / petalDigitToPtsRatio));
 			
