@@ -601,7 +601,7 @@ public class FPCamera : MonoBehaviour
             {
                 xChange = Mathf.Min(targetPlayer.velocity.x, targetPlayer.groundVel, 0);
             }
-            xBoundaryL = Mathf.Max(xBoundaryL - (20 + xChange) * FPStage.deltaTime, newXboundaryL);
+            xBoundaryL = Mathf.Max(xBoundaryL - (20 - xChange) * FPStage.deltaTime, newXboundaryL);
         }
         xChange = 0;
         if (xBoundaryR > newXboundaryR)
@@ -640,7 +640,7 @@ public class FPCamera : MonoBehaviour
             {
                 xChange = Mathf.Min(targetPlayer.velocity.y, 0);
             }
-            yBoundaryB = Mathf.Max(yBoundaryB - (20 + xChange) * FPStage.deltaTime, newYboundaryB);
+            yBoundaryB = Mathf.Max(yBoundaryB - (20 - xChange) * FPStage.deltaTime, newYboundaryB);
         }
     }
 }

@@ -285,6 +285,32 @@ public class HudCameraTests : IDisposable
 		Game.Until(() => Camera.left == 0, 120);
 	}
 
+	// Falling out of a zone's bottom at full speed (24): the view's bottom follows the player down.
+	[Fact]
+	public void FallingOutOfACameraZoneWidensTheViewDownAfterThePlayer()
+	{
+		FPPlayer player = Playing();
+		GameObject go = Build.Object("Camera Zone", 600, -100);
+		FPCameraHotspot zone = go.AddComponent<FPCameraHotspot>();
+		zone.range = new Vector2(300, 100);
+		zone.bottom = true;
+		Build.Done(go);
+		for (int i = 0; i < 60; i++)
+		{
+			player.position = new Vector2(600, -100);
+			player.velocity = Vector2.zero;
+			Game.Run(1);
+		}
+		Assert.InRange(Camera.bottom, -205, -195);
+
+		player.position = new Vector2(600, -210);
+		player.onGround = false;
+		player.state = player.State_InAir;
+		player.velocity = new Vector2(0, -24);
+		Game.Run(6);
+		Assert.InRange(player.position.y, Camera.bottom, Camera.top);
+	}
+
 	// The view keeps a width of 640 up to 16:9 screens, and a height of 360 on wider ones.
 	[Theory]
 	[InlineData(1280, 720, 180)]
