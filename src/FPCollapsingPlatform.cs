@@ -84,7 +84,7 @@ public class FPCollapsingPlatform : FPBaseObject
                 segments[i].transform.localPosition += new Vector3(0, segmentSpeed[i] * FPStage.deltaTime);
                 // Segments below -segmentFallDistance local are hidden. They keep moving while
                 // hidden, until a respawn.
-                if (segments[i].transform.localPosition.y < -segmentFallDistance)
+                if (segments[i].activeSelf && segments[i].transform.localPosition.y < -segmentFallDistance)
                 {
                     FPStage.CreateStageObject(SmokeBlast.classID, segments[i].transform.position.x, segments[i].transform.position.y);
                     segments[i].SetActive(false);
