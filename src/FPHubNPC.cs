@@ -369,7 +369,7 @@ public class FPHubNPC : FPBase360
 
 			// Only the camera's target player gets the prompt, and only when standing within 100 x
 			// 40 units and when this is the nearest NPC, so overlapping NPCs show a single prompt.
-			if (FPCamera.stageCamera.targetPlayer == playrr &&
+			if (canTalk && FPCamera.stageCamera.targetPlayer == playrr &&
 				position.x > playrr.position.x - 100 && position.x < playrr.position.x + 100 &&
 				position.y > playrr.position.y - 40 && position.y < playrr.position.y + 40 &&
 				playrr.onGround && playrr.state != playrr.State_Ball && FindNearestNPC(playrr, 1000) == this)

@@ -70,6 +70,7 @@ public class NpcAudioTests
 		npc.halfHeight = 24;
 		npc.NPCName = name;
 		npc.NPCType = NPCType.AVERAGE;
+		npc.canTalk = true;
 		FPHubNPC.NPCDialog dialog = new FPHubNPC.NPCDialog();
 		dialog.text = lines;
 		dialog.sound = new AudioClip[lines.Length];
@@ -132,16 +133,19 @@ public class NpcAudioTests
 		Assert.Equal("State_Ground", player.state.Method.Name);
 	}
 
-	// Further than 100 away, or off the ground, there is no prompt and up opens nothing.
+	// Further than 100 away, off the ground, or beside an NPC whose talking is off, there is no prompt
+	// and up opens nothing.
 	[Theory]
-	[InlineData(320, false)]
-	[InlineData(200, true)]
-	public void NoTalkWhenFarOrInTheAir(float x, bool jumping)
+	[InlineData(320, false, true)]
+	[InlineData(200, true, true)]
+	[InlineData(200, false, false)]
+	public void NoTalkWhenFarOrInTheAirOrTalkingIsOff(float x, bool jumping, bool canTalk)
 	{
 		FPPlayer player = Playing();
 		NPCController controller = Controller();
 		FPHubNPC npc = Npc("Mayor", x, "Hello.");
 		npc.NPCTalking = false;
+		npc.canTalk = canTalk;
 		Game.Run(1);
 		if (jumping) Game.Press(KeyCode.Z, 2);
 		Game.Run(2, KeyCode.UpArrow);
