@@ -191,6 +191,8 @@ public class FPLadderTrigger : FPBaseObject
                             player.onGround = false;
                             player.SetPlayerAnimation("ClimbingDown", 0f, 0f);
                             player.state = player.State_LadderClimb;
+                            player.targetGimmick = this;
+                            player.allowLadderXMovement = allowXMovement;
 
                             if (FPCamera.stageCamera.targetPlayer == player)
                             {

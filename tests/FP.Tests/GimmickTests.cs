@@ -110,6 +110,25 @@ public class GimmickTests
 		Assert.True(player.position.y < -424f - 30, "at " + player.position.y);
 	}
 
+	// Climbing down onto a free-movement ladder from its top lets the player move sideways on it.
+	[Fact]
+	public void ClimbingDownOntoAFreeLadderFromItsTopLetsThePlayerMoveSideways()
+	{
+		// The stage's one-way platform (x 1050 to 1350, top -424) is the floor above this ladder.
+		FPPlayer player = Playing();
+		player.position = new Vector2(1100, -424 + player.halfHeight);
+		Place<FPLadderTrigger>(1100, Ground, l =>
+		{
+			l.ladderDimensions = Build.Box(-16, 176, 16, 0);
+			l.allowXMovement = true;
+		});
+		Game.Run(10);
+		Game.Run(20, KeyCode.DownArrow);
+		InState(player.State_LadderClimb, player);
+		Game.Run(10, KeyCode.RightArrow);
+		Assert.Equal(1116f, player.position.x);
+	}
+
 	[Fact]
 	public void JumpingOntoABarHangsFromItAndJumpLetsGo()
 	{
