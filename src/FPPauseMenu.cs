@@ -150,7 +150,7 @@ public class FPPauseMenu : MonoBehaviour
 
 			if (targetPlayer.potions[i] > 0)
 			{
-				for (int x = 0; x < targetPlayer.potions[i]; x++)
+				for (int x = 0; x < targetPlayer.potions[i] && slot <= 9; x++)
 				{
 					if (slot == 0)
 					{

@@ -261,6 +261,21 @@ public class StageFlowTests : IDisposable
 		Assert.Equal(emptyBottles ? menu.spriteTop[0] : null, shown[9]);
 	}
 
+	// More than ten potions fill the bottle's ten slots; the rest are not drawn.
+	[Fact]
+	public void PauseMenuFillsTheBottleWhenMoreThanTenPotionsAreCarried()
+	{
+		FPSaveManager.activePotions[1] = 8;
+		FPSaveManager.activePotions[3] = 5;
+		Playing();
+		Game.Press(KeyCode.Return, 5);
+		FPPauseMenu menu = Game.Find<FPPauseMenu>();
+		Sprite[] shown = menu.potionSlot.Select(slot => slot.sprite).ToArray();
+		Assert.Equal(menu.spriteBottom[2], shown[0]);
+		Assert.Equal(menu.spriteMiddle[4], shown[8]);
+		Assert.Equal(menu.spriteTop[4], shown[9]);
+	}
+
 	// Return to checkpoint is locked without a checkpoint, and while knocked out.
 	[Theory]
 	[InlineData(false, false)]
