@@ -324,8 +324,9 @@ public partial class FPPlayer : FPBase360
          {
             this.velocity.y = 0f;
             this.SetPlayerAnimation("Jumping", 0.5f, 0.5f);
-            // State_InAir is called directly so the drop starts this frame. The state itself is
-            // not reassigned here.
+            // The state switches to State_InAir, which is also called directly so the drop starts
+            // this frame.
+            this.state = new FPObjectState(this.State_InAir);
             this.State_InAir();
             this.targetGimmick = null;
             // barTimer is set to 10 so the player can't grab the same or another gimmick again

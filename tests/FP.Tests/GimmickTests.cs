@@ -110,6 +110,23 @@ public class GimmickTests
 		Assert.True(player.position.y < -424f - 30, "at " + player.position.y);
 	}
 
+	// Down with jump on a ladder lets go: the player drops in the air state (Milla has no air move on jump to
+	// change the state).
+	[Fact]
+	public void DownAndJumpOnALadderLetsGo()
+	{
+		Game.Start(Scenes.Stage, FPCharacterID.MILLA);
+		Game.Until(() => FPStage.timeEnabled);
+		FPPlayer player = Game.Player;
+		Place<FPLadderTrigger>(X + 8, Ground, l => l.ladderDimensions = Build.Box(-16, 300, 16, 0));
+		Game.Run(20, KeyCode.UpArrow);
+		InState(player.State_LadderClimb, player);
+		Game.Run(1, KeyCode.DownArrow, KeyCode.Z);
+		InState(player.State_InAir, player);
+		Game.Until(() => player.onGround, 60);
+		Assert.Equal(Y, player.position.y, 1);
+	}
+
 	// Climbing down onto a free-movement ladder from its top lets the player move sideways on it.
 	[Fact]
 	public void ClimbingDownOntoAFreeLadderFromItsTopLetsThePlayerMoveSideways()
