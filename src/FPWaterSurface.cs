@@ -111,6 +111,7 @@ public class FPWaterSurface : FPBaseObject
         // Each buffer cell is 8 world units wide. The visible window is 80 cells either side of
         // the camera centre, clamped so that index l-1 and l+1 stay in range.
         surfaceOffsetL = (xpos >> 3) - SURFACE_BUFFER_HALF;
+        if (surfaceOffsetL > bufferSize - SURFACE_BUFFER_SIZE) surfaceOffsetL = bufferSize - SURFACE_BUFFER_SIZE;
         if (surfaceOffsetL < 1) surfaceOffsetL = 1;
         
         surfaceOffsetR = surfaceOffsetL + SURFACE_BUFFER_SIZE;

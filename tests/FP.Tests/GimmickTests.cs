@@ -406,6 +406,23 @@ public class GimmickTests
 		Assert.Equal(breaks ? 4 : 0, UnityEngine.Object.FindObjectsOfType<Debris>().Length);
 	}
 
+	// A water surface whose buffer covers the stage (3264 / 8 cells) runs with the view at the stage's right end.
+	[Fact]
+	public void WaterSurfaceSizedToTheStageRunsAtItsRightEnd()
+	{
+		FPPlayer player = Playing();
+		FPWaterSurface water = Place<FPWaterSurface>(X, Ground - 200, w =>
+		{
+			w.gameObject.AddComponent<MeshFilter>();
+			w.bufferSize = 3264 / 8;
+			w.sfxSplash = Build.Clip("Splash");
+		});
+		player.position = new Vector2(3100, -408);
+		Game.Run(30);
+		Assert.Equal(3264, FPCamera.stageCamera.right);
+		Assert.Equal(2944, water.transform.position.x);
+	}
+
 	[Fact]
 	public void ObjectSpawnerReleasesOneWaitingObjectEachDelay()
 	{
