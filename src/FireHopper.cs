@@ -252,6 +252,10 @@ public class FireHopper : FPBase360Enemy
                 // Their slots are then nulled, so later loops skip them.
                 for (int i = 0; i < torch.Length; i++)
                 {
+                    if (torch[i] == null)
+                    {
+                        continue;
+                    }
                     torch[i].detachFromParent = true;
                     torch[i].parentObject = null;
                     torch[i].velocity.x = Mathf.Cos((juggleTimer[i] + 90) * Mathf.Deg2Rad) * torchJuggleWidth * scale.x * 0.05f;
@@ -283,6 +287,10 @@ public class FireHopper : FPBase360Enemy
                 health = 1;
                 for (int i = 0; i < torch.Length; i++)
                 {
+                    if (torch[i] == null)
+                    {
+                        continue;
+                    }
                     torch[i].detachFromParent = true;
                     torch[i].parentObject = null;
                     torch[i].velocity.x = Mathf.Cos((juggleTimer[i] + 90) * Mathf.Deg2Rad) * torchJuggleWidth * scale.x * 0.05f;

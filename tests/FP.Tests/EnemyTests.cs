@@ -88,6 +88,17 @@ public class EnemyTests
 		Assert.True(enemy.health <= 0);
 	}
 
+	static void AttackUntilDefeated(FPPlayer player, FPBaseEnemy enemy, float dy)
+	{
+		for (int i = 0; i < 20 && enemy.health > 0; i++)
+		{
+			player.position = new Vector2(enemy.position.x - 30, enemy.position.y + dy);
+			Game.Run(1, KeyCode.RightArrow);
+			Game.Press(KeyCode.X, 12);
+		}
+		Assert.True(enemy.health <= 0);
+	}
+
 	static AudioSource Music()
 	{
 		return GameObject.Find("Stage Audio").GetComponentsInChildren<AudioSource>()[0];
@@ -164,6 +175,49 @@ public class EnemyTests
 		Game.Until(() => trooper.state?.Method.Name == "State_Land" || trooper.health < 10, 120);
 		Assert.Equal(10, trooper.health);
 		Assert.True(Count(AcidBall.classID) > 2);
+	}
+
+	// A freeze shot of the player's side, dropped on the enemy as Neera's freeze would reach it.
+	static void Freeze(FPPlayer player, FPBaseObject enemy)
+	{
+		NeeraFreeze freeze = (NeeraFreeze)FPStage.CreateStageObject(NeeraFreeze.classID, enemy.position.x, enemy.position.y);
+		freeze.faction = player.faction;
+		Game.Run(2);
+	}
+
+	// A torch-juggling fire hopper frozen (it drops its torches) and then knocked out: the knockout runs its
+	// death and the hopper bursts where it lands.
+	[Fact]
+	public void AFrozenFireHopperCanStillBeKnockedOut()
+	{
+		FPPlayer player = Playing();
+		GameObject go = Build.Object("FireHopper", 600, StageScene.LowGround + 24);
+		FireHopper hopper = Build.Sprite<FireHopper>(go);
+		hopper.faction = "Enemy";
+		hopper.health = 3;
+		hopper.halfWidth = 16;
+		hopper.halfHeight = 24;
+		hopper.hbWeakpoint = Build.Box(-16, 24, 16, -24);
+		hopper.hbGround = Build.Box(-16, -16, 16, -24);
+		hopper.torch = new FPChildSprite[3];
+		for (int i = 0; i < 3; i++)
+		{
+			GameObject torch = Build.Object("Torch");
+			torch.AddComponent<SpriteRenderer>().sprite = Build.BlankSprite();
+			hopper.torch[i] = Build.Prefab(torch.AddComponent<FPChildSprite>());
+		}
+		hopper.debrisSprites = Build.BlankSprites(4);
+		Build.Done(go);
+		Game.Run(2);
+
+		Freeze(player, hopper);
+		Assert.Equal("State_Frozen", hopper.state.Method.Name);
+		Game.Run(20);
+		Freeze(player, hopper);
+		Game.Run(20);
+		AttackUntilDefeated(player, hopper, 0);
+		Assert.Equal("State_Death", hopper.state.Method.Name);
+		Game.Until(() => !hopper.gameObject.activeSelf, 120);
 	}
 
 	// The cannon's moves act through its clips (Clips.ASCannon): after its delay it charges, and each time its
