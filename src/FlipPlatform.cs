@@ -71,9 +71,9 @@ public class FlipPlatform : FPBaseObject
 							targetAngle = 0;
 						}
 					}
-					// The speed sign alternates on every flip so that rotation heads toward the
+					// The speed sign is set on every flip so that rotation heads toward the
 					// new targetAngle.
-					rotationSpeed = -rotationSpeed;
+					rotationSpeed = targetAngle > angle ? Mathf.Abs(rotationSpeed) : -Mathf.Abs(rotationSpeed);
 					tag = "Terrain None";
 					FPAudio.PlaySfx(sfxRotate);
 				}

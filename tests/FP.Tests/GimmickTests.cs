@@ -255,6 +255,31 @@ public class GimmickTests
 		Assert.True(player.position.x < X, "at " + player.position.x);
 	}
 
+	// A flip platform facing right turns over (0 to 180) once its rider steps off, and back over to 360 when the
+	// next rider steps off.
+	[Fact]
+	public void AFlipPlatformFacingRightTurnsOverAndBackAgain()
+	{
+		FPPlayer player = Playing();
+		FlipPlatform platform = Place<FlipPlatform>(X + 200, Y + 60, p =>
+		{
+			Terrain(p, 96, 16, "Terrain Platform");
+			p.direction = FPDirection.FACING_RIGHT;
+			p.inactiveSprite = Build.BlankSprite(96, 16);
+			p.activeSprite = Build.BlankSprite(96, 16);
+		});
+		Game.Run(1);
+		foreach (float angle in new[] { 180f, 360f })
+		{
+			player.position = platform.position + new Vector2(0, 60);
+			Game.Until(() => player.colliderGround == platform.GetComponent<Collider2D>(), 60);
+			player.position = new Vector2(X, Y);
+			Game.Run(90);
+			Assert.Equal(angle, platform.angle);
+			Assert.Equal("Terrain Platform", platform.tag);
+		}
+	}
+
 	[Fact]
 	public void MovingPlatformCarriesItsRider()
 	{
