@@ -340,7 +340,7 @@ public class FlyingSaucer : FPBaseEnemy
 			genericTimer = 999;
 		}
 
-		if (genericTimer < 50)
+		if (genericTimer < 50 && chargeEffect.activeSelf)
 		{
 			shootTimer += FPStage.deltaTime;
 		}
@@ -372,8 +372,8 @@ public class FlyingSaucer : FPBaseEnemy
 			proj.faction = faction;
 			
 			FPAudio.PlaySfx (sfxShoot);
-			// Resetting to 24 rather than 0 keeps shootTimer past 30 on later frames, but
-			// genericTimer has already stopped it from advancing.
+			// Resetting to 24 rather than 0 keeps shootTimer below 30 on later frames, and
+			// the hidden charge effect stops it from advancing.
 			shootTimer = 24;
 			chargeEffect.SetActive(false);
 		}
