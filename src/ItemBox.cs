@@ -614,6 +614,8 @@ public class ItemBox : FPBaseObject
 			
 			FPPlayer p = (FPPlayer)targetObject;
 			
+			if (p == null) { return; }
+			
 			// Adds 2 shield points, capped at the player's maximum health.
 			p.shieldHealth = Mathf.Min(p.shieldHealth + 2, (int)p.healthMax);
 			
@@ -804,6 +806,8 @@ public class ItemBox : FPBaseObject
 	private void Action_Invincibility()
 	{
 		FPPlayer p = (FPPlayer)targetObject;
+		
+		if (p == null) { return; }
 		
 		// Uses Max so an existing longer invincibility is not cut short.
 		p.invincibilityTime = Mathf.Max(p.invincibilityTime, 1200);

@@ -235,6 +235,23 @@ public class ItemTests
 		Assert.Equal(2, Count(InvincibilityStar.classID));
 	}
 
+	// A box broken by a plain explosion has no player to give its shield or invincibility to: it opens
+	// and is spent all the same, and the player gets nothing.
+	[Theory]
+	[InlineData(FPItemBoxTypes.BOX_EARTHSHIELD)]
+	[InlineData(FPItemBoxTypes.BOX_INVINCIBILITY)]
+	public void ABoxBrokenByAnExplosionIsSpentWithoutAPlayer(FPItemBoxTypes type)
+	{
+		FPPlayer player = Playing();
+		ItemBox box = Box(type);
+		Game.Run(2);
+		FPStage.CreateStageObject(Explosion.classID, box.position.x, box.position.y);
+		Game.Run(60);
+		Assert.Equal(FPActivationMode.ALWAYS_ACTIVE, box.activationMode);
+		Assert.Equal(0, player.shieldHealth);
+		Assert.True(player.invincibilityTime <= 0, "invincible for " + player.invincibilityTime);
+	}
+
 	// A bomb box arms when touched and blows up a second later, leaving three crystals.
 	[Fact]
 	public void TouchingABombBoxSetsItOff()
