@@ -164,7 +164,7 @@ public class ItemGoalLine : FPBaseObject
                         // The gap grows by openSpeed times elapsed time; blocks above it burst
                         // upward, blocks below it burst downward, each as two fragments flying
                         // left and right.
-                        if (blocks[i].transform.localPosition.y > targetY - genericTimer * openSpeed)
+                        if (blocks[i].transform.position.y >= targetY && blocks[i].transform.position.y < targetY + genericTimer * openSpeed)
                         {
                             blocks[i].sprite = null;
                             Glass tempFragment = (Glass)FPStage.CreateStageObject(Glass.classID, blocks[i].transform.position.x, blocks[i].transform.position.y);
@@ -179,7 +179,7 @@ public class ItemGoalLine : FPBaseObject
                             tempFragment.gravityStrength = -0.2f;
                             tempFragment.debrisSprite = debrisSprite;
                         }
-                        else if (blocks[i].transform.localPosition.y < targetY + genericTimer * openSpeed)
+                        else if (blocks[i].transform.position.y < targetY && blocks[i].transform.position.y > targetY - genericTimer * openSpeed)
                         {
                             blocks[i].sprite = null;
                             Glass tempFragment = (Glass)FPStage.CreateStageObject(Glass.classID, blocks[i].transform.position.x, blocks[i].transform.position.y);
