@@ -150,7 +150,7 @@ public class Macer : FPBaseEnemy
 			}
 			// Destroys the swinging ball; the call must come after the chain is detached, and
 			// later frames must not touch spikeballSprite.
-			Action_DetachSpikeball();
+			if (spikeballSprite != null) Action_DetachSpikeball();
 		}
 		if (ret == 4)
 		{
@@ -164,7 +164,7 @@ public class Macer : FPBaseEnemy
 				i.detachFromParent = true;
 				i.parentObject = null;
 			}
-			Action_DetachSpikeball();
+			if (spikeballSprite != null) Action_DetachSpikeball();
 		}
 	}
 

@@ -220,6 +220,42 @@ public class EnemyTests
 		Game.Until(() => !hopper.gameObject.activeSelf, 120);
 	}
 
+	// A mace swinger frozen (its ball flies off) and then knocked out: the knockout runs its death and it
+	// bursts into debris.
+	[Fact]
+	public void AFrozenMacerCanStillBeKnockedOut()
+	{
+		FPPlayer player = Playing();
+		GameObject go = Build.Object("Macer", 600, StageScene.LowGround + 32);
+		Macer macer = Build.Sprite<Macer>(go);
+		macer.faction = "Enemy";
+		macer.health = 3;
+		macer.hbWeakpoint = Build.Box(-16, 32, 16, -32);
+		macer.chainSprites = new FPChildSprite[3];
+		for (int i = 0; i < 3; i++)
+		{
+			GameObject link = Build.Object("Chain");
+			link.AddComponent<SpriteRenderer>().sprite = Build.BlankSprite(4, 4);
+			macer.chainSprites[i] = Build.Prefab(link.AddComponent<FPChildSprite>());
+		}
+		GameObject ball = Build.Object("Spike Ball");
+		ball.AddComponent<SpriteRenderer>().sprite = Build.BlankSprite();
+		macer.spikeballSprite = Build.Prefab(ball.AddComponent<MacerBall>());
+		macer.spikeballSprite.hbBlock = Build.Box(-16, 16, 16, -16);
+		macer.debrisSprites = Build.BlankSprites(4);
+		Build.Done(go);
+		Game.Run(2);
+
+		Freeze(player, macer);
+		Assert.Equal("State_Frozen", macer.state.Method.Name);
+		Game.Run(20);
+		Freeze(player, macer);
+		Game.Run(20);
+		AttackUntilDefeated(player, macer, 0);
+		Assert.Equal("State_Death", macer.state.Method.Name);
+		Game.Until(() => !macer.gameObject.activeSelf, 120);
+	}
+
 	// The cannon's moves act through its clips (Clips.ASCannon): after its delay it charges, and each time its
 	// fire clip plays the clip's event shoots a laser along the cannon's aim; a burst of two replays it once.
 	[Fact]
