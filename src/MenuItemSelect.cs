@@ -166,7 +166,7 @@ public class MenuItemSelect : MonoBehaviour
 
 			if (activePotions[i] > 0)
 			{
-				for (int j = 0; j < activePotions[i]; j++)
+				for (int j = 0; j < activePotions[i] && slot < 10; j++)
 				{
 					if (slot == 0)
 					{

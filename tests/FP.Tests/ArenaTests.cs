@@ -16,6 +16,7 @@ public class ArenaTests : IDisposable
 		FPSaveManager.challengeRecord = new int[99];
 		FPSaveManager.collectedPowerups = new bool[50];
 		FPSaveManager.currentArenaChallenge = 0;
+		FPSaveManager.activePotions = new int[8];
 	}
 
 	static string[] Texts()
@@ -169,6 +170,21 @@ public class ArenaTests : IDisposable
 		Assert.Equal("Select this to leave the slot empty.", menu.ItemDescription.textMesh.text);
 		Keys(KeyCode.LeftArrow);
 		Assert.Equal(FPSaveManager.GetItemName(FPPowerup.SPEED_UP), menu.ItemName.textMesh.text);
+	}
+
+	// More potions than the bottle's ten cells: the viewer fills the ten cells, bottom to top, and works as usual.
+	[Fact]
+	public void ItemViewerFillsTheBottleWhenMorePotionsThanCellsAreHeld()
+	{
+		Game.Start("ArenaMenu");
+		FPSaveManager.activePotions[3] = 11;
+		Game.Run(30);
+		Keys(KeyCode.RightArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.Return);
+		MenuItemSelect menu = Game.Find<MenuItemSelect>();
+		Assert.Same(menu.spriteBottom[4], menu.potionSlot[0].sprite);
+		Assert.Same(menu.spriteMiddle[4], menu.potionSlot[8].sprite);
+		Assert.Same(menu.spriteTop[4], menu.potionSlot[9].sprite);
+		Assert.Equal("Select this to leave the slot empty.", menu.ItemDescription.textMesh.text);
 	}
 
 	// ---- Battle challenge (J76) ----
