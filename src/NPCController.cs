@@ -198,8 +198,7 @@ public class NPCController : MonoBehaviour {
 
     public void CloseDialog() {
 
-        // Text clears at once, but the shrink runs only from State_Dialog, so closing mid-open
-        // leaves the state as it is.
+        // Text clears at once, and the shrink runs from State_Dialog or from mid-open.
         textToDisplay = string.Empty;
         nameToDisplay = string.Empty;
 
@@ -208,7 +207,8 @@ public class NPCController : MonoBehaviour {
         m[1].textMesh.text = string.Empty;
         talkBubble.transform.position = new Vector3(0, 800, 0);
 
-        if (state == State_Dialog) {
+        if (state == State_Dialog || state == State_Open) {
+            openTimer = 0f;
             state = State_Close;
         }
 
