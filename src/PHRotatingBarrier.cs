@@ -58,6 +58,7 @@ public class PHRotatingBarrier : FPBaseObject {
 			// Stopped moving.
 			if (angle == targetAngle) {
 				FPAudio.PlaySfx (sfxStop);
+				currentSpeed = 0;
 				// Keep degrees within reasonable limit.
 				if (angle >= 360) {
 					angle -= 360;
@@ -77,6 +78,7 @@ public class PHRotatingBarrier : FPBaseObject {
 			// Stopped moving.
 			if (angle == targetAngle) {
 				FPAudio.PlaySfx (sfxStop);
+				currentSpeed = 0;
 				// Keep degrees within reasonable limit.
 				if (angle < 0) {
 					angle += 360;
