@@ -248,9 +248,9 @@ public class Pendurum : FPBaseEnemy
                 FPAudio.PlaySfx(sfxKO);
 
                 //Destroy both lines that connect to the ball
-                if (lineBack.gameObject != null)
+                if (lineBack != null)
                     Destroy(lineBack.gameObject);
-                if (lineFront.gameObject != null)
+                if (lineFront != null)
                     Destroy(lineFront.gameObject);
 
                 //Release ball to flee
