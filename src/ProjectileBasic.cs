@@ -229,6 +229,7 @@ public class ProjectileBasic : FPBaseObject
 			{
 				hitstun = 5;
 				hbTouch.enabled = false;
+				collision = false;
 			}
 		}
 		if (hitstun > 0)

@@ -157,6 +157,23 @@ public class EnemyTests
 	}
 
 	// A zombie trooper drops acid as it jumps and spits more where it lands; its own acid does not hurt it.
+	// A shot that does not burst on a hit passes through the mantis, knocking it out, and still bursts
+	// where it comes down on the ground behind it.
+	[Fact]
+	public void PiercingShotPassesThroughTheMantisAndBurstsOnTheGround()
+	{
+		FPPlayer player = Playing();
+		Mantis mantis = AtTheMantis(player);
+		ProjectileBasic shot = (ProjectileBasic)FPStage.CreateStageObject(ProjectileBasic.classID, mantis.position.x - 100, mantis.position.y);
+		shot.faction = "Player";
+		shot.destroyOnHit = false;
+		shot.velocity = new Vector2(16, 0);
+		Game.Until(() => !shot.gameObject.activeSelf, 30);
+		Assert.True(mantis.health <= 0);
+		Assert.True(shot.position.x > mantis.position.x - 20, "burst at " + shot.position.x);
+		Assert.InRange(shot.position.y, StageScene.HighGround, StageScene.HighGround + 12);
+	}
+
 	[Fact]
 	public void ZombieTrooperIsNotHurtByItsOwnAcid()
 	{
