@@ -102,7 +102,7 @@ public class SAJunkCube : FPBase360
 		{
 			destroyTimer += FPStage.deltaTime;
 
-			if (destroyTimer >= 2.0f)
+			if (destroyOnStop && destroyTimer >= 2.0f)
 			{
 				Action_Destroy();
 			}
