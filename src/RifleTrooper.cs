@@ -342,8 +342,8 @@ public class RifleTrooper : FPBase360Enemy
     {
       animator.Play("Walking");
       // Walk animation speed follows ground speed. For example, a groundVel of 2 gives a speed of
-      // 1. A negative groundVel gives a negative animator speed.
-      animator.speed = groundVel * 0.5f;
+      // 1. The magnitude is used, so moving left plays it forward too.
+      animator.speed = Mathf.Abs(groundVel) * 0.5f;
     }
     else
     {

@@ -325,9 +325,9 @@ public class SwordTrooper : FPBase360Enemy
         if (Mathf.Abs(groundVel) < 3)
         {
             animator.Play("Walking");
-            // The walk cycle scales with speed; when moving left groundVel is negative, so this
-            // speed is negative too.
-            animator.speed = groundVel * 0.5f;
+            // The walk cycle scales with speed; the magnitude is used, so moving left plays it
+            // forward too.
+            animator.speed = Mathf.Abs(groundVel) * 0.5f;
         }
         else
         {
