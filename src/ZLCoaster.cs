@@ -96,13 +96,13 @@ public class ZLCoaster : FPBase360
 		if (this.moving) {
 			if (this.direction == FPDirection.FACING_RIGHT && groundVel < topSpeed)
 			{
-				// Cos takes groundAngle raw here, unlike the slope terms above, which convert
-				// degrees to radians first.
-				groundVel += Mathf.Cos(groundAngle) * acceleration * FPStage.deltaTime;
+				// Cos converts groundAngle from degrees to radians first, like the slope terms
+				// above.
+				groundVel += Mathf.Cos(groundAngle * (1/57.29578f)) * acceleration * FPStage.deltaTime;
 			} 
 			else if (this.direction == FPDirection.FACING_LEFT && groundVel > -topSpeed)
 			{
-				groundVel -= Mathf.Cos(groundAngle) * acceleration * FPStage.deltaTime;
+				groundVel -= Mathf.Cos(groundAngle * (1/57.29578f)) * acceleration * FPStage.deltaTime;
 			}
 
 			FPBaseObject coasterObj = null;

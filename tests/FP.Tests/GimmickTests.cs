@@ -468,4 +468,29 @@ public class GimmickTests
 		Game.Run(30);
 		Assert.True(waiting[1].gameObject.activeSelf);
 	}
+
+	// A rider who drops into the coaster on the slope starts it, and its motor drives it up onto the high
+	// ground.
+	[Fact]
+	public void CoasterWithARiderClimbsTheSlope()
+	{
+		FPPlayer player = Playing();
+		player.position = new Vector2(1700, StageScene.HighGround + 40);
+		Game.Run(30);
+		FPBaseObject car = Place<FPBaseObject>(1500, -530, c => { });
+		ZLCoaster coaster = Place<ZLCoaster>(1560, -520, c =>
+		{
+			c.halfWidth = 16;
+			c.halfHeight = 16;
+			c.coasterCars = new[] { car };
+			c.direction = FPDirection.FACING_RIGHT;
+		});
+		Game.Until(() => coaster.gameObject.activeSelf, 5);
+		player.position = new Vector2(1560, -470);
+		player.onGround = false;
+		player.state = player.State_InAir;
+		Game.Until(() => player.state == player.State_Ball, 20);
+		Game.Until(() => coaster.position.x > 1900, 120);
+		Assert.Equal(StageScene.HighGround + 16, coaster.position.y);
+	}
 }
