@@ -332,9 +332,9 @@ public class FlashMouth : FPBaseEnemy
 				
 				// Fisher-Yates shuffle: swapping only with indices at or after i gives each order
 				// an equal chance.
-				int randIndex1 = Random.Range (i, debrisSprites.Length);
-				debrisSprites[i] = debrisSprites[randIndex1];
-				debrisSprites[randIndex1] = sprite;
+				int randomIndex = Random.Range (i, debrisSprites.Length);
+				debrisSprites[i] = debrisSprites[randomIndex];
+				debrisSprites[randomIndex] = sprite;
 			}
 			
 			// Splatter enemy in all directions

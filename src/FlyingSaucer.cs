@@ -452,9 +452,9 @@ public class FlyingSaucer : FPBaseEnemy
 			{
 				Sprite sprite = debrisSprites[i];
 				
-				int randIndex1 = Random.Range (i, debrisSprites.Length);
-				debrisSprites[i] = debrisSprites[randIndex1];
-				debrisSprites[randIndex1] = sprite;
+				int randomIndex = Random.Range (i, debrisSprites.Length);
+				debrisSprites[i] = debrisSprites[randomIndex];
+				debrisSprites[randomIndex] = sprite;
 			}
 			
 			// Splatter enemy in all directions

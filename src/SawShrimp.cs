@@ -430,9 +430,9 @@ public class SawShrimp : FPBase360Enemy
 			for(int t = 0; t < debrisSprites.Length; t++)
 			{
 				Sprite sp = debrisSprites[t];
-				int rind = UnityEngine.Random.Range(t, debrisSprites.Length);
-				debrisSprites[t] = debrisSprites[rind];
-				debrisSprites[rind] = sp;
+				int randomIndex = UnityEngine.Random.Range(t, debrisSprites.Length);
+				debrisSprites[t] = debrisSprites[randomIndex];
+				debrisSprites[randomIndex] = sp;
 			}
 			for(int t = 0; t < debrisSprites.Length; t++)
 				Action_Debris(t);

@@ -304,9 +304,9 @@ public class Softballer : FPBaseEnemy
 		for(int t = 0; t < debrisSprites.Length; t++)
 		{
 			Sprite sp = debrisSprites[t];
-			int rind = UnityEngine.Random.Range(t, debrisSprites.Length);
-			debrisSprites[t] = debrisSprites[rind];
-			debrisSprites[rind] = sp;
+			int randomIndex = UnityEngine.Random.Range(t, debrisSprites.Length);
+			debrisSprites[t] = debrisSprites[randomIndex];
+			debrisSprites[randomIndex] = sp;
 		}
 			
 		for(int t = 0; t < debrisSprites.Length; t++)

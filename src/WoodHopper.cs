@@ -383,9 +383,9 @@ public class WoodHopper : FPBase360Enemy
             for (int i = 0; i < this.debrisSprites.Length; i++)
             {
                 Sprite sprite = this.debrisSprites[i];
-                int num2 = UnityEngine.Random.Range(i, this.debrisSprites.Length);
-                this.debrisSprites[i] = this.debrisSprites[num2];
-                this.debrisSprites[num2] = sprite;
+                int randomIndex = UnityEngine.Random.Range(i, this.debrisSprites.Length);
+                this.debrisSprites[i] = this.debrisSprites[randomIndex];
+                this.debrisSprites[randomIndex] = sprite;
             }
             for (int j = 0; j < this.debrisSprites.Length; j++)
             {
