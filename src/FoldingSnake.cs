@@ -149,8 +149,8 @@ public class FoldingSnake : FPBase360Enemy
 
     void InteractWithObjects()
     {
-        int damageType = DamageCheck();
-        switch (damageType)
+        int damageResult = DamageCheck();
+        switch (damageResult)
         {
             case 1:
                 // Case 1 is a hit that did not kill: flash only.

@@ -136,8 +136,8 @@ public class GatHog : FPBase360Enemy
 
     void InteractWithObjects()
     {
-        int damageType = DamageCheck();
-        switch (damageType)
+        int damageResult = DamageCheck();
+        switch (damageResult)
         {
             case 1:
                 flashTime = 2;
@@ -534,8 +534,8 @@ public class GatHog : FPBase360Enemy
         angle -= deathSpinSpeed;
 
         // Only damage type 2 and a freeze react during the fall; other results are ignored.
-        int damageType = DamageCheck();
-        switch (damageType)
+        int damageResult = DamageCheck();
+        switch (damageResult)
         {
             case 2:
                 flashTime = 2.0f;

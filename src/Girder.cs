@@ -222,8 +222,8 @@ public class Girder : FPBase360Enemy
     /// </summary>
     private void InteractWithObjects()
     {
-        int id = DamageCheck();
-        switch (id)
+        int damageResult = DamageCheck();
+        switch (damageResult)
         {
             case 1:
                 flashTime = 2; //Used to flash the object when hit.
@@ -579,8 +579,8 @@ public class Girder : FPBase360Enemy
         // terrain.
         angle -= deathSpinSpeed;
 
-        int id = DamageCheck();
-        switch (id)
+        int damageResult = DamageCheck();
+        switch (damageResult)
         {
             case 2:
                 flashTime = 2; //Used to flash the object when hit.

@@ -189,8 +189,8 @@ public class Hellpo : FPBaseEnemy
 
     void InteractWithObjects()
     {
-        int id = DamageCheck();
-        switch (id)
+        int damageResult = DamageCheck();
+        switch (damageResult)
         {
             case 1:
                 flashTime = 2; //Used to flash the object when hit.
@@ -370,8 +370,8 @@ public class Hellpo : FPBaseEnemy
         position.y += velocity.y * FPStage.deltaTime;
         angle -= deathSpinSpeed;
 
-        int id = DamageCheck();
-        switch (id)
+        int damageResult = DamageCheck();
+        switch (damageResult)
         {
             case 2:
                 flashTime = 2; //Used to flash the object when hit.

@@ -78,9 +78,9 @@ public class LargeBell : FPBaseEnemy
 		health=0;
 
 		// Shields don't do anything.
-		int event_code =DamageCheck();
+		int damageResult =DamageCheck();
 		
-		switch(event_code)
+		switch(damageResult)
 		{
 			default:
 			{

@@ -130,10 +130,10 @@ public class Macer : FPBaseEnemy
 
 	void InteractWithObjects ()
 	{
-		int ret = DamageCheck();
+		int damageResult = DamageCheck();
 		
-		if (ret == 1) flashTime = 2;
-		if (ret == 2)
+		if (damageResult == 1) flashTime = 2;
+		if (damageResult == 2)
 		{
 			flashTime = 2;
 			FPAudio.PlaySfx(sfxKO);
@@ -152,7 +152,7 @@ public class Macer : FPBaseEnemy
 			// later frames must not touch spikeballSprite.
 			if (spikeballSprite != null) Action_DetachSpikeball();
 		}
-		if (ret == 4)
+		if (damageResult == 4)
 		{
 			// Health is held at 1 while frozen so a further hit reports a defeat rather than
 			// another freeze.

@@ -151,9 +151,9 @@ public class Mantis : FPBase360Enemy
 
 	void InteractWithObjects ()
 	{
-		int ret = DamageCheck();
-		if (ret == 1) flashTime = 2;
-		if (ret == 2)
+		int damageResult = DamageCheck();
+		if (damageResult == 1) flashTime = 2;
+		if (damageResult == 2)
 		{
 			flashTime = 2;
 			animator.Play("Default");
@@ -165,7 +165,7 @@ public class Mantis : FPBase360Enemy
 			invincibility = 20;
 		
 		}
-		if (ret == 4)
+		if (damageResult == 4)
 		{
 			health = 1;
 			state = State_Frozen;
@@ -423,14 +423,14 @@ public class Mantis : FPBase360Enemy
 		position.y += velocity.y * FPStage.deltaTime;
 		angle -= deathSpinSpeed;
 
-		int ret = DamageCheck();
-		if (ret == 2)
+		int damageResult = DamageCheck();
+		if (damageResult == 2)
 		{
 			flashTime = 2;
 			FPAudio.PlaySfx(sfxKO);
 			frozen = false;
 		}
-		if (ret == 4)
+		if (damageResult == 4)
 		{
 			health = 1;
 			state = State_Frozen;

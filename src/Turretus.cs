@@ -86,13 +86,13 @@ public class Turretus : FPBaseEnemy
     /// </summary>
     private void InteractWithObjects()
     {
-        int num = this.DamageCheck();
-        if (num == 1)
+        int damageResult = this.DamageCheck();
+        if (damageResult == 1)
         {
             this.flashTime = 2f;
             return;
         }
-        if (num == 2)
+        if (damageResult == 2)
         {
             this.flashTime = 2f;
             FPAudio.PlaySfx(sfxKO);
@@ -103,7 +103,7 @@ public class Turretus : FPBaseEnemy
             this.invincibility = 20f;
             return;
         }
-        if (num != 4)
+        if (damageResult != 4)
         {
             return;
         }
@@ -234,8 +234,8 @@ public class Turretus : FPBaseEnemy
         this.position.x = this.position.x + this.velocity.x * FPStage.deltaTime;
         this.position.y = this.position.y + this.velocity.y * FPStage.deltaTime;
         this.angle -= this.deathSpinSpeed;
-        int num = this.DamageCheck();
-        if (num == 2)
+        int damageResult = this.DamageCheck();
+        if (damageResult == 2)
         {
             this.flashTime = 2f;
             FPAudio.PlaySfx(this.sfxKO);
@@ -243,7 +243,7 @@ public class Turretus : FPBaseEnemy
             // state.
             this.frozen = false;
         }
-        else if (num == 4)
+        else if (damageResult == 4)
         {
             this.health = 1f;
             state = State_Frozen;

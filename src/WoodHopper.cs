@@ -93,13 +93,13 @@ public class WoodHopper : FPBase360Enemy
 
     private void InteractWithObjects()
     {
-        int num = this.DamageCheck();
-        if (num == 1)
+        int damageResult = this.DamageCheck();
+        if (damageResult == 1)
         {
             this.flashTime = 2f;
             return;
         }
-        if (num == 2)
+        if (damageResult == 2)
         {
             this.flashTime = 2f;
             FPAudio.PlaySfx(this.sfxKO);
@@ -115,7 +115,7 @@ public class WoodHopper : FPBase360Enemy
             this.invincibility = 20f;
             return;
         }
-        if (num != 4)
+        if (damageResult != 4)
         {
             return;
         }
@@ -366,13 +366,13 @@ public class WoodHopper : FPBase360Enemy
         this.terrainCollision = false;
         base.Process360Movement();
         this.angle -= this.deathSpinSpeed;
-        int num = this.DamageCheck();
-        if (num == 2)
+        int damageResult = this.DamageCheck();
+        if (damageResult == 2)
         {
             this.flashTime = 2f;
             FPAudio.PlaySfx(this.sfxKO);
         }
-        else if (num == 4)
+        else if (damageResult == 4)
         {
             this.health = 1f;
             state = State_Frozen;
