@@ -54,9 +54,9 @@ public class ASBlockDoorKey : FPBase360Enemy
         // Only result 2 changes the key; results 1 and 4 are ignored.
         switch (DamageCheck())
         {
-            case 1:
+            case DAMAGED:
                 break;
-            case 2:
+            case KILLED:
                 FPAudio.PlaySfx(sfxHit);
                 // A hit raises speed to 4 only when the key is already moving faster than 0.1 in
                 // its facing direction. A key at rest is not kicked here.
@@ -73,7 +73,7 @@ public class ASBlockDoorKey : FPBase360Enemy
                 health = 1.0f;
                 activationMode = FPActivationMode.XY_RANGE;
                 break;
-            case 4:
+            case FROZEN:
                 break;
         }
     }

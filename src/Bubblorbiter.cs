@@ -103,10 +103,10 @@ public class Bubblorbiter : FPBaseEnemy {
         // DamageCheck result 1 only flashes, 2 kills, 4 freezes; any other value leaves the state
         // as it is.
         switch (DamageCheck()) {
-            case 1:
+            case DAMAGED:
                 flashTime = 2.0f;
                 break;
-            case 2:
+            case KILLED:
                 // Orb orbit behaviour
                 for (int i = 0; i < numberOfOrbs; i++) {
                     if (orbs[i] == null) continue;
@@ -131,7 +131,7 @@ public class Bubblorbiter : FPBaseEnemy {
                 // same hit.
                 invincibility = 20.0f;
                 break;
-            case 4:
+            case FROZEN:
                 health = 1;
                 state = State_Frozen;
                 break;
@@ -230,13 +230,13 @@ public class Bubblorbiter : FPBaseEnemy {
         angle -= deathSpinSpeed;
 
         switch (DamageCheck()) {
-            case 2:
+            case KILLED:
                 flashTime = 2.0f;
                 FPAudio.PlaySfx(sfxKO);
                 // A kill hit on the falling body breaks any ice so it keeps falling unfrozen.
                 frozen = false;
                 break;
-            case 4:
+            case FROZEN:
                 health = 1;
                 state = State_Frozen;
                 break;

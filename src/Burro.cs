@@ -111,10 +111,10 @@ public class Burro : FPBase360Enemy {
     // Shared
     private void InteractWithObjects() {
         switch (DamageCheck()) {
-            case 1:
+            case DAMAGED:
                 flashTime = 2.0f;
                 break;
-            case 2:
+            case KILLED:
                 flashTime = 2.0f;
                 animator.Play("Destroyed");
                 FPAudio.PlaySfx(sfxKO);
@@ -122,7 +122,7 @@ public class Burro : FPBase360Enemy {
                 activationMode = FPActivationMode.ALWAYS_ACTIVE;
                 invincibility = 20.0f;
                 break;
-            case 4:
+            case FROZEN:
                 health = 1;
                 state = State_Frozen;
                 // Stopping the animator makes the walker look frozen in its current pose.
@@ -191,13 +191,13 @@ public class Burro : FPBase360Enemy {
         angle -= deathSpinSpeed;
 
         switch (DamageCheck()) {
-            case 2:
+            case KILLED:
                 flashTime = 2.0f;
                 FPAudio.PlaySfx(sfxKO);
                 // A kill hit while falling breaks any ice so the body keeps falling.
                 frozen = false;
                 break;
-            case 4:
+            case FROZEN:
                 health = 1;
                 state = State_Frozen;
                 animator.speed = 0.0f;

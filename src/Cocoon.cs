@@ -137,10 +137,10 @@ public class Cocoon : FPBaseEnemy {
         }
 
         switch (DamageCheck()) {
-            case 1:
+            case DAMAGED:
                 flashTime = 2.0f;
                 break;
-            case 2:
+            case KILLED:
                 flashTime = 2.0f;
                 FPAudio.PlaySfx(sfxKO);
                 animator.Play("Destroyed");
@@ -150,7 +150,7 @@ public class Cocoon : FPBaseEnemy {
                 releaseChildObjects = true;
                 invincibility = 20.0f;
                 break;
-            case 4:
+            case FROZEN:
                 health = 1;
                 state = State_Frozen;
                 animator.speed = 0.0f;
@@ -296,11 +296,11 @@ public class Cocoon : FPBaseEnemy {
 
         // No unfreeze on a kill hit here, unlike the other enemies.
         switch (DamageCheck()) {
-            case 2:
+            case KILLED:
                 flashTime = 2.0f;
                 FPAudio.PlaySfx(sfxKO);
                 break;
-            case 4:
+            case FROZEN:
                 health = 1;
                 state = State_Frozen;
                 animator.speed = 0.0f;

@@ -58,11 +58,11 @@ public class CocoonSegment : FPBaseEnemy
     {
 		switch (DamageCheck())
         {
-            case 1:
+            case DAMAGED:
                 flashTime = 2;
                 FPAudio.PlaySfx(sfxHit);
                 break;
-            case 2:
+            case KILLED:
                 flashTime = 2;
                 FPAudio.PlaySfx(sfxKO);
                 spriteRenderer.sprite = destroyedSprite;

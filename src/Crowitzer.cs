@@ -130,10 +130,10 @@ public class Crowitzer : FPBaseEnemy
     {
         switch (DamageCheck())
         {
-            case 1:
+            case DAMAGED:
                 flashTime = 2;
                 break;
-            case 2:
+            case KILLED:
                 flashTime = 2;
                 FPAudio.PlaySfx(sfxKO);
                 state = State_Death;
@@ -144,7 +144,7 @@ public class Crowitzer : FPBaseEnemy
                 break;
             // Result 4 leads to a freeze. Health is pinned to 1 so the frozen enemy survives until
             // hit again.
-            case 4:
+            case FROZEN:
                 health = 1;
                 state = State_Frozen;
                 animator.speed = 0;
@@ -308,12 +308,12 @@ public class Crowitzer : FPBaseEnemy
         // stops the fall by switching to State_Frozen.
         switch (DamageCheck())
         {
-            case 2:
+            case KILLED:
                 flashTime = 2;
                 FPAudio.PlaySfx(sfxKO);
                 frozen = false;
                 break;
-            case 4:
+            case FROZEN:
                 health = 1;
                 state = State_Frozen;
                 animator.speed = 0;

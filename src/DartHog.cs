@@ -154,17 +154,17 @@ public class DartHog : FPBase360Enemy
     {
         switch (DamageCheck())
         {
-            case 1:
+            case DAMAGED:
                 flashTime = 2;
                 break;
-            case 2:
+            case KILLED:
                 flashTime = 2;
                 FPAudio.PlaySfx(sfxKO);
                 state = State_Death;
                 activationMode = FPActivationMode.ALWAYS_ACTIVE;
                 invincibility = 20;
                 break;
-            case 4:
+            case FROZEN:
                 health = 1;
                 state = State_Frozen;
                 animator.speed = 0;
@@ -368,12 +368,12 @@ public class DartHog : FPBase360Enemy
 
         switch (DamageCheck())
         {
-            case 2:
+            case KILLED:
                 flashTime = 2;
                 FPAudio.PlaySfx(sfxKO);
                 frozen = false;
                 break;
-            case 4:
+            case FROZEN:
                 health = 1;
                 state = State_Frozen;
                 animator.speed = 0;

@@ -144,11 +144,11 @@ public class FlashMouth : FPBaseEnemy
 		// nothing.
 		switch (DamageCheck())
 		{
-		case 1:
+		case DAMAGED:
 			flashTime = 2;
 			break;
 			
-		case 2:
+		case KILLED:
 			flashTime = 2;
 			colliderB.enabled = false;
 			FPAudio.PlaySfx (sfxKO);
@@ -159,7 +159,7 @@ public class FlashMouth : FPBaseEnemy
 			invincibility = 20;
 			break;
 			
-		case 4:
+		case FROZEN:
 			// Health is held at 1 while frozen so the next knockout result can still be reached.
 			health = 1;
 			state = State_Frozen;
@@ -308,13 +308,13 @@ public class FlashMouth : FPBaseEnemy
 
 		switch (DamageCheck())
 		{
-			case 2:
+			case KILLED:
 				flashTime = 2;
 				FPAudio.PlaySfx (sfxKO);
 				frozen = false;
 				break;
 			
-			case 4:
+			case FROZEN:
 				health = 1;
 				state = State_Frozen;
 				animator.speed = 0;

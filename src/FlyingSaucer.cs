@@ -142,11 +142,11 @@ public class FlyingSaucer : FPBaseEnemy
 	{
 		switch (DamageCheck())
 		{
-		case 1:
+		case DAMAGED:
 			flashTime = 2;
 			break;
 			
-		case 2:
+		case KILLED:
 			flashTime = 2;
 			FPAudio.PlaySfx (sfxKO);
 			state = State_Death;
@@ -157,7 +157,7 @@ public class FlyingSaucer : FPBaseEnemy
 			chargeEffect.SetActive(false);
 			break;
 
-		case 4:
+		case FROZEN:
 			health = 1;
 			state = State_Frozen;
 			chargeEffect.SetActive(false);
@@ -430,13 +430,13 @@ public class FlyingSaucer : FPBaseEnemy
 
 		switch (DamageCheck())
 		{
-			case 2:
+			case KILLED:
 				flashTime = 2;
 				FPAudio.PlaySfx (sfxKO);
 				frozen = false;
 				break;
 			
-			case 4:
+			case FROZEN:
 				health = 1;
 				state = State_Frozen;
 				animator.speed = 0;

@@ -152,11 +152,11 @@ public class FoldingSnake : FPBase360Enemy
         int damageResult = DamageCheck();
         switch (damageResult)
         {
-            case 1:
+            case DAMAGED:
                 // Case 1 is a hit that did not kill: flash only.
                 flashTime = 2;
                 break;
-            case 2:
+            case KILLED:
                 flashTime = 2;
                 FPAudio.PlaySfx(sfxKO);
                 state = State_Death;
@@ -164,7 +164,7 @@ public class FoldingSnake : FPBase360Enemy
                 activationMode = FPActivationMode.ALWAYS_ACTIVE;
                 invincibility = 20;
                 break;
-            case 4:
+            case FROZEN:
                 // Health is reset to 1 when frozen so the next damage check can end it.
                 health = 1;
                 state = State_Frozen;

@@ -139,10 +139,10 @@ public class GatHog : FPBase360Enemy
         int damageResult = DamageCheck();
         switch (damageResult)
         {
-            case 1:
+            case DAMAGED:
                 flashTime = 2;
                 break;
-            case 2:
+            case KILLED:
                 if (pinchMode == false)
                 {
                     animator.Play("KO");
@@ -195,7 +195,7 @@ public class GatHog : FPBase360Enemy
                     invincibility = 20;
                 }
                 break;
-            case 4:
+            case FROZEN:
                 health = 1;
                 state = State_Frozen;
                 animator.speed = 0.0f;
@@ -537,13 +537,13 @@ public class GatHog : FPBase360Enemy
         int damageResult = DamageCheck();
         switch (damageResult)
         {
-            case 2:
+            case KILLED:
                 flashTime = 2.0f;
                 FPAudio.PlaySfx(sfxKO);
                 // Clearing frozen lets a new ice block be built if it is frozen again.
                 frozen = false;
                 break;
-            case 4:
+            case FROZEN:
                 health = 1;
                 state = State_Frozen;
                 animator.speed = 0.0f;

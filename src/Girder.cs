@@ -225,12 +225,12 @@ public class Girder : FPBase360Enemy
         int damageResult = DamageCheck();
         switch (damageResult)
         {
-            case 1:
+            case DAMAGED:
                 flashTime = 2; //Used to flash the object when hit.
                 break;
             // On defeat each child sprite is released from the parent and given half the body's
             // velocity plus up to 2 either way, so the pieces scatter as loose debris.
-            case 2:
+            case KILLED:
                 // Destroy all the segments
                 for (int i = 0; i < segments; ++i)
                 {
@@ -272,7 +272,7 @@ public class Girder : FPBase360Enemy
                 // after the KO.
                 invincibility = 20;
                 break;
-            case 4:
+            case FROZEN:
                 // Health is set to 1 so that the next damaging hit while frozen counts as a
                 // defeat.
                 health = 1;
@@ -582,14 +582,14 @@ public class Girder : FPBase360Enemy
         int damageResult = DamageCheck();
         switch (damageResult)
         {
-            case 2:
+            case KILLED:
                 flashTime = 2; //Used to flash the object when hit.
                 FPAudio.PlaySfx(sfxKO);
                 // A defeat hit during the fall clears frozen, so a later freeze can build a new
                 // ice block.
                 frozen = false;
                 break;
-            case 4:
+            case FROZEN:
                 health = 1;
                 state = new FPObjectState(State_Frozen);
                 animator.speed = 0;

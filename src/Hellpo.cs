@@ -192,10 +192,10 @@ public class Hellpo : FPBaseEnemy
         int damageResult = DamageCheck();
         switch (damageResult)
         {
-            case 1:
+            case DAMAGED:
                 flashTime = 2; //Used to flash the object when hit.
                 break;
-            case 2:
+            case KILLED:
                 flashTime = 2;
                 // The KO animation is played here.
                 animator.Play("KO");
@@ -204,7 +204,7 @@ public class Hellpo : FPBaseEnemy
                 activationMode = FPActivationMode.ALWAYS_ACTIVE;
                 invincibility = 20;
                 break;
-            case 4:
+            case FROZEN:
                 health = 1;
                 state = new FPObjectState(State_Frozen);
                 animator.speed = 0;
@@ -373,12 +373,12 @@ public class Hellpo : FPBaseEnemy
         int damageResult = DamageCheck();
         switch (damageResult)
         {
-            case 2:
+            case KILLED:
                 flashTime = 2; //Used to flash the object when hit.
                 FPAudio.PlaySfx(sfxKO);
                 frozen = false;
                 break;
-            case 4:
+            case FROZEN:
                 health = 1;
                 state = new FPObjectState(State_Frozen);
                 animator.speed = 0;

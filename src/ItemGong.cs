@@ -142,12 +142,12 @@ public class ItemGong : FPBaseEnemy
 		switch (DamageCheck())
 		{
 			// DamageCheck result 1 is a hit that didn't defeat it; the flash runs for 2 units.
-			case 1:
+			case DAMAGED:
 				//ITEM GONG hit
 				flashTime = 2;
 				break;
 
-			case 2:
+			case KILLED:
 				//ITEM GONG defeated
 				flashTime = 2;
 				FPAudio.PlaySfx (sfxKO);

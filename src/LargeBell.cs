@@ -87,7 +87,7 @@ public class LargeBell : FPBaseEnemy
 				break;
 			}
 			// Event code 2 from DamageCheck is treated as a hit; all other codes are ignored.
-			case 2:
+			case KILLED:
 			{
 				// Each item type drops at most once because its flag is cleared after release.
 				if (containsCrystals) // "100" health

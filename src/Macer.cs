@@ -132,8 +132,8 @@ public class Macer : FPBaseEnemy
 	{
 		int damageResult = DamageCheck();
 		
-		if (damageResult == 1) flashTime = 2;
-		if (damageResult == 2)
+		if (damageResult == DAMAGED) flashTime = 2;
+		if (damageResult == KILLED)
 		{
 			flashTime = 2;
 			FPAudio.PlaySfx(sfxKO);
@@ -152,7 +152,7 @@ public class Macer : FPBaseEnemy
 			// later frames must not touch spikeballSprite.
 			if (spikeballSprite != null) Action_DetachSpikeball();
 		}
-		if (damageResult == 4)
+		if (damageResult == FROZEN)
 		{
 			// Health is held at 1 while frozen so a further hit reports a defeat rather than
 			// another freeze.

@@ -152,8 +152,8 @@ public class Mantis : FPBase360Enemy
 	void InteractWithObjects ()
 	{
 		int damageResult = DamageCheck();
-		if (damageResult == 1) flashTime = 2;
-		if (damageResult == 2)
+		if (damageResult == DAMAGED) flashTime = 2;
+		if (damageResult == KILLED)
 		{
 			flashTime = 2;
 			animator.Play("Default");
@@ -165,7 +165,7 @@ public class Mantis : FPBase360Enemy
 			invincibility = 20;
 		
 		}
-		if (damageResult == 4)
+		if (damageResult == FROZEN)
 		{
 			health = 1;
 			state = State_Frozen;
@@ -424,13 +424,13 @@ public class Mantis : FPBase360Enemy
 		angle -= deathSpinSpeed;
 
 		int damageResult = DamageCheck();
-		if (damageResult == 2)
+		if (damageResult == KILLED)
 		{
 			flashTime = 2;
 			FPAudio.PlaySfx(sfxKO);
 			frozen = false;
 		}
-		if (damageResult == 4)
+		if (damageResult == FROZEN)
 		{
 			health = 1;
 			state = State_Frozen;

@@ -237,12 +237,12 @@ public class Pendurum : FPBaseEnemy
         switch (DamageCheck())
         {
             //Flinch
-            case 1:
+            case DAMAGED:
                 flashTime = 2f;
                 break;
 
             //KO
-            case 2:
+            case KILLED:
                 // The KO flash reuses the flinch duration.
                 flashTime = 2f;
                 FPAudio.PlaySfx(sfxKO);
@@ -277,7 +277,7 @@ public class Pendurum : FPBaseEnemy
                 break;
 
             //Freeze
-            case 4:
+            case FROZEN:
                 // Health is set to 1 so a frozen enemy can still be knocked out by the next hit.
                 health = 1f;
                 state = new FPObjectState(State_Frozen);
@@ -472,7 +472,7 @@ public class Pendurum : FPBaseEnemy
         switch (DamageCheck())
         {
             //Flinch
-            case 2:
+            case KILLED:
                 flashTime = 2f;
                 FPAudio.PlaySfx(sfxKO);
 
@@ -480,7 +480,7 @@ public class Pendurum : FPBaseEnemy
                 break;
 
             //Freeze
-            case 4:
+            case FROZEN:
                 health = 1f;
                 state = new FPObjectState(State_Frozen);
                 break;

@@ -150,10 +150,10 @@ public class PlayerBossAskal : PlayerBoss {
 		}
 
 		switch (DamageCheck ()) {
-		case 1: 
+		case DAMAGED: 
 			flashTime = 2;
 			break;
-		case 2:
+		case KILLED:
 			activationMode = FPActivationMode.ALWAYS_ACTIVE;
 			break;
 		}

@@ -88,15 +88,15 @@ public class PlayerBossCorazon : PlayerBoss {
 
 		// Damage state checks
 		switch (DamageCheck()) {
-			case 1:
+			case DAMAGED:
 				flashTime = 2;
 				break;
 
-			case 2:
+			case KILLED:
 				activationMode = FPActivationMode.ALWAYS_ACTIVE;
 				break;
 
-			case 4:
+			case FROZEN:
 				state = State_Frozen;
 				break;
 		}

@@ -85,13 +85,13 @@ public class PlayerBossSerpentine : PlayerBoss {
 		
 		switch (DamageCheck())
 		{
-		case 1:
+		case DAMAGED:
 			flashTime = 2f;
 			break;
-		case 2:
+		case KILLED:
 			activationMode = FPActivationMode.ALWAYS_ACTIVE;
 			break;
-		case 4:
+		case FROZEN:
 			state = State_Frozen;
 			break;
 		}

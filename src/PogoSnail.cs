@@ -243,12 +243,12 @@ public class PogoSnail : FPBase360Enemy
         switch (DamageCheck())
         {
             //Flinch
-            case 1:
+            case DAMAGED:
                 flashTime = 2f;
                 break;
 
             //KO
-            case 2:
+            case KILLED:
                 flashTime = 2f;
                 // Played once here, and State_Death keeps replaying it.
                 animator.Play("KO");
@@ -271,7 +271,7 @@ public class PogoSnail : FPBase360Enemy
                 break;
 
             //Freeze
-            case 4:
+            case FROZEN:
                 health = 1f;
                 state = new FPObjectState(State_Frozen);
                 // Freezing the animator pauses the pose. Nothing in the shown code sets its speed
@@ -477,7 +477,7 @@ public class PogoSnail : FPBase360Enemy
         switch (DamageCheck())
         {
             //Flinch
-            case 2:
+            case KILLED:
                 flashTime = 2f;
                 FPAudio.PlaySfx(sfxKO);
 
@@ -485,7 +485,7 @@ public class PogoSnail : FPBase360Enemy
                 break;
 
             //Freeze
-            case 4:
+            case FROZEN:
                 health = 1f;
                 state = new FPObjectState(State_Frozen);
                 animator.speed = 0f;

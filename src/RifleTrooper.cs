@@ -229,11 +229,11 @@ public class RifleTrooper : FPBase360Enemy
     // nothing.
     int damageCheck = DamageCheck();
 
-    if(damageCheck == 1)
+    if(damageCheck == DAMAGED)
     {
       flashTime = 2.0f;
     }
-    else if(damageCheck == 2)
+    else if(damageCheck == KILLED)
     {
       flashTime = 2.0f;
       animator.Play("Destroyed");
@@ -244,7 +244,7 @@ public class RifleTrooper : FPBase360Enemy
       activationMode = FPActivationMode.ALWAYS_ACTIVE;
       invincibility = 20.0f;
     }
-    else if(damageCheck == 4)
+    else if(damageCheck == FROZEN)
     {
       // Health is set to 1 so the frozen enemy survives until it is hit again.
       health = 1.0f;
@@ -587,13 +587,13 @@ public class RifleTrooper : FPBase360Enemy
 
     int damageCheck = DamageCheck();
 
-    if(damageCheck == 2)
+    if(damageCheck == KILLED)
     {
       flashTime = 2.0f;
       FPAudio.PlaySfx(sfxKO);
       frozen = false;
     }
-    else if(damageCheck == 4)
+    else if(damageCheck == FROZEN)
     {
       health = 1.0f;
       state = State_Frozen;

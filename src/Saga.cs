@@ -96,11 +96,11 @@ public class Saga : FPBaseEnemy
   {
     int damageCheck = DamageCheck();
 
-    if(damageCheck == 1)
+    if(damageCheck == DAMAGED)
     {
       flashTime = 2.0f;
     }
-    else if(damageCheck == 2)
+    else if(damageCheck == KILLED)
     {
       // Defeat always sends it into the death fall, and it stays active so the fall finishes off
       // screen.
@@ -109,7 +109,7 @@ public class Saga : FPBaseEnemy
       state = State_Death;
       activationMode = FPActivationMode.ALWAYS_ACTIVE;
     }
-    else if(damageCheck == 4)
+    else if(damageCheck == FROZEN)
     {
       health = 1.0f;
       state = State_Frozen;

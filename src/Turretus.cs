@@ -87,12 +87,12 @@ public class Turretus : FPBaseEnemy
     private void InteractWithObjects()
     {
         int damageResult = this.DamageCheck();
-        if (damageResult == 1)
+        if (damageResult == DAMAGED)
         {
             this.flashTime = 2f;
             return;
         }
-        if (damageResult == 2)
+        if (damageResult == KILLED)
         {
             this.flashTime = 2f;
             FPAudio.PlaySfx(sfxKO);
@@ -103,7 +103,7 @@ public class Turretus : FPBaseEnemy
             this.invincibility = 20f;
             return;
         }
-        if (damageResult != 4)
+        if (damageResult != FROZEN)
         {
             return;
         }
@@ -235,7 +235,7 @@ public class Turretus : FPBaseEnemy
         this.position.y = this.position.y + this.velocity.y * FPStage.deltaTime;
         this.angle -= this.deathSpinSpeed;
         int damageResult = this.DamageCheck();
-        if (damageResult == 2)
+        if (damageResult == KILLED)
         {
             this.flashTime = 2f;
             FPAudio.PlaySfx(this.sfxKO);
@@ -243,7 +243,7 @@ public class Turretus : FPBaseEnemy
             // state.
             this.frozen = false;
         }
-        else if (damageResult == 4)
+        else if (damageResult == FROZEN)
         {
             this.health = 1f;
             state = State_Frozen;

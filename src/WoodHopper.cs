@@ -94,12 +94,12 @@ public class WoodHopper : FPBase360Enemy
     private void InteractWithObjects()
     {
         int damageResult = this.DamageCheck();
-        if (damageResult == 1)
+        if (damageResult == DAMAGED)
         {
             this.flashTime = 2f;
             return;
         }
-        if (damageResult == 2)
+        if (damageResult == KILLED)
         {
             this.flashTime = 2f;
             FPAudio.PlaySfx(this.sfxKO);
@@ -115,7 +115,7 @@ public class WoodHopper : FPBase360Enemy
             this.invincibility = 20f;
             return;
         }
-        if (damageResult != 4)
+        if (damageResult != FROZEN)
         {
             return;
         }
@@ -367,12 +367,12 @@ public class WoodHopper : FPBase360Enemy
         base.Process360Movement();
         this.angle -= this.deathSpinSpeed;
         int damageResult = this.DamageCheck();
-        if (damageResult == 2)
+        if (damageResult == KILLED)
         {
             this.flashTime = 2f;
             FPAudio.PlaySfx(this.sfxKO);
         }
-        else if (damageResult == 4)
+        else if (damageResult == FROZEN)
         {
             this.health = 1f;
             state = State_Frozen;

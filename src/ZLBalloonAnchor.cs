@@ -142,9 +142,9 @@ public class ZLBalloonAnchor : FPBaseEnemy
 		int damageValue = DamageCheck();
 		switch (damageValue)
 		{
-			case 1: // Damage
+			case DAMAGED: // Damage
 				break;
-			case 2: // Destroy
+			case KILLED: // Destroy
 				FPAudio.PlayStaticSfx(sfxHit);
 				state = State_Death;
 				break;

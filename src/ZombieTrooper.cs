@@ -277,10 +277,10 @@ public class ZombieTrooper : FPBase360Enemy {
 		// Result 1 only flashes, 2 starts the death sequence and 4 freezes. Any other result does
 		// nothing.
 		switch (DamageCheck()) {
-			case 1:
+			case DAMAGED:
 				flashTime = 2.0f;
 				break;
-			case 2:
+			case KILLED:
 				flashTime = 2.0f;
 				animator.Play("Destroyed");
 				FPAudio.PlaySfx(sfxKO);
@@ -290,7 +290,7 @@ public class ZombieTrooper : FPBase360Enemy {
 				// from State_Walk's damage path.
 				invincibility = 20;
 				break;
-			case 4:
+			case FROZEN:
 				// Health is set to 1 while frozen, so any later damaging hit is a KO.
 				health = 1;
 				state = new FPObjectState(State_Frozen);
@@ -676,12 +676,12 @@ public class ZombieTrooper : FPBase360Enemy {
 		position.y += velocity.y * FPStage.deltaTime;
 
 		switch (DamageCheck()) {
-			case 2:
+			case KILLED:
 				flashTime = 2.0f;
 				FPAudio.PlaySfx(sfxKO);
 				frozen = false;
 				break;
-			case 4:
+			case FROZEN:
 				health = 1;
 				state = new FPObjectState(State_Frozen);
 				animator.speed = 0;
