@@ -94,11 +94,11 @@ public class FPBase360Enemy : FPBase360
 	public int DamageCheck()
 	{
 		FPBaseObject o;
-		Vector2 orig, orig2;
+		Vector2 centerWP, centerBlock;
 		// These are the centres of the weak point and block boxes in world space. They are used to
 		// place hit effects between the enemy and the attacker.
-		orig = new Vector2(position.x + (hbWeakpoint.left + hbWeakpoint.right) * 0.5f, position.y + (hbWeakpoint.bottom + hbWeakpoint.top) * 0.5f);
-		orig2 = new Vector2(position.x + (hbBlock.left + hbBlock.right) * 0.5f, position.y + (hbBlock.bottom + hbBlock.top) * 0.5f);
+		centerWP = new Vector2(position.x + (hbWeakpoint.left + hbWeakpoint.right) * 0.5f, position.y + (hbWeakpoint.bottom + hbWeakpoint.top) * 0.5f);
+		centerBlock = new Vector2(position.x + (hbBlock.left + hbBlock.right) * 0.5f, position.y + (hbBlock.bottom + hbBlock.top) * 0.5f);
 
 		o = null;
 		// This loop runs before the invincibility check. A BoostFireball can still damage or be
@@ -113,9 +113,9 @@ public class FPBase360Enemy : FPBase360
 				health -= fp.attackPower;
 				fp.enemyCollision = true;
 				// The effect sits one third of the way from the box centre toward the attacker.
-				// For example, fp.x = 30 and orig.x = 0 give (30 + 0) / 3 = 10, plus up to 10 of
+				// For example, fp.x = 30 and centerWP.x = 0 give (30 + 0) / 3 = 10, plus up to 10 of
 				// random jitter.
-				FPStage.CreateStageObject(HitSpark.classID, (fp.position.x + orig.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + orig.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
+				FPStage.CreateStageObject(HitSpark.classID, (fp.position.x + centerWP.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + centerWP.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
 				if (health <= 0f)
 				{
 					// The 4.5 added to the vertical knockback throws the body upward on death.
@@ -135,7 +135,7 @@ public class FPBase360Enemy : FPBase360
 			{
 				invincibility = fp.attackEnemyInvTime;
 				fp.enemyCollision = true;
-				FPStage.CreateStageObject(HitBlock.classID, (fp.position.x + orig2.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + orig2.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
+				FPStage.CreateStageObject(HitBlock.classID, (fp.position.x + centerBlock.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + centerBlock.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
 				return BLOCKED;
 			}
 		}
@@ -155,7 +155,7 @@ public class FPBase360Enemy : FPBase360
 				{
 					invincibility = fp.attackEnemyInvTime;
 					fp.enemyCollision = true;
-					FPStage.CreateStageObject(HitSpark.classID, (fp.position.x + orig.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + orig.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
+					FPStage.CreateStageObject(HitSpark.classID, (fp.position.x + centerWP.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + centerWP.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
 					if (cannotBeFrozen)
 					{
 						health -= fp.attackPower;
@@ -183,7 +183,7 @@ public class FPBase360Enemy : FPBase360
 				{
 					invincibility = fp.attackEnemyInvTime;
 					fp.enemyCollision = true;
-					FPStage.CreateStageObject(HitBlock.classID, (fp.position.x + orig2.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + orig2.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
+					FPStage.CreateStageObject(HitBlock.classID, (fp.position.x + centerBlock.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + centerBlock.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
 					return BLOCKED;
 				}
 			}
@@ -201,7 +201,7 @@ public class FPBase360Enemy : FPBase360
 					// damage and 15 of invincibility.
 					invincibility = 15f;
 					health -= 20f;
-					FPStage.CreateStageObject(HitSpark.classID, (fp.position.x + orig.x * 2) * 0.33333334f + UnityEngine.Random.Range(-20f, 20f), (fp.position.y + orig.y * 2) * 0.33333334f + UnityEngine.Random.Range(-20f, 20f));
+					FPStage.CreateStageObject(HitSpark.classID, (fp.position.x + centerWP.x * 2) * 0.33333334f + UnityEngine.Random.Range(-20f, 20f), (fp.position.y + centerWP.y * 2) * 0.33333334f + UnityEngine.Random.Range(-20f, 20f));
 					if (health <= 0f)
 					{
 						// The death knockback points away from the explosion centre at speed 12,
@@ -224,7 +224,7 @@ public class FPBase360Enemy : FPBase360
 				else if (FPCollision.CheckOOBB(this, hbBlock, fp, fp.hbTouch))
 				{
 					invincibility = 5f;
-					FPStage.CreateStageObject(HitBlock.classID, (fp.position.x + orig2.x * 2) * 0.33333334f + UnityEngine.Random.Range(-20f, 20f), (fp.position.y + orig2.y * 2) * 0.33333334f + UnityEngine.Random.Range(-20f, 20f));
+					FPStage.CreateStageObject(HitBlock.classID, (fp.position.x + centerBlock.x * 2) * 0.33333334f + UnityEngine.Random.Range(-20f, 20f), (fp.position.y + centerBlock.y * 2) * 0.33333334f + UnityEngine.Random.Range(-20f, 20f));
 					return BLOCKED;
 				}
 			}
@@ -248,9 +248,9 @@ public class FPBase360Enemy : FPBase360
 						fp.hitStun = fp.attackHitstun;
 					}
 					// Melee effects sit one quarter of the way from the box centre toward the
-					// attacker: (fp + 3 * orig) / 4. For example, fp.x = 40 and orig.x = 0 give
+					// attacker: (fp + 3 * centerWP) / 4. For example, fp.x = 40 and centerWP.x = 0 give
 					// 10.
-					FPStage.CreateStageObject(HitSpark.classID, (fp.position.x + orig.x * 3) * 0.25f + UnityEngine.Random.Range(-20f, 20f), (fp.position.y + orig.y * 3) * 0.25f + UnityEngine.Random.Range(-20f, 20f));
+					FPStage.CreateStageObject(HitSpark.classID, (fp.position.x + centerWP.x * 3) * 0.25f + UnityEngine.Random.Range(-20f, 20f), (fp.position.y + centerWP.y * 3) * 0.25f + UnityEngine.Random.Range(-20f, 20f));
 					if (health <= 0f)
 					{
 						SetDeath(fp.attackKnockback.x, fp.attackKnockback.y + 4.5f);
@@ -272,7 +272,7 @@ public class FPBase360Enemy : FPBase360
 					invincibility = fp.attackEnemyInvTime;
 					if (fp.hitStun <= 0f)
 						fp.hitStun = fp.attackHitstun;
-					FPStage.CreateStageObject(HitBlock.classID, (fp.position.x + orig2.x * 3) * 0.25f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + orig2.y * 3) * 0.25f + UnityEngine.Random.Range(-10f, 10f));
+					FPStage.CreateStageObject(HitBlock.classID, (fp.position.x + centerBlock.x * 3) * 0.25f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + centerBlock.y * 3) * 0.25f + UnityEngine.Random.Range(-10f, 10f));
 					return BLOCKED;
 				}
 			}
@@ -299,7 +299,7 @@ public class FPBase360Enemy : FPBase360
 							{
 								fp.hitStun = fp.attackHitstun;
 							}
-							FPStage.CreateStageObject(HitSpark.classID, (fp.position.x + orig.x * 3) * 0.25f + UnityEngine.Random.Range(-20f, 20f), (fp.position.y + orig.y * 3) * 0.25f + UnityEngine.Random.Range(-20f, 20f));
+							FPStage.CreateStageObject(HitSpark.classID, (fp.position.x + centerWP.x * 3) * 0.25f + UnityEngine.Random.Range(-20f, 20f), (fp.position.y + centerWP.y * 3) * 0.25f + UnityEngine.Random.Range(-20f, 20f));
 							if (health <= 0f)
 							{
 								SetDeath(fp.attackKnockback.x, fp.attackKnockback.y + 4.5f);
@@ -321,7 +321,7 @@ public class FPBase360Enemy : FPBase360
 							invincibility = fp.attackEnemyInvTime;
 							if (fp.hitStun <= 0f)
 								fp.hitStun = fp.attackHitstun;
-							FPStage.CreateStageObject(HitBlock.classID, (fp.position.x + orig2.x * 3) * 0.25f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + orig2.y * 3) * 0.25f + UnityEngine.Random.Range(-10f, 10f));
+							FPStage.CreateStageObject(HitBlock.classID, (fp.position.x + centerBlock.x * 3) * 0.25f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + centerBlock.y * 3) * 0.25f + UnityEngine.Random.Range(-10f, 10f));
 							return BLOCKED;
 						}
 					}
@@ -343,7 +343,7 @@ public class FPBase360Enemy : FPBase360
 					if (health <= 0f)
 					{
 						SetDeath(fp.attackKnockback.x, fp.attackKnockback.y + 4.5f);
-						FPStage.CreateStageObject(HitSpark.classID, (fp.position.x + orig.x * 2) * 0.33333334f + UnityEngine.Random.Range(-20f, 20f), (fp.position.y + orig.y * 2) * 0.33333334f + UnityEngine.Random.Range(-20f, 20f));
+						FPStage.CreateStageObject(HitSpark.classID, (fp.position.x + centerWP.x * 2) * 0.33333334f + UnityEngine.Random.Range(-20f, 20f), (fp.position.y + centerWP.y * 2) * 0.33333334f + UnityEngine.Random.Range(-20f, 20f));
 						if ((int)direction == 0)
 							deathSpinSpeed = Mathf.Max(Mathf.Abs(fp.attackKnockback.x * 1.5f), 8f);
 						else
@@ -359,7 +359,7 @@ public class FPBase360Enemy : FPBase360
 				else if (FPCollision.CheckOOBB(this, hbBlock, fp, fp.hbAttack))
 				{
 					invincibility = fp.attackEnemyInvTime;
-					FPStage.CreateStageObject(HitBlock.classID, (fp.position.x + orig2.x * 2) * 0.33333334f + UnityEngine.Random.Range(-20f, 20f), (fp.position.y + orig2.y * 2) * 0.33333334f + UnityEngine.Random.Range(-20f, 20f));
+					FPStage.CreateStageObject(HitBlock.classID, (fp.position.x + centerBlock.x * 2) * 0.33333334f + UnityEngine.Random.Range(-20f, 20f), (fp.position.y + centerBlock.y * 2) * 0.33333334f + UnityEngine.Random.Range(-20f, 20f));
 					return BLOCKED;
 				}
 			}
@@ -378,7 +378,7 @@ public class FPBase360Enemy : FPBase360
 					// The disc records this enemy as its target whenever it damages the weak
 					// point.
 					fp.targetEnemy = this;
-					FPStage.CreateStageObject(HitSpark.classID, (fp.position.x + orig.x * 2) * 0.33333334f + UnityEngine.Random.Range(-20f, 20f), (fp.position.y + orig.y * 2) * 0.33333334f + UnityEngine.Random.Range(-20f, 20f));
+					FPStage.CreateStageObject(HitSpark.classID, (fp.position.x + centerWP.x * 2) * 0.33333334f + UnityEngine.Random.Range(-20f, 20f), (fp.position.y + centerWP.y * 2) * 0.33333334f + UnityEngine.Random.Range(-20f, 20f));
 					if (health <= 0f)
 					{
 						SetDeath(fp.attackKnockback.x, fp.attackKnockback.y + 4.5f);
@@ -398,7 +398,7 @@ public class FPBase360Enemy : FPBase360
 				{
 					invincibility = fp.attackEnemyInvTime;
 					fp.hitStun = fp.attackHitStun;
-					FPStage.CreateStageObject(HitBlock.classID, (fp.position.x + orig2.x * 2) * 0.33333334f + UnityEngine.Random.Range(-20f, 20f), (fp.position.y + orig2.y * 2) * 0.33333334f + UnityEngine.Random.Range(-20f, 20f));
+					FPStage.CreateStageObject(HitBlock.classID, (fp.position.x + centerBlock.x * 2) * 0.33333334f + UnityEngine.Random.Range(-20f, 20f), (fp.position.y + centerBlock.y * 2) * 0.33333334f + UnityEngine.Random.Range(-20f, 20f));
 					return BLOCKED;
 				}
 			}
@@ -413,7 +413,7 @@ public class FPBase360Enemy : FPBase360
 				{
 					invincibility = fp.attackEnemyInvTime;
 					health -= fp.attackPower;
-					FPStage.CreateStageObject(HitSpark.classID, (fp.position.x + orig.x * 2) * 0.33333334f + UnityEngine.Random.Range(-20f, 20f), (fp.position.y + orig.y * 2) * 0.33333334f + UnityEngine.Random.Range(-20f, 20f));
+					FPStage.CreateStageObject(HitSpark.classID, (fp.position.x + centerWP.x * 2) * 0.33333334f + UnityEngine.Random.Range(-20f, 20f), (fp.position.y + centerWP.y * 2) * 0.33333334f + UnityEngine.Random.Range(-20f, 20f));
 					if (health <= 0f)
 					{
 						SetDeath(fp.attackKnockback.x, fp.attackKnockback.y + 4.5f);
@@ -437,7 +437,7 @@ public class FPBase360Enemy : FPBase360
 				else if (FPCollision.CheckOOBB(o, fp.hbAttack, this, hbBlock))
 				{
 					invincibility = fp.attackEnemyInvTime;
-					FPStage.CreateStageObject(HitBlock.classID, (fp.position.x + orig2.x * 2) * 0.33333334f + UnityEngine.Random.Range(-20f, 20f), (fp.position.y + orig2.y * 2) * 0.33333334f + UnityEngine.Random.Range(-20f, 20f));
+					FPStage.CreateStageObject(HitBlock.classID, (fp.position.x + centerBlock.x * 2) * 0.33333334f + UnityEngine.Random.Range(-20f, 20f), (fp.position.y + centerBlock.y * 2) * 0.33333334f + UnityEngine.Random.Range(-20f, 20f));
 					return BLOCKED;
 				}
 			}
@@ -453,7 +453,7 @@ public class FPBase360Enemy : FPBase360
 					invincibility = fp.attackEnemyInvTime;
 					health -= fp.attackPower;
 					fp.enemyCollision = true;
-					FPStage.CreateStageObject(HitSpark.classID, (fp.position.x + orig.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + orig.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
+					FPStage.CreateStageObject(HitSpark.classID, (fp.position.x + centerWP.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + centerWP.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
 					if (health <= 0f)
 					{
 						SetDeath(fp.attackKnockback.x, fp.attackKnockback.y + 4.5f);
@@ -470,7 +470,7 @@ public class FPBase360Enemy : FPBase360
 				{
 					invincibility = fp.attackEnemyInvTime;
 					fp.enemyCollision = true;
-					FPStage.CreateStageObject(HitBlock.classID, (fp.position.x + orig2.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + orig2.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
+					FPStage.CreateStageObject(HitBlock.classID, (fp.position.x + centerBlock.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + centerBlock.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
 					return BLOCKED;
 				}
 			}
@@ -485,7 +485,7 @@ public class FPBase360Enemy : FPBase360
 				{
 					invincibility = fp.attackEnemyInvTime;
 					fp.enemyCollision = true;
-					FPStage.CreateStageObject(HitSpark.classID, (fp.position.x + orig.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + orig.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
+					FPStage.CreateStageObject(HitSpark.classID, (fp.position.x + centerWP.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + centerWP.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
 					health -= fp.attackPower;
 					if (health <= 0f)
 					{
@@ -503,7 +503,7 @@ public class FPBase360Enemy : FPBase360
 				{
 					invincibility = fp.attackEnemyInvTime;
 					fp.enemyCollision = true;
-					FPStage.CreateStageObject(HitBlock.classID, (fp.position.x + orig2.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + orig2.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
+					FPStage.CreateStageObject(HitBlock.classID, (fp.position.x + centerBlock.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + centerBlock.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
 					return BLOCKED;
 				}
 			}
@@ -523,7 +523,7 @@ public class FPBase360Enemy : FPBase360
 						invincibility = 3f;
 						health -= fp.attackPower;
 						fp.collision = true;
-						FPStage.CreateStageObject(HitSpark.classID, (fp.position.x + orig.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + orig.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
+						FPStage.CreateStageObject(HitSpark.classID, (fp.position.x + centerWP.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + centerWP.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
 						if (health <= 0f)
 						{
 							// Basic projectiles take death knockback from half their own velocity,
@@ -542,7 +542,7 @@ public class FPBase360Enemy : FPBase360
 					{
 						invincibility = 5f;
 						fp.collision = true;
-						FPStage.CreateStageObject(HitBlock.classID, (fp.position.x + orig2.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + orig2.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
+						FPStage.CreateStageObject(HitBlock.classID, (fp.position.x + centerBlock.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + centerBlock.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
 						return BLOCKED;
 					}
 				}
@@ -560,7 +560,7 @@ public class FPBase360Enemy : FPBase360
 						invincibility = 5f;
 						health -= 5f;
 						fp.collision = true;
-						FPStage.CreateStageObject(HitSpark.classID, (fp.position.x + orig.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + orig.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
+						FPStage.CreateStageObject(HitSpark.classID, (fp.position.x + centerWP.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + centerWP.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
 						if (health <= 0f)
 						{
 							SetDeath(fp.velocity.x, fp.velocity.y + 4.5f);
@@ -577,7 +577,7 @@ public class FPBase360Enemy : FPBase360
 					{
 						invincibility = 5f;
 						fp.collision = true;
-						FPStage.CreateStageObject(HitBlock.classID, (fp.position.x + orig2.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + orig2.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
+						FPStage.CreateStageObject(HitBlock.classID, (fp.position.x + centerBlock.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + centerBlock.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
 						return BLOCKED;
 					}
 				}
@@ -599,7 +599,7 @@ public class FPBase360Enemy : FPBase360
 						// The block's fall is stopped after the hit, so the next frame does not
 						// register it again as a falling hit.
 						fp.velocity.y = 0f;
-						FPStage.CreateStageObject(HitSpark.classID, (fp.position.x + orig.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + orig.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
+						FPStage.CreateStageObject(HitSpark.classID, (fp.position.x + centerWP.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + centerWP.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
 						if (health <= 0f)
 						{
 							// The balloon block's vertical speed has just been zeroed, so the
@@ -618,7 +618,7 @@ public class FPBase360Enemy : FPBase360
 					{
 						invincibility = 5f;
 						fp.velocity.y = 0f;
-						FPStage.CreateStageObject(HitBlock.classID, (fp.position.x + orig2.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + orig2.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
+						FPStage.CreateStageObject(HitBlock.classID, (fp.position.x + centerBlock.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + centerBlock.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
 						return BLOCKED;
 					}
 				}
@@ -638,7 +638,7 @@ public class FPBase360Enemy : FPBase360
 						invincibility = 20f;
 						health -= 20f;
 						fp.hitStun = 3f;
-						FPStage.CreateStageObject(HitSpark.classID, (fp.position.x + orig.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + orig.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
+						FPStage.CreateStageObject(HitSpark.classID, (fp.position.x + centerWP.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + centerWP.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
 						if (health <= 0f)
 						{
 							SetDeath(fp.velocity.x, fp.velocity.y + 4.5f);
@@ -655,7 +655,7 @@ public class FPBase360Enemy : FPBase360
 					{
 						invincibility = 20f;
 						fp.hitStun = 5f;
-						FPStage.CreateStageObject(HitBlock.classID, (fp.position.x + orig2.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + orig2.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
+						FPStage.CreateStageObject(HitBlock.classID, (fp.position.x + centerBlock.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + centerBlock.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
 						return BLOCKED;
 					}
 				}
@@ -672,7 +672,7 @@ public class FPBase360Enemy : FPBase360
 					{
 						invincibility = 5f;
 						health -= 20f;
-						FPStage.CreateStageObject(HitSpark.classID, (fp.position.x + orig.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + orig.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
+						FPStage.CreateStageObject(HitSpark.classID, (fp.position.x + centerWP.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + centerWP.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
 						if (health <= 0f)
 						{
 							// The death knockback follows the drill's heading in degrees, scaled
@@ -690,7 +690,7 @@ public class FPBase360Enemy : FPBase360
 					else if (FPCollision.CheckOOBB(this, hbBlock, fp, fp.hbAttack))
 					{
 						invincibility = 2f;
-						FPStage.CreateStageObject(HitBlock.classID, (fp.position.x + orig2.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + orig2.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
+						FPStage.CreateStageObject(HitBlock.classID, (fp.position.x + centerBlock.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + centerBlock.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
 						return BLOCKED;
 					}
 				}
@@ -710,7 +710,7 @@ public class FPBase360Enemy : FPBase360
 						invincibility = 10f;
 						health -= 5f;
 						fp.collision = true;
-						FPStage.CreateStageObject(HitSpark.classID, (fp.position.x + orig.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + orig.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
+						FPStage.CreateStageObject(HitSpark.classID, (fp.position.x + centerWP.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + centerWP.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
 						if (health <= 0f)
 						{
 							SetDeath(fp.velocity.x, fp.velocity.y + 4.5f);
@@ -727,7 +727,7 @@ public class FPBase360Enemy : FPBase360
 					{
 						invincibility = 5f;
 						fp.collision = true;
-						FPStage.CreateStageObject(HitBlock.classID, (fp.position.x + orig2.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + orig2.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
+						FPStage.CreateStageObject(HitBlock.classID, (fp.position.x + centerBlock.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + centerBlock.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
 						return BLOCKED;
 					}
 				}
@@ -744,7 +744,7 @@ public class FPBase360Enemy : FPBase360
 					{
 						invincibility = 5f;
 						health -= 10f;
-						FPStage.CreateStageObject(HitSpark.classID, (fp.position.x + orig.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + orig.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
+						FPStage.CreateStageObject(HitSpark.classID, (fp.position.x + centerWP.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + centerWP.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
 						if (health <= 0f)
 						{
 							SetDeath(fp.velocity.x, fp.velocity.y + 4.5f);
@@ -760,7 +760,7 @@ public class FPBase360Enemy : FPBase360
 					else if (FPCollision.CheckOOBB(this, hbBlock, fp, fp.hbTouch) && fp.faction != faction)
 					{
 						invincibility = 5f;
-						FPStage.CreateStageObject(HitBlock.classID, (fp.position.x + orig2.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + orig2.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
+						FPStage.CreateStageObject(HitBlock.classID, (fp.position.x + centerBlock.x * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f), (fp.position.y + centerBlock.y * 2) * 0.33333334f + UnityEngine.Random.Range(-10f, 10f));
 						return BLOCKED;
 					}
 				}
