@@ -230,30 +230,30 @@ public class BSFirePlatform : FPBaseObject
 	void Action_Shoot(Vector2 offset)
 	{
 		// 0.017453292 is pi/180, which converts degrees to radians.
-		float sf = 0.017453292f * angle;
+		float angleRad = 0.017453292f * angle;
 
-		Dust t = (Dust)(FPStage.CreateStageObject(Dust.classID, (position.x + Mathf.Cos(sf) * offset.x) + (Mathf.Sin(sf) * -offset.y), (position.y + Mathf.Sin(sf) * offset.x) + (Mathf.Cos(sf) * offset.y)));
-		t.parentObject = null;
-		t.velocity.x = Mathf.Cos(0.017453292f * (angle + 90)) * 10;
-		t.velocity.y = Mathf.Sin(0.017453292f * (angle + 90)) * 10;
-		t.xOffset = 0;
-		t.yOffset = 0;
-		t.scale = new Vector3(1,1,1);
+		Dust dust = (Dust)(FPStage.CreateStageObject(Dust.classID, (position.x + Mathf.Cos(angleRad) * offset.x) + (Mathf.Sin(angleRad) * -offset.y), (position.y + Mathf.Sin(angleRad) * offset.x) + (Mathf.Cos(angleRad) * offset.y)));
+		dust.parentObject = null;
+		dust.velocity.x = Mathf.Cos(0.017453292f * (angle + 90)) * 10;
+		dust.velocity.y = Mathf.Sin(0.017453292f * (angle + 90)) * 10;
+		dust.xOffset = 0;
+		dust.yOffset = 0;
+		dust.scale = new Vector3(1,1,1);
 
 		if(shootTimer > 20)
 		{
-			ProjectileBasic q = (ProjectileBasic)(FPStage.CreateStageObject(ProjectileBasic.classID, (position.x + Mathf.Cos(sf) * offset.x) + (Mathf.Sin(sf) * -offset.y), (position.y + Mathf.Sin(sf) * offset.x) + (Mathf.Cos(sf) * offset.y)));
-			q.animatorController = flameAnimator;
-			q.animator = q.GetComponent<Animator>();
-			q.animator.runtimeAnimatorController = q.animatorController;
-			q.direction = direction;
-			q.angle = angle - 90;
-			q.velocity.x = Mathf.Cos(0.017453292f * (angle + 90)) * 10;
-			q.velocity.y = Mathf.Sin(0.017453292f * (angle + 90)) * 10;
-			q.explodeType = FPExplodeType.FIREBURST;
-			q.sfxExplode = null;
-			q.parentObject = this;
-			q.faction = faction;
+			ProjectileBasic flame = (ProjectileBasic)(FPStage.CreateStageObject(ProjectileBasic.classID, (position.x + Mathf.Cos(angleRad) * offset.x) + (Mathf.Sin(angleRad) * -offset.y), (position.y + Mathf.Sin(angleRad) * offset.x) + (Mathf.Cos(angleRad) * offset.y)));
+			flame.animatorController = flameAnimator;
+			flame.animator = flame.GetComponent<Animator>();
+			flame.animator.runtimeAnimatorController = flame.animatorController;
+			flame.direction = direction;
+			flame.angle = angle - 90;
+			flame.velocity.x = Mathf.Cos(0.017453292f * (angle + 90)) * 10;
+			flame.velocity.y = Mathf.Sin(0.017453292f * (angle + 90)) * 10;
+			flame.explodeType = FPExplodeType.FIREBURST;
+			flame.sfxExplode = null;
+			flame.parentObject = this;
+			flame.faction = faction;
 
 			// The sound plays once per burst. It resets while smoke only is being made, before
 			// tick 20.

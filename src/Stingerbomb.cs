@@ -115,11 +115,11 @@ public class StingerBomb : FPBaseObject {
 		this.position.y += this.velocity.y * FPStage.deltaTime;
 
 		// MillaShield
-		FPBaseObject shld = null;
-		while (FPStage.ForEach(MillaShield.classID, ref shld)) {
-			MillaShield milla = (MillaShield)shld;
-			if (FPCollision.CheckOOBB(this, this.hbTouch, shld, milla.hbBlock)) {
-				FPAudio.PlaySfx(milla.sfxBlock);
+		FPBaseObject obj = null;
+		while (FPStage.ForEach(MillaShield.classID, ref obj)) {
+			MillaShield shield = (MillaShield)obj;
+			if (FPCollision.CheckOOBB(this, this.hbTouch, obj, shield.hbBlock)) {
+				FPAudio.PlaySfx(shield.sfxBlock);
 				// Flipping both velocity components reverses the path. Turning the angle by 180
 				// keeps it matching, and the angle later orients the shockwaves.
 				this.velocity.x *= -1f;

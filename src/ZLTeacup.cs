@@ -20,20 +20,20 @@ public class ZLTeacup : FPBaseObject
 
 		Gizmos.color = new Color (1, 1, 1, 1);
 
-		Vector3 lar;
-		Vector3 kar;
-		kar.z = 0;
-		lar.z = 1;
+		Vector3 boxSize;
+		Vector3 boxCenter;
+		boxCenter.z = 0;
+		boxSize.z = 1;
 
-		lar.x = 160;
-		lar.y = 64;
-		kar.y = transform.position.y + 32 + floorOffset.y;
-		kar.x = transform.position.x + floorOffset.x;
-		Gizmos.DrawWireCube (kar, lar);
+		boxSize.x = 160;
+		boxSize.y = 64;
+		boxCenter.y = transform.position.y + 32 + floorOffset.y;
+		boxCenter.x = transform.position.x + floorOffset.x;
+		Gizmos.DrawWireCube (boxCenter, boxSize);
 
-		kar.y = transform.position.y + 32 + endingPoint.y;
-		kar.x = transform.position.x + endingPoint.x;
-		Gizmos.DrawWireCube (kar, lar);
+		boxCenter.y = transform.position.y + 32 + endingPoint.y;
+		boxCenter.x = transform.position.x + endingPoint.x;
+		Gizmos.DrawWireCube (boxCenter, boxSize);
 	}
 	void Start ()
 	{
