@@ -39,7 +39,7 @@ public class MenuSplashScreen : MonoBehaviour {
 	private Vector3 logoVelocity;
 	private Vector3 characterVelocity;
 
-	private bool flag;
+	private bool huhPlayed;
 
 	private int state;
 	private const int STATE_INIT = 0;
@@ -169,10 +169,10 @@ public class MenuSplashScreen : MonoBehaviour {
 				} else if (timer > 20) {
 					characterAnimator.Play("Surprised");
 
-					// flag makes the voice line play once. STATE_LOOK clears it the same way for
+					// huhPlayed makes the voice line play once. STATE_LOOK clears it the same way for
 					// the scream.
-					if (!flag) {
-						flag = true;
+					if (!huhPlayed) {
+						huhPlayed = true;
 
 						voiceChannel.PlayOneShot(vaHuh);
 					}
@@ -182,8 +182,8 @@ public class MenuSplashScreen : MonoBehaviour {
 				break;
 			case STATE_LOOK:
 				if (timer > 60) {
-					if (flag) {
-						flag = false;
+					if (huhPlayed) {
+						huhPlayed = false;
 
 						voiceChannel.PlayOneShot(vaScream);
 					}

@@ -15,7 +15,7 @@ public class PlaneSwitcher : FPBaseObject {
 	public PlaneLayerIDs bottomLeftPlane;
 	public PlaneLayerIDs bottomRightPlane;
 
-	private FPHitBox cRect;
+	private FPHitBox hbTouch;
 
 	private void OnDrawGizmos() {
 		//Hitbox
@@ -25,11 +25,11 @@ public class PlaneSwitcher : FPBaseObject {
 	new void Start() {
 
 		// The hitbox is centred on the object, e.g. xsize 32 spans -16 to 16.
-		cRect.left = xsize * -0.5F;
-		cRect.right = xsize * 0.5F;
-		cRect.top = ysize * 0.5F;
-		cRect.bottom = ysize * -0.5F;
-		cRect.enabled = true;
+		hbTouch.left = xsize * -0.5F;
+		hbTouch.right = xsize * 0.5F;
+		hbTouch.top = ysize * 0.5F;
+		hbTouch.bottom = ysize * -0.5F;
+		hbTouch.enabled = true;
 
 		base.Start();
 		classID = FPStage.RegisterObjectType(gameObject, GetType().Name, 0);
@@ -43,7 +43,7 @@ public class PlaneSwitcher : FPBaseObject {
 		while (FPStage.ForEach(FPPlayer.classID, ref gb)) {
 			FPPlayer thisPlayer = (FPPlayer)gb;
 
-			if (FPCollision.CheckAABB(this, cRect, gb, thisPlayer.hbTouch)) {
+			if (FPCollision.CheckAABB(this, hbTouch, gb, thisPlayer.hbTouch)) {
 				// A player exactly level with the centre counts as bottom, and one exactly in line
 				// with it counts as right.
 				if (gb.position.y > this.position.y) {
