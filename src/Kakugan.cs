@@ -457,8 +457,8 @@ public class Kakugan : FPBase360Enemy
 				// apart.
 				this.explodeTimer = UnityEngine.Random.Range(-2f, 1f);
 				this.flashTime = 4f;
-				Vector2 vector = new Vector2(base.transform.position.x + UnityEngine.Random.Range(-80f, 80f), base.transform.position.y + UnityEngine.Random.Range(-80f, 80f));
-				FPStage.CreateStageObject(Explosion.classID, vector.x, vector.y);
+				Vector2 explosionPos = new Vector2(base.transform.position.x + UnityEngine.Random.Range(-80f, 80f), base.transform.position.y + UnityEngine.Random.Range(-80f, 80f));
+				FPStage.CreateStageObject(Explosion.classID, explosionPos.x, explosionPos.y);
 				FPAudio.PlayStaticSfx(this.sfxBigExplode);
 				FPCamera.stageCamera.targetPlayer.screenShake = Mathf.Max(FPCamera.stageCamera.targetPlayer.screenShake, 10f);
 			}
@@ -540,20 +540,20 @@ public class Kakugan : FPBase360Enemy
 	{
 		if (this.targetPlayer != null)
 		{
-			Vector2 vector;
+			Vector2 targetPoint;
 			if (this.nextAction == 1 && this.state == new FPObjectState(this.State_Climb))
 			{
 				// On a laser cycle, the target point is 320 units above the player instead of 160,
 				// keeping the head higher.
-				vector = new Vector2(this.targetPlayer.position.x, this.targetPlayer.position.y + 320f);
+				targetPoint = new Vector2(this.targetPlayer.position.x, this.targetPlayer.position.y + 320f);
 			}
 			else
 			{
-				vector = new Vector2(this.targetPlayer.position.x, this.targetPlayer.position.y + 160f);
+				targetPoint = new Vector2(this.targetPlayer.position.x, this.targetPlayer.position.y + 160f);
 			}
-			float f = Mathf.Atan2(vector.y - this.position.y, vector.x - this.position.x);
-			this.velocity.x = Mathf.Cos(f) * this.climbSpeed * this.climbSpeedScale;
-			this.velocity.y = Mathf.Sin(f) * this.climbSpeed * this.climbSpeedScale;
+			float angleToTarget = Mathf.Atan2(targetPoint.y - this.position.y, targetPoint.x - this.position.x);
+			this.velocity.x = Mathf.Cos(angleToTarget) * this.climbSpeed * this.climbSpeedScale;
+			this.velocity.y = Mathf.Sin(angleToTarget) * this.climbSpeed * this.climbSpeedScale;
 		}
 	}
 

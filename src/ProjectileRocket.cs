@@ -148,12 +148,12 @@ public class ProjectileRocket : FPBaseObject
 				// to targetTrackSpeed per frame.
 				angle += Mathf.Max(Mathf.Min((((targetAngle - angle + 540) % 360) - 180), maxTracking), -1 * maxTracking) * FPStage.deltaTime;
 			}
-			float temp = angle;
+			float heading = angle;
 			// Facing left flips the heading by 180 degrees to match the mirrored sprite.
 			if (direction == FPDirection.FACING_LEFT)
-				temp += 180;
-			position.x += Mathf.Cos(Mathf.Deg2Rad * temp) * velocity.x * FPStage.deltaTime;
-			position.y += Mathf.Sin(Mathf.Deg2Rad * temp) * velocity.x * FPStage.deltaTime + velocity.y * FPStage.deltaTime;
+				heading += 180;
+			position.x += Mathf.Cos(Mathf.Deg2Rad * heading) * velocity.x * FPStage.deltaTime;
+			position.y += Mathf.Sin(Mathf.Deg2Rad * heading) * velocity.x * FPStage.deltaTime + velocity.y * FPStage.deltaTime;
 		}
 
 		if (direction == FPDirection.FACING_LEFT)

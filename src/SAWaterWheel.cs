@@ -107,14 +107,14 @@ public class SAWaterWheel : FPBaseObject
 			}
 		}
 	}
-	void CreateSplash(float a)
+	void CreateSplash(float orbitAngle)
 	{
 		// Creates the splash animation and places it at where the player hit or recently left the water wheel.
-		float xPos = this.position.x + Mathf.Cos(0.017453292f * a) * this.radius;
-		float yPos = this.position.y + Mathf.Sin(0.017453292f * a) * this.radius;
+		float xPos = this.position.x + Mathf.Cos(0.017453292f * orbitAngle) * this.radius;
+		float yPos = this.position.y + Mathf.Sin(0.017453292f * orbitAngle) * this.radius;
 
 		Splash s = (Splash)FPStage.CreateStageObject(Splash.classID, xPos, yPos);
 		// The splash sprite is rotated so it points outward from the wheel at the hit angle.
-		s.angle = a - 90.0f;
+		s.angle = orbitAngle - 90.0f;
 	}
 }
