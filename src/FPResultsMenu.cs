@@ -97,86 +97,86 @@ public class FPResultsMenu : MonoBehaviour
 			objectList[PF_ITEMBONUS].transform.localPosition += new Vector3( 0, 48, 0 );
 		}
 
-		GameObject temp;
-		temp = Instantiate( pfHudDigit, new Vector3( objectList[PF_GEMSPANEL].transform.position.x-14, objectList[PF_GEMSPANEL].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
-		temp.transform.parent = transform;
-		hudCores[0] = temp.GetComponent<FPHudDigit>();
+		GameObject digitObject;
+		digitObject = Instantiate( pfHudDigit, new Vector3( objectList[PF_GEMSPANEL].transform.position.x-14, objectList[PF_GEMSPANEL].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
+		digitObject.transform.parent = transform;
+		hudCores[0] = digitObject.GetComponent<FPHudDigit>();
 			
-		temp = Instantiate( pfHudDigit, new Vector3( objectList[PF_GEMSPANEL].transform.position.x, objectList[PF_GEMSPANEL].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
-		temp.transform.parent = transform;
-		hudCores[1] = temp.GetComponent<FPHudDigit>();
+		digitObject = Instantiate( pfHudDigit, new Vector3( objectList[PF_GEMSPANEL].transform.position.x, objectList[PF_GEMSPANEL].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
+		digitObject.transform.parent = transform;
+		hudCores[1] = digitObject.GetComponent<FPHudDigit>();
 			
-		temp = Instantiate( pfHudDigit, new Vector3( objectList[PF_GEMSPANEL].transform.position.x+14, objectList[PF_GEMSPANEL].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
-		temp.transform.parent = transform;
-		hudCores[2] = temp.GetComponent<FPHudDigit>();
+		digitObject = Instantiate( pfHudDigit, new Vector3( objectList[PF_GEMSPANEL].transform.position.x+14, objectList[PF_GEMSPANEL].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
+		digitObject.transform.parent = transform;
+		hudCores[2] = digitObject.GetComponent<FPHudDigit>();
 
-		temp = Instantiate( pfHudDigit, new Vector3( objectList[PF_GEMSPANEL].transform.position.x+66, objectList[PF_GEMSPANEL].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
-		temp.transform.parent = transform;
-		hudCrystals[0] = temp.GetComponent<FPHudDigit>();
+		digitObject = Instantiate( pfHudDigit, new Vector3( objectList[PF_GEMSPANEL].transform.position.x+66, objectList[PF_GEMSPANEL].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
+		digitObject.transform.parent = transform;
+		hudCrystals[0] = digitObject.GetComponent<FPHudDigit>();
 			
-		temp = Instantiate( pfHudDigit, new Vector3( objectList[PF_GEMSPANEL].transform.position.x+80, objectList[PF_GEMSPANEL].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
-		temp.transform.parent = transform;
-		hudCrystals[1] = temp.GetComponent<FPHudDigit>();
+		digitObject = Instantiate( pfHudDigit, new Vector3( objectList[PF_GEMSPANEL].transform.position.x+80, objectList[PF_GEMSPANEL].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
+		digitObject.transform.parent = transform;
+		hudCrystals[1] = digitObject.GetComponent<FPHudDigit>();
 			
-		temp = Instantiate( pfHudDigit, new Vector3( objectList[PF_GEMSPANEL].transform.position.x+94, objectList[PF_GEMSPANEL].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
-		temp.transform.parent = transform;
-		hudCrystals[2] = temp.GetComponent<FPHudDigit>();
+		digitObject = Instantiate( pfHudDigit, new Vector3( objectList[PF_GEMSPANEL].transform.position.x+94, objectList[PF_GEMSPANEL].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
+		digitObject.transform.parent = transform;
+		hudCrystals[2] = digitObject.GetComponent<FPHudDigit>();
 			
-		temp = Instantiate( pfHudDigit, new Vector3( objectList[PF_GEMSPANEL].transform.position.x+108, objectList[PF_GEMSPANEL].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
-		temp.transform.parent = transform;
-		hudCrystals[3] = temp.GetComponent<FPHudDigit>();
+		digitObject = Instantiate( pfHudDigit, new Vector3( objectList[PF_GEMSPANEL].transform.position.x+108, objectList[PF_GEMSPANEL].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
+		digitObject.transform.parent = transform;
+		hudCrystals[3] = digitObject.GetComponent<FPHudDigit>();
 
-		temp = Instantiate( pfHudDigit, new Vector3( objectList[PF_LIVESBONUS].transform.position.x+8, objectList[PF_LIVESBONUS].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
-		temp.transform.parent = transform;
-		hudLivesBonus[0] = temp.GetComponent<FPHudDigit>();
+		digitObject = Instantiate( pfHudDigit, new Vector3( objectList[PF_LIVESBONUS].transform.position.x+8, objectList[PF_LIVESBONUS].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
+		digitObject.transform.parent = transform;
+		hudLivesBonus[0] = digitObject.GetComponent<FPHudDigit>();
 			
-		temp = Instantiate( pfHudDigit, new Vector3( objectList[PF_LIVESBONUS].transform.position.x+22, objectList[PF_LIVESBONUS].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
-		temp.transform.parent = transform;
-		hudLivesBonus[1] = temp.GetComponent<FPHudDigit>();
+		digitObject = Instantiate( pfHudDigit, new Vector3( objectList[PF_LIVESBONUS].transform.position.x+22, objectList[PF_LIVESBONUS].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
+		digitObject.transform.parent = transform;
+		hudLivesBonus[1] = digitObject.GetComponent<FPHudDigit>();
 			
-		temp = Instantiate( pfHudDigit, new Vector3( objectList[PF_LIVESBONUS].transform.position.x+36, objectList[PF_LIVESBONUS].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
-		temp.transform.parent = transform;
-		hudLivesBonus[2] = temp.GetComponent<FPHudDigit>();
+		digitObject = Instantiate( pfHudDigit, new Vector3( objectList[PF_LIVESBONUS].transform.position.x+36, objectList[PF_LIVESBONUS].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
+		digitObject.transform.parent = transform;
+		hudLivesBonus[2] = digitObject.GetComponent<FPHudDigit>();
 
-		temp = Instantiate( pfHudPowerup, new Vector3( objectList[PF_ITEMPANELA].transform.position.x, objectList[PF_ITEMPANELB].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
-		temp.transform.parent = transform;
-		hudItemIcon[0] = temp.GetComponent<FPHudDigit>();
+		digitObject = Instantiate( pfHudPowerup, new Vector3( objectList[PF_ITEMPANELA].transform.position.x, objectList[PF_ITEMPANELB].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
+		digitObject.transform.parent = transform;
+		hudItemIcon[0] = digitObject.GetComponent<FPHudDigit>();
 
-		temp = Instantiate( pfHudPowerup, new Vector3( objectList[PF_ITEMPANELB].transform.position.x, objectList[PF_ITEMPANELC].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
-		temp.transform.parent = transform;
-		hudItemIcon[1] = temp.GetComponent<FPHudDigit>();
+		digitObject = Instantiate( pfHudPowerup, new Vector3( objectList[PF_ITEMPANELB].transform.position.x, objectList[PF_ITEMPANELC].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
+		digitObject.transform.parent = transform;
+		hudItemIcon[1] = digitObject.GetComponent<FPHudDigit>();
 
-		temp = Instantiate( pfHudDigit, new Vector3( objectList[PF_ITEMBONUS].transform.position.x-6, objectList[PF_ITEMBONUS].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
-		temp.transform.parent = transform;
-		hudItemBonus[0] = temp.GetComponent<FPHudDigit>();
+		digitObject = Instantiate( pfHudDigit, new Vector3( objectList[PF_ITEMBONUS].transform.position.x-6, objectList[PF_ITEMBONUS].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
+		digitObject.transform.parent = transform;
+		hudItemBonus[0] = digitObject.GetComponent<FPHudDigit>();
 		
-		temp = Instantiate( pfHudDigit, new Vector3( objectList[PF_ITEMBONUS].transform.position.x+8, objectList[PF_ITEMBONUS].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
-		temp.transform.parent = transform;
-		hudItemBonus[1] = temp.GetComponent<FPHudDigit>();
+		digitObject = Instantiate( pfHudDigit, new Vector3( objectList[PF_ITEMBONUS].transform.position.x+8, objectList[PF_ITEMBONUS].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
+		digitObject.transform.parent = transform;
+		hudItemBonus[1] = digitObject.GetComponent<FPHudDigit>();
 		
-		temp = Instantiate( pfHudDigit, new Vector3( objectList[PF_ITEMBONUS].transform.position.x+22, objectList[PF_ITEMBONUS].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
-		temp.transform.parent = transform;
-		hudItemBonus[2] = temp.GetComponent<FPHudDigit>();
+		digitObject = Instantiate( pfHudDigit, new Vector3( objectList[PF_ITEMBONUS].transform.position.x+22, objectList[PF_ITEMBONUS].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
+		digitObject.transform.parent = transform;
+		hudItemBonus[2] = digitObject.GetComponent<FPHudDigit>();
 		
-		temp = Instantiate( pfHudDigit, new Vector3( objectList[PF_ITEMBONUS].transform.position.x+36, objectList[PF_ITEMBONUS].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
-		temp.transform.parent = transform;
-		hudItemBonus[3] = temp.GetComponent<FPHudDigit>();
+		digitObject = Instantiate( pfHudDigit, new Vector3( objectList[PF_ITEMBONUS].transform.position.x+36, objectList[PF_ITEMBONUS].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
+		digitObject.transform.parent = transform;
+		hudItemBonus[3] = digitObject.GetComponent<FPHudDigit>();
 
-		temp = Instantiate( pfHudDigit, new Vector3( objectList[PF_TOTALPANEL].transform.position.x+66, objectList[PF_TOTALPANEL].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
-		temp.transform.parent = transform;
-		hudTotalCrystals[0] = temp.GetComponent<FPHudDigit>();
+		digitObject = Instantiate( pfHudDigit, new Vector3( objectList[PF_TOTALPANEL].transform.position.x+66, objectList[PF_TOTALPANEL].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
+		digitObject.transform.parent = transform;
+		hudTotalCrystals[0] = digitObject.GetComponent<FPHudDigit>();
 			
-		temp = Instantiate( pfHudDigit, new Vector3( objectList[PF_TOTALPANEL].transform.position.x+80, objectList[PF_TOTALPANEL].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
-		temp.transform.parent = transform;
-		hudTotalCrystals[1] = temp.GetComponent<FPHudDigit>();
+		digitObject = Instantiate( pfHudDigit, new Vector3( objectList[PF_TOTALPANEL].transform.position.x+80, objectList[PF_TOTALPANEL].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
+		digitObject.transform.parent = transform;
+		hudTotalCrystals[1] = digitObject.GetComponent<FPHudDigit>();
 			
-		temp = Instantiate( pfHudDigit, new Vector3( objectList[PF_TOTALPANEL].transform.position.x+94, objectList[PF_TOTALPANEL].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
-		temp.transform.parent = transform;
-		hudTotalCrystals[2] = temp.GetComponent<FPHudDigit>();
+		digitObject = Instantiate( pfHudDigit, new Vector3( objectList[PF_TOTALPANEL].transform.position.x+94, objectList[PF_TOTALPANEL].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
+		digitObject.transform.parent = transform;
+		hudTotalCrystals[2] = digitObject.GetComponent<FPHudDigit>();
 			
-		temp = Instantiate( pfHudDigit, new Vector3( objectList[PF_TOTALPANEL].transform.position.x+108, objectList[PF_TOTALPANEL].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
-		temp.transform.parent = transform;
-		hudTotalCrystals[3] = temp.GetComponent<FPHudDigit>();
+		digitObject = Instantiate( pfHudDigit, new Vector3( objectList[PF_TOTALPANEL].transform.position.x+108, objectList[PF_TOTALPANEL].transform.position.y, 0 ), default(Quaternion) ) as GameObject;
+		digitObject.transform.parent = transform;
+		hudTotalCrystals[3] = digitObject.GetComponent<FPHudDigit>();
 
 		// This needs the hudItemIcon and hudItemBonus digits to exist already, since it may hide
 		// them.
@@ -436,23 +436,23 @@ public class FPResultsMenu : MonoBehaviour
 				
 				case 2:
 
-					int temp2 = 0;
+					int targetTotal = 0;
 					if ( stageHud != null )
 					{
-						temp2 = stageHud.targetPlayer.totalCrystals + livesBonus + itemBonus;
+						targetTotal = stageHud.targetPlayer.totalCrystals + livesBonus + itemBonus;
 					}
 
 					// The genericTimer > 0 check lets only one tally step happen per frame that
 					// advanced the timer; the timer is reset to zero here and grows again below.
-					if ( totalCrystals < temp2 && genericTimer > 0 )
+					if ( totalCrystals < targetTotal && genericTimer > 0 )
 					{
 						genericTimer = 0;
 
 						// Each step adds a twentieth of the remaining gap, at least 1, so the
 						// count eases in; e.g. gap 400 adds 20, gap 15 adds 1. The Min clamp stops
 						// the total from passing the target.
-						int tally = Mathf.Max((temp2 - totalCrystals) / 20, 1);
-						totalCrystals = Mathf.Min(totalCrystals + tally, temp2);
+						int tally = Mathf.Max((targetTotal - totalCrystals) / 20, 1);
+						totalCrystals = Mathf.Min(totalCrystals + tally, targetTotal);
 
 						tallyTimer += tally;
 						// The sound plays only once more than 5 crystals have been added since the

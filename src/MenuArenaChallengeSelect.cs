@@ -236,7 +236,7 @@ public class MenuArenaChallengeSelect : MonoBehaviour {
 		} else {
 
 			// Parse time
-			int ms1 =
+			int ms =
 				FPSaveManager.challengeRecord[1 + this.slotID[this.challengeSelection]] %
 				100;
 			int sec =
@@ -249,11 +249,11 @@ public class MenuArenaChallengeSelect : MonoBehaviour {
 				100;
 
 			// Correct ms
-			string ms;
-			if (ms1 > 9)
-				ms = ms1.ToString();
+			string milliSeconds;
+			if (ms > 9)
+				milliSeconds = ms.ToString();
 			else
-				ms = "0" + ms1.ToString();
+				milliSeconds = "0" + ms.ToString();
 
 			// Correct sec
 			string seconds;
@@ -270,7 +270,7 @@ public class MenuArenaChallengeSelect : MonoBehaviour {
 				minutes = "0" + min.ToString();
 
 			// Update UI
-			this.textRecord.textMesh.text = minutes + "'" + seconds + "\"" + ms;
+			this.textRecord.textMesh.text = minutes + "'" + seconds + "\"" + milliSeconds;
 		}
 
 		// Update menus

@@ -510,10 +510,10 @@ public class Pendurum : FPBaseEnemy
             Action_ReleaseCrystals();
 
             //Create and release the core
-            ItemCore temp3 = (ItemCore)FPStage.CreateStageObject(ItemCore.classID, position.x, position.y);
-            temp3.state = temp3.State_Released;
-            temp3.velocity.x = velocity.x * 0.2f;
-            temp3.velocity.y = 5f;
+            ItemCore itemCore = (ItemCore)FPStage.CreateStageObject(ItemCore.classID, position.x, position.y);
+            itemCore.state = itemCore.State_Released;
+            itemCore.velocity.x = velocity.x * 0.2f;
+            itemCore.velocity.y = 5f;
 
             FPStage.CreateStageObject(Explosion.classID, position.x, position.y);
             // The eye is destroyed explicitly. The ball was already detached at KO.
@@ -531,10 +531,10 @@ public class Pendurum : FPBaseEnemy
         // R.Crystals only release on top
         for (float angle = 55.0f; angle <= 125.0f; angle += 35.0f)
         {
-            ItemCrystal temp = (ItemCrystal)FPStage.CreateStageObject(ItemCrystal.classID, position.x, position.y);
-            temp.state = temp.State_Released;
-            temp.velocity.x = Mathf.Cos(angle * 0.017453292f) * 5.0f;
-            temp.velocity.y = Mathf.Sin(angle * 0.017453292f) * 5.0f;
+            ItemCrystal crystal = (ItemCrystal)FPStage.CreateStageObject(ItemCrystal.classID, position.x, position.y);
+            crystal.state = crystal.State_Released;
+            crystal.velocity.x = Mathf.Cos(angle * 0.017453292f) * 5.0f;
+            crystal.velocity.y = Mathf.Sin(angle * 0.017453292f) * 5.0f;
         }
     }
 
