@@ -709,8 +709,8 @@ public class Herald : FPBase360Enemy {
 			}
 		}
 
-		void ScreenShake(float m) {
-			FPCamera.stageCamera.targetPlayer.screenShake = Mathf.Max(FPCamera.stageCamera.targetPlayer.screenShake, m);
+		void ScreenShake(float intensity) {
+			FPCamera.stageCamera.targetPlayer.screenShake = Mathf.Max(FPCamera.stageCamera.targetPlayer.screenShake, intensity);
 		}
 
 		private void Action_GetBall () {

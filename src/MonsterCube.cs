@@ -678,8 +678,8 @@ public class MonsterCube : FPBase360Enemy {
 	}
 
 	//Functions Called by animator
-	void ScreenShake(float m) {
-		FPCamera.stageCamera.targetPlayer.screenShake = Mathf.Max(FPCamera.stageCamera.targetPlayer.screenShake, m); 
+	void ScreenShake(float intensity) {
+		FPCamera.stageCamera.targetPlayer.screenShake = Mathf.Max(FPCamera.stageCamera.targetPlayer.screenShake, intensity); 
 	}
 	void PlaySound(AudioClip clip) {
 		FPAudio.PlaySfx(clip);

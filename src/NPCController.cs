@@ -175,11 +175,11 @@ public class NPCController : MonoBehaviour {
 
     }
 
-    public void Dialog(string t, string n)
+    public void Dialog(string text, string speakerName)
     {
 
-        textToDisplay = t;
-        nameToDisplay = n;
+        textToDisplay = text;
+        nameToDisplay = speakerName;
 
         // A box already showing text is updated in place instead of replaying the open animation.
         if (state != State_Dialog)
