@@ -74,24 +74,24 @@ public class ASFlameCannon : FPBaseObject
 			Gizmos.color = new Color(1, 1, 1, 1);
 			// Matches the preview to Start, where offset past 60 frames moves the cannon as if it
 			// had already travelled.
-			float offset2 = base.transform.position.x + (((float)this.offset - 60) * moveSpeed);
-			start.x = offset2 + (float)hbTouch.left;
-			end.x = offset2 + (float)hbTouch.right;
+			float startX = base.transform.position.x + (((float)this.offset - 60) * moveSpeed);
+			start.x = startX + (float)hbTouch.left;
+			end.x = startX + (float)hbTouch.right;
 			start.y = base.transform.position.y + (float)hbTouch.top;
 			end.y = base.transform.position.y + (float)hbTouch.top;
 			Gizmos.DrawLine(start, end);
-			start.x = offset2 + (float)hbTouch.left;
-			end.x = offset2 + (float)hbTouch.right;
+			start.x = startX + (float)hbTouch.left;
+			end.x = startX + (float)hbTouch.right;
 			start.y = base.transform.position.y + (float)hbTouch.bottom;
 			end.y = base.transform.position.y + (float)hbTouch.bottom;
 			Gizmos.DrawLine(start, end);
-			start.x = offset2 + (float)hbTouch.left;
-			end.x = offset2 + (float)hbTouch.left;
+			start.x = startX + (float)hbTouch.left;
+			end.x = startX + (float)hbTouch.left;
 			start.y = base.transform.position.y + (float)hbTouch.top;
 			end.y = base.transform.position.y + (float)hbTouch.bottom;
 			Gizmos.DrawLine(start, end);
-			start.x = offset2 + (float)hbTouch.right;
-			end.x = offset2 + (float)hbTouch.right;
+			start.x = startX + (float)hbTouch.right;
+			end.x = startX + (float)hbTouch.right;
 			start.y = base.transform.position.y + (float)hbTouch.top;
 			end.y = base.transform.position.y + (float)hbTouch.bottom;
 			Gizmos.DrawLine(start, end);

@@ -32,10 +32,10 @@ public class FPMenu : MonoBehaviour {
 	public static void UpdateMenuInput()
 	{
 		//Button Inputs
-		float axisValue = Input.GetAxisRaw("Horizontal");
+		float horizontal = Input.GetAxisRaw("Horizontal");
 		// A held direction fires on the first frame, then again every 16 frames (counter wraps 16
 		// back to 0); releasing resets the counter so the next press fires at once.
-		if (axisValue < -0.5f)
+		if (horizontal < -0.5f)
 		{
 			if (menuInput.autoTimer[0] == 0)
 			{
@@ -56,7 +56,7 @@ public class FPMenu : MonoBehaviour {
 			menuInput.left = false;
 			menuInput.autoTimer[0] = 0;
 		}
-		if (axisValue > 0.5f)
+		if (horizontal > 0.5f)
 		{
 			if (menuInput.autoTimer[1] == 0)
 			{
@@ -77,8 +77,8 @@ public class FPMenu : MonoBehaviour {
 			menuInput.right = false;
 			menuInput.autoTimer[1] = 0;
 		}
-		float axisValue2 = Input.GetAxisRaw("Vertical");
-		if (axisValue2 > 0.5f)
+		float vertical = Input.GetAxisRaw("Vertical");
+		if (vertical > 0.5f)
 		{
 			if (menuInput.autoTimer[2] == 0)
 			{
@@ -99,7 +99,7 @@ public class FPMenu : MonoBehaviour {
 			menuInput.up = false;
 			menuInput.autoTimer[2] = 0;
 		}
-		if (axisValue2 < -0.5f)
+		if (vertical < -0.5f)
 		{
 			if (menuInput.autoTimer[3] == 0)
 			{

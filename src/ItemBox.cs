@@ -814,14 +814,14 @@ public class ItemBox : FPBaseObject
 		
 		// Two stars spawn off-screen and attach to the player, 180 degrees apart so they orbit on
 		// opposite sides.
-		InvincibilityStar is1 = (InvincibilityStar)FPStage.CreateStageObject(InvincibilityStar.classID, -100, -100);
+		InvincibilityStar star1 = (InvincibilityStar)FPStage.CreateStageObject(InvincibilityStar.classID, -100, -100);
 		
-		is1.parentObject = p;
+		star1.parentObject = p;
 		
-		InvincibilityStar is2 = (InvincibilityStar)FPStage.CreateStageObject(InvincibilityStar.classID, -100, -100);
+		InvincibilityStar star2 = (InvincibilityStar)FPStage.CreateStageObject(InvincibilityStar.classID, -100, -100);
 		
-		is2.parentObject = p;
-		is2.rotation = 180;
+		star2.parentObject = p;
+		star2.rotation = 180;
 		
 		FPAudio.PlayJingle(bgmPowerup);
 		// Recorded as the current jingle so the pause menu resumes it.
