@@ -532,7 +532,7 @@ public class FPHubNPC : FPBase360
 
 			if (targetPlayer.input.cancel || targetPlayer.input.confirm)
 			{
-				FPAudio.PlaySfx(14);
+				FPAudio.PlaySfx(FPAudio.SFX_DIALOG);
 
 
 				if (currentText >= dialog[currentDialog].text.Length - 1)

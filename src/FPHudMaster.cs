@@ -454,7 +454,7 @@ public class FPHudMaster : MonoBehaviour {
 				// time it is crossed. This plays one tick per second over the final 20 seconds.
 				if (countdownThreshold >= timeRemaining) {
 					countdownThreshold -= 100;
-					FPAudio.PlaySfx(8);
+					FPAudio.PlaySfx(FPAudio.SFX_TIMELIMIT);
 				}
 			}
 		}
@@ -688,7 +688,7 @@ public class FPHudMaster : MonoBehaviour {
 			transition.SetTransitionColor(0,0,0);
 			transition.BeginTransition();
 
-			FPAudio.PlayMenuSfx(3);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_NEXT);
 
 			/* Deduct one life. */
 			if (!targetPlayer.IsPowerupActive(FPPowerup.STORY_MODE)) {

@@ -358,7 +358,7 @@ public class FPPauseMenu : MonoBehaviour
 					{
 						menuSelection += buttonCount;
 					}
-					FPAudio.PlayMenuSfx(1);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 				}
 				else if (FPStage.menuInput.down)
 				{
@@ -367,7 +367,7 @@ public class FPPauseMenu : MonoBehaviour
 					{
 						menuSelection -= buttonCount;
 					}
-					FPAudio.PlayMenuSfx(1);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 				}
 				else if (FPStage.menuInput.left)
 				{
@@ -376,7 +376,7 @@ public class FPPauseMenu : MonoBehaviour
 					{
 						menuSelection += buttonCount;
 					}
-					FPAudio.PlayMenuSfx(1);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 				}
 				else if (FPStage.menuInput.right)
 				{
@@ -385,7 +385,7 @@ public class FPPauseMenu : MonoBehaviour
 					{
 						menuSelection -= buttonCount;
 					}
-					FPAudio.PlayMenuSfx(1);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 				}
 
 				for (int i = 0; i < buttonCount; i++)
@@ -410,7 +410,7 @@ public class FPPauseMenu : MonoBehaviour
 
 					HideQuestion();
 
-					FPAudio.PlayMenuSfx(2);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 				}
 				else if (FPStage.menuInput.confirm)
 				{
@@ -432,7 +432,7 @@ public class FPPauseMenu : MonoBehaviour
 
 							HideQuestion();
 
-							FPAudio.PlayMenuSfx(2);
+							FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 							break;
 
 						case MENU_RETURN:
@@ -449,7 +449,7 @@ public class FPPauseMenu : MonoBehaviour
 								// Confirmation starts on index 2 (OK); up and down only cycle
 								// between 2 and 4 (cancel).
 								confirmSelection = 2;
-								FPAudio.PlayMenuSfx(2);
+								FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 							}
 							break;
 
@@ -460,7 +460,7 @@ public class FPPauseMenu : MonoBehaviour
 							ResetMenuPosition();
 							ShowQuestion();
 							confirmSelection = 2;
-							FPAudio.PlayMenuSfx(2);
+							FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 							break;
 
 						case MENU_QUIT:
@@ -472,26 +472,26 @@ public class FPPauseMenu : MonoBehaviour
 							ResetMenuPosition();
 							ShowQuestion();
 							confirmSelection = 2;
-							FPAudio.PlayMenuSfx(2);
+							FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 							break;
 
 						case MENU_SETTINGS:
 							// The submenu is expected to re-enable this object when it closes.
 							gameObject.SetActive(false);
 							Instantiate(settingsMenu);
-							FPAudio.PlayMenuSfx(2);
+							FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 							break;
 
 						case MENU_GUIDE:
 							gameObject.SetActive(false);
 							Instantiate(guideMenu);
-							FPAudio.PlayMenuSfx(2);
+							FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 							break;
 
 						case MENU_CAMERA:
 							gameObject.SetActive(false);
 							Instantiate(cameraMenu);
-							FPAudio.PlayMenuSfx(2);
+							FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 							break;
 					}
 				}
@@ -513,7 +513,7 @@ public class FPPauseMenu : MonoBehaviour
 					{
 						confirmSelection = 4;
 					}
-					FPAudio.PlayMenuSfx(1);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 				}
 				else if (FPStage.menuInput.down)
 				{
@@ -522,7 +522,7 @@ public class FPPauseMenu : MonoBehaviour
 					{
 						confirmSelection = 2;
 					}
-					FPAudio.PlayMenuSfx(1);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 				}
 
 				for (int i = 0; i < buttonCount; i++)
@@ -535,7 +535,7 @@ public class FPPauseMenu : MonoBehaviour
 					if (confirmSelection == 2)
 					{
 						cursor.optionSelected = true;
-						FPAudio.PlayMenuSfx(2);
+						FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 						timer = 0f;
 						state = STATE_TRANSITION_READY;
 
@@ -590,7 +590,7 @@ public class FPPauseMenu : MonoBehaviour
 					transition.SetTransitionColor(0f, 0f, 0f);
 					transition.BeginTransition();
 
-					FPAudio.PlayMenuSfx(3);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_NEXT);
 					// Disabling stops the transition from being started again on later frames.
 					enabled = false;
 				}

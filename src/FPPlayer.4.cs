@@ -680,7 +680,7 @@ public partial class FPPlayer : FPBase360
          {
             GuardFlash guardFlash = (GuardFlash)FPStage.CreateStageObject(GuardFlash.classID, this.position.x, this.position.y);
             guardFlash.render.material = FPResources.material[0];
-            FPAudio.PlaySfx(16);
+            FPAudio.PlaySfx(FPAudio.SFX_GUARDSUCCESS);
             this.guardEffectFlag = true;
             this.hitStun = Mathf.Max(this.hitStun, 5f);
          }
@@ -777,7 +777,7 @@ public partial class FPPlayer : FPBase360
          {
             GuardFlash guardFlash = (GuardFlash)FPStage.CreateStageObject(GuardFlash.classID, this.position.x, this.position.y);
             guardFlash.render.material = FPResources.material[0];
-            FPAudio.PlaySfx(16);
+            FPAudio.PlaySfx(FPAudio.SFX_GUARDSUCCESS);
             this.guardEffectFlag = true;
             this.hitStun = Mathf.Max(this.hitStun, 5f);
          }

@@ -237,7 +237,7 @@ public partial class FPPlayer : FPBase360
 					// fast, only the guard sound plays.
 					if (groundVel >= 12f)
 					{
-						FPAudio.PlaySfx(15);
+						FPAudio.PlaySfx(FPAudio.SFX_GUARD);
 					}
 					else
 					{
@@ -257,7 +257,7 @@ public partial class FPPlayer : FPBase360
 				{
 					if (groundVel <= -12f)
 					{
-						FPAudio.PlaySfx(15);
+						FPAudio.PlaySfx(FPAudio.SFX_GUARD);
 					}
 					else
 					{
@@ -290,7 +290,7 @@ public partial class FPPlayer : FPBase360
 					SetPlayerAnimation("Guard", 0f, 0f);
 					idleTimer = Mathf.Min(idleTimer, 0f);
 					groundVel = 0f;
-					FPAudio.PlaySfx(15);
+					FPAudio.PlaySfx(FPAudio.SFX_GUARD);
 				}
 				else
 				{
@@ -302,7 +302,7 @@ public partial class FPPlayer : FPBase360
 					{
 						childAnimator.speed = Mathf.Max(1f, 0.7f + Mathf.Abs(velocity.x * 0.05f));
 					}
-					FPAudio.PlaySfx(15);
+					FPAudio.PlaySfx(FPAudio.SFX_GUARD);
 				}
 				Action_Guard();
 				GuardFlash guardFlash2 = (GuardFlash)FPStage.CreateStageObject(GuardFlash.classID, position.x, position.y);
@@ -496,7 +496,7 @@ public partial class FPPlayer : FPBase360
 						}
 						else
 						{
-							FPAudio.PlaySfx(15);
+							FPAudio.PlaySfx(FPAudio.SFX_GUARD);
 						}
 						velocity.y = Mathf.Max(velocity.y, 12f);
 						// With the NO_GUARDING powerup, the boost still lifts her but gives no
@@ -514,7 +514,7 @@ public partial class FPPlayer : FPBase360
 						{
 							if (velocity.x >= 12f)
 							{
-								FPAudio.PlaySfx(15);
+								FPAudio.PlaySfx(FPAudio.SFX_GUARD);
 							}
 							else
 							{
@@ -532,7 +532,7 @@ public partial class FPPlayer : FPBase360
 						{
 							if (velocity.x <= -12f)
 							{
-								FPAudio.PlaySfx(15);
+								FPAudio.PlaySfx(FPAudio.SFX_GUARD);
 							}
 							else
 							{
@@ -563,7 +563,7 @@ public partial class FPPlayer : FPBase360
 					{
 						childAnimator.speed = Mathf.Max(1f, 0.7f + Mathf.Abs(velocity.x * 0.05f));
 					}
-					FPAudio.PlaySfx(15);
+					FPAudio.PlaySfx(FPAudio.SFX_GUARD);
 					Action_Guard();
 					GuardFlash guardFlash2 = (GuardFlash)FPStage.CreateStageObject(GuardFlash.classID, position.x, position.y);
 					guardFlash2.parentObject = this;

@@ -165,7 +165,7 @@ public partial class FPPlayer : FPBase360
 												{
 														enemy.health -= 5;
 														velocity.y = 8.0f;
-														FPAudio.PlaySfx(6);
+														FPAudio.PlaySfx(FPAudio.SFX_HIT_HEAVY);
 												}
 										}
 									else if (jumpDisc.targetEnemy is FPBase360Enemy)
@@ -176,7 +176,7 @@ public partial class FPPlayer : FPBase360
 												{
 														enemy.health -= 5;
 														velocity.y = 8.0f;
-														FPAudio.PlaySfx(6);
+														FPAudio.PlaySfx(FPAudio.SFX_HIT_HEAVY);
 												}			
 										}
 								}
@@ -936,7 +936,7 @@ public partial class FPPlayer : FPBase360
 						Action_Guard();
 						GuardFlash dash = (GuardFlash)FPStage.CreateStageObject(GuardFlash.classID, position.x, position.y);
 						dash.parentObject = this;
-						FPAudio.PlaySfx(15);
+						FPAudio.PlaySfx(FPAudio.SFX_GUARD);
 				}
 				else if (input.attackPress)
 				{
@@ -1050,7 +1050,7 @@ public partial class FPPlayer : FPBase360
 						Action_Guard();
 						GuardFlash dash = (GuardFlash)FPStage.CreateStageObject(GuardFlash.classID, position.x, position.y);
 						dash.parentObject = this;
-						FPAudio.PlaySfx(15);
+						FPAudio.PlaySfx(FPAudio.SFX_GUARD);
 				}
 				else if (input.attackPress)
 				{

@@ -102,7 +102,7 @@ public partial class FPPlayer : FPBase360
 			else if (this.genericTimer > 30f && this.currentAnimation != "ItemGet")
 			{
 				this.SetPlayerAnimation("ItemGet", 0f, 0f);
-				FPAudio.PlaySfx(10);
+				FPAudio.PlaySfx(FPAudio.SFX_ITEMGET);
 				this.direction = FPDirection.FACING_RIGHT;
 			}
 			this.groundVel = 0f;
@@ -266,7 +266,7 @@ public partial class FPPlayer : FPBase360
 				GuardFlash guardFlash = (GuardFlash)FPStage.CreateStageObject(GuardFlash.classID, this.position.x, this.position.y);
 				guardFlash.parentObject = this;
 				this.Action_StopSound();
-				FPAudio.PlaySfx(15);
+				FPAudio.PlaySfx(FPAudio.SFX_GUARD);
 			}
 			else if (this.currentAnimation != "Cyclone")
 			{
@@ -407,7 +407,7 @@ public partial class FPPlayer : FPBase360
 				GuardFlash guardFlash = (GuardFlash)FPStage.CreateStageObject(GuardFlash.classID, this.position.x, this.position.y);
 				guardFlash.parentObject = this;
 				this.Action_StopSound();
-				FPAudio.PlaySfx(15);
+				FPAudio.PlaySfx(FPAudio.SFX_GUARD);
 			}
 			else if (this.currentAnimation != "Cyclone")
 			{

@@ -524,7 +524,7 @@ public class FPResultsMenu : MonoBehaviour
 						{
 							menuSelection += buttonCount;
 						}
-						FPAudio.PlayMenuSfx( 1 );
+						FPAudio.PlayMenuSfx( FPAudio.SFX_MOVE );
 					}
 					else if ( buttonCount > 1 && FPStage.menuInput.down )
 					{
@@ -533,7 +533,7 @@ public class FPResultsMenu : MonoBehaviour
 						{
 							menuSelection -= buttonCount;
 						}
-						FPAudio.PlayMenuSfx( 1 );
+						FPAudio.PlayMenuSfx( FPAudio.SFX_MOVE );
 					}
 					else if ( FPStage.menuInput.confirm )
 					{
@@ -541,7 +541,7 @@ public class FPResultsMenu : MonoBehaviour
 						genericTimer = 0;
 						animationStep++;
 
-						FPAudio.PlayMenuSfx( 2 );
+						FPAudio.PlayMenuSfx( FPAudio.SFX_SELECT );
 					}
 		
 					for ( int m = 0; m < buttonCount; m++ )
@@ -585,7 +585,7 @@ public class FPResultsMenu : MonoBehaviour
 
 						FPStage.checkpointEnabled = false;
 
-						FPAudio.PlayMenuSfx( 3 );
+						FPAudio.PlayMenuSfx( FPAudio.SFX_NEXT );
 
 						// The step moves past 4, and no case handles it, so the transition starts
 						// only once.

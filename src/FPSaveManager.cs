@@ -727,8 +727,8 @@ public class FPSaveManager : MonoBehaviour
 			star2.distance = 320;
 			star2.descend = true;
 
-			FPAudio.PlayJingle(3);
-			FPAudio.currentJingle = 3;
+			FPAudio.PlayJingle(FPAudio.JINGLE_1UP);
+			FPAudio.currentJingle = FPAudio.JINGLE_1UP;
 		}
 	}
 

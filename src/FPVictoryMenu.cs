@@ -78,7 +78,7 @@ public class FPVictoryMenu : MonoBehaviour
                     {
                         menuSelection += buttonCount;
                     }
-                    FPAudio.PlayMenuSfx(1);
+                    FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
                 }
                 else if (buttonCount > 1 && FPStage.menuInput.down)
                 {
@@ -87,7 +87,7 @@ public class FPVictoryMenu : MonoBehaviour
                     {
                         menuSelection -= buttonCount;
                     }
-                    FPAudio.PlayMenuSfx(1);
+                    FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
                 }
                 else if (FPStage.menuInput.confirm)
                 {
@@ -96,7 +96,7 @@ public class FPVictoryMenu : MonoBehaviour
                     cursor.optionSelected = true;
                     genericTimer = 0;
                     animationStep++;
-                    FPAudio.PlayMenuSfx(2);
+                    FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
                 }
                 // Every button is reset to its regular sprite before the selected one is swapped,
                 // so the previous highlight never lingers.
@@ -134,7 +134,7 @@ public class FPVictoryMenu : MonoBehaviour
                     transitionControl.SetTransitionColor(0, 0, 0);
                     transitionControl.BeginTransition();
                     FPStage.checkpointEnabled = false;
-                    FPAudio.PlayMenuSfx(3);
+                    FPAudio.PlayMenuSfx(FPAudio.SFX_NEXT);
                     animationStep++;
                 }
                 break;

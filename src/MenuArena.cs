@@ -232,7 +232,7 @@ public class MenuArena : MonoBehaviour
 			}
 
 			// Play sound
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		} else if (FPStage.menuInput.down) {
 
 			// Change menu selection
@@ -244,22 +244,22 @@ public class MenuArena : MonoBehaviour
 			}
 
 			// Play sound
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 
 		// Left and Right
 		if (FPStage.menuInput.right && this.menuSelection < 3) {
 			this.menuSelection += 3;
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		} else if (FPStage.menuInput.left && this.menuSelection > 2) {
 			this.menuSelection -= 3;
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		} else if (FPStage.menuInput.cancel && this.menuSelection != 2) {
 			// Cancel jumps to button 2 and sets a 10-unit timer. The timer blocks the confirm and
 			// exit checks below, so the same press does not also leave the menu.
 			this.menuSelection = 2;
 			this.genericTimer = 10f;
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 
 		// Calculate progress
@@ -292,7 +292,7 @@ public class MenuArena : MonoBehaviour
 		} else if (FPStage.menuInput.confirm && this.menuSelection == 0) {
 
 			// Play sound
-			FPAudio.PlayMenuSfx(2);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 
 			// Load challenge menu
 			Instantiate(this.challengeMenu);
@@ -302,7 +302,7 @@ public class MenuArena : MonoBehaviour
 		} else if (FPStage.menuInput.confirm && this.menuSelection == 5) {
 
 			// Play sound
-			FPAudio.PlayMenuSfx(2);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 
 			// Load item menu
 			Instantiate(this.itemMenu);
@@ -331,7 +331,7 @@ public class MenuArena : MonoBehaviour
 				Destroy(this.gameObject);
 
 				// Play sound
-				FPAudio.PlayMenuSfx(2);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 			}
 		}
 

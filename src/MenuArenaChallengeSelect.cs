@@ -284,7 +284,7 @@ public class MenuArenaChallengeSelect : MonoBehaviour {
 			}
 
 			// Play sound
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		} else if (FPStage.menuInput.down) {
 
 			// Update selection
@@ -294,7 +294,7 @@ public class MenuArenaChallengeSelect : MonoBehaviour {
 			}
 
 			// Play sound
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		} else if (FPStage.menuInput.right) {
 
 			// Move to options
@@ -306,7 +306,7 @@ public class MenuArenaChallengeSelect : MonoBehaviour {
 			this.infoTargetX -= 16f;
 
 			// Play sound
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		} else if (FPStage.menuInput.confirm) {
 
 			// Move to options
@@ -316,11 +316,11 @@ public class MenuArenaChallengeSelect : MonoBehaviour {
 			this.infoTargetX -= 16f;
 
 			// Play sound
-			FPAudio.PlayMenuSfx(2);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 		} else if (FPStage.menuInput.cancel) {
 
 			// Play sound
-			FPAudio.PlayMenuSfx(2);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 
 			// Go back to menu
 			Instantiate(this.arenaMenu);
@@ -358,7 +358,7 @@ public class MenuArenaChallengeSelect : MonoBehaviour {
 			}
 
 			// Play sound
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		} else if (FPStage.menuInput.down) {
 
 			// Change menu selection
@@ -368,7 +368,7 @@ public class MenuArenaChallengeSelect : MonoBehaviour {
 			}
 
 			// Play sound
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		} else if (FPStage.menuInput.left || FPStage.menuInput.cancel) {
 
 			// Move to challenge
@@ -378,7 +378,7 @@ public class MenuArenaChallengeSelect : MonoBehaviour {
 			this.infoTargetX += 16f;
 
 			// Play sound
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		} else if (this.menuSelection == 0 && FPStage.menuInput.confirm) {
 
 			// Disable checkpoints
@@ -391,12 +391,12 @@ public class MenuArenaChallengeSelect : MonoBehaviour {
 			this.state = new FPObjectState(this.State_Transition);
 
 			// Play confirm sound
-			FPAudio.PlayMenuSfx(2);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 			FPAudio.FadeMusic(0.03f);
 		} else if (this.menuSelection == 1 && FPStage.menuInput.confirm) {
 
 			// Play sound
-			FPAudio.PlayMenuSfx(2);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 
 			// Go back to menu
 			Instantiate(this.arenaMenu);
@@ -431,7 +431,7 @@ public class MenuArenaChallengeSelect : MonoBehaviour {
 			trans.sceneToLoad = this.challengeScene[this.slotID[this.challengeSelection]];
 			trans.SetTransitionColor(0f, 0f, 0f);
 			trans.BeginTransition();
-			FPAudio.PlayMenuSfx(3);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_NEXT);
 
 			// Configure challenge spawn ID
 			FPSaveManager.currentArenaChallenge =

@@ -110,18 +110,18 @@ public class MenuAudio : MonoBehaviour {
 			menuSelection--;
 			if (menuSelection < 0)
 				menuSelection += buttonCount;
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		} else if (FPStage.menuInput.down) {
 			menuSelection++;
 			if (menuSelection >= buttonCount)
 				menuSelection -= buttonCount;
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		} else if (FPStage.menuInput.cancel) {
 			if (menuSelection < buttonCount-1)
 			{
 				menuSelection = buttonCount - 1;
 				genericTimer = 10;
-				FPAudio.PlayMenuSfx(1);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 			}
 		}
 		for (int i = 0; i < buttonCount; i++) {
@@ -136,17 +136,17 @@ public class MenuAudio : MonoBehaviour {
 				// Sound effects and music change in 0.05 steps up to 0.5. Voices change in 0.1
 				// steps up to 1. The slider and percentage maths below depend on these ranges.
 				FPSaveManager.SetVolumeSfx(Mathf.Min(FPSaveManager.volumeSfx + 0.05f, 0.5f));
-				FPAudio.PlayMenuSfx(11);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 				cursor.Refresh(20);
 			} else if (menuSelection == 1)
 			{
 				FPSaveManager.SetVolumeMusic(Mathf.Min(FPSaveManager.volumeMusic + 0.05f, 0.5f));
-				FPAudio.PlayMenuSfx(11);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 				cursor.Refresh(20);
 			} else if (menuSelection == 2)
 			{
 				FPSaveManager.SetVolumeVoices(Mathf.Min(FPSaveManager.volumeVoices + 0.1f, 1f));
-				FPAudio.PlayMenuSfx(11);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 				cursor.Refresh(20);
 			}
 		} else if (FPStage.menuInput.left)
@@ -154,17 +154,17 @@ public class MenuAudio : MonoBehaviour {
 			if (menuSelection == 0)
 			{
 				FPSaveManager.SetVolumeSfx(Mathf.Max(FPSaveManager.volumeSfx - 0.05f, 0f));
-				FPAudio.PlayMenuSfx(11);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 				cursor.Refresh(20);
 			} else if (menuSelection == 1)
 			{
 				FPSaveManager.SetVolumeMusic(Mathf.Max(FPSaveManager.volumeMusic - 0.05f, 0f));
-				FPAudio.PlayMenuSfx(11);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 				cursor.Refresh(20);
 			} else if (menuSelection == 2)
 			{
 				FPSaveManager.SetVolumeVoices(Mathf.Max(FPSaveManager.volumeVoices - 0.1f, 0f));
-				FPAudio.PlayMenuSfx(11);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 				cursor.Refresh(20);
 			}
 		}
@@ -194,7 +194,7 @@ public class MenuAudio : MonoBehaviour {
 				
 				if (sourceMenu != null)
 				{
-					FPAudio.PlayMenuSfx(2);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 					MenuSettings g = Instantiate(sourceMenu);
 					// Returning to the settings menu puts its selection on its second entry, which
 					// is the row that opened this menu.
@@ -209,7 +209,7 @@ public class MenuAudio : MonoBehaviour {
 						FPStage.pauseMenuObj.GetComponent<FPPauseMenu>().ResetMenuPosition();
 					}
 					Destroy(this.gameObject);
-					FPAudio.PlayMenuSfx(2);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 				}
 			}
 		}

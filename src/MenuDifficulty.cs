@@ -321,7 +321,7 @@ public class MenuDifficulty : MonoBehaviour
 				menuSelection += menuRange;
 			}
 
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 		else if (FPStage.menuInput.down)
 		{
@@ -331,7 +331,7 @@ public class MenuDifficulty : MonoBehaviour
 				menuSelection -= menuRange;
 			}
 
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 		else if (FPStage.menuInput.cancel)
 		{
@@ -341,7 +341,7 @@ public class MenuDifficulty : MonoBehaviour
 			{
 				menuSelection = menuMax;
 				genericTimer = 10f;
-				FPAudio.PlayMenuSfx(1);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 			}
 		}
 
@@ -387,7 +387,7 @@ public class MenuDifficulty : MonoBehaviour
 				FPSaveManager.powerups[0] = firstItem;
 				FPSaveManager.powerups[1] = secondItem;
 
-				FPAudio.PlayMenuSfx(2);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 
 				state = State_Go;
 			}
@@ -397,13 +397,13 @@ public class MenuDifficulty : MonoBehaviour
 				// Entering custom mode moves the cursor to the first item slot, index 5.
 				menuSelection = 5;
 				pfTextBox.GetComponent<SpriteRenderer>().enabled = false;
-				FPAudio.PlayMenuSfx(2);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 			}
 			else if (menuSelection == 4)
 			{
 				if (FPStage.menuInput.confirm || FPStage.menuInput.cancel)
 				{
-					FPAudio.PlayMenuSfx(2);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 
 					Instantiate<GameObject>(sourceMenu);
 					Destroy(this.gameObject);
@@ -428,7 +428,7 @@ public class MenuDifficulty : MonoBehaviour
 				menuSelection += menuRange;
 			}
 
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 		else if (FPStage.menuInput.down)
 		{
@@ -438,7 +438,7 @@ public class MenuDifficulty : MonoBehaviour
 				menuSelection -= menuRange;
 			}
 
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		}
 		else if (FPStage.menuInput.cancel)
 		{
@@ -446,7 +446,7 @@ public class MenuDifficulty : MonoBehaviour
 			{
 				menuSelection = menuMax;
 				genericTimer = 10f;
-				FPAudio.PlayMenuSfx(1);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 			}
 		}
 
@@ -476,7 +476,7 @@ public class MenuDifficulty : MonoBehaviour
 					state = State_ItemPanel;
 					// The panel cursor opens on the item currently held by the chosen slot.
 					itemSelection = customItems[0];
-					FPAudio.PlayMenuSfx(2);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 				}
 			}
 			else if (menuSelection == 6)
@@ -485,7 +485,7 @@ public class MenuDifficulty : MonoBehaviour
 				{
 					state = State_ItemPanel;
 					itemSelection = customItems[1];
-					FPAudio.PlayMenuSfx(2);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 				}
 			}
 			else if (FPStage.menuInput.confirm && menuSelection == 7)
@@ -493,7 +493,7 @@ public class MenuDifficulty : MonoBehaviour
 				FPSaveManager.powerups[0] = firstItem;
 				FPSaveManager.powerups[1] = secondItem;
 
-				FPAudio.PlayMenuSfx(2);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 
 				state = State_Go;
 			}
@@ -504,7 +504,7 @@ public class MenuDifficulty : MonoBehaviour
 					state = State_Main;
 					// Returning to the main list puts the cursor back on the custom items button.
 					menuSelection = 3;
-					FPAudio.PlayMenuSfx(2);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 				}
 			}
 		}
@@ -559,7 +559,7 @@ public class MenuDifficulty : MonoBehaviour
 				itemSelection += customItemList.Length;
 			}
 
-			FPAudio.PlayMenuSfx(11);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 		}
 		else if (FPStage.menuInput.right)
 		{
@@ -569,7 +569,7 @@ public class MenuDifficulty : MonoBehaviour
 				itemSelection -= customItemList.Length;
 			}
 
-			FPAudio.PlayMenuSfx(11);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 		}
 
 		if (FPStage.menuInput.confirm)
@@ -597,7 +597,7 @@ public class MenuDifficulty : MonoBehaviour
 			customItems[id] = itemSelection;
 
 			state = State_ItemSelect;
-			FPAudio.PlayMenuSfx(2);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 		}
 		else if (FPStage.menuInput.cancel)
 		{

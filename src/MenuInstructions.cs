@@ -224,7 +224,7 @@ public class MenuInstructions : MonoBehaviour
 				}
 
 				Destroy(this.gameObject);
-				FPAudio.PlayMenuSfx(2);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 			}
 		}
 	}

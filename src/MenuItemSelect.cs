@@ -284,7 +284,7 @@ public class MenuItemSelect : MonoBehaviour
 			{
 				currentSlot = 0;
 			}
-			FPAudio.PlayMenuSfx(11);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 		}
 		else if (FPStage.menuInput.left)
 		{
@@ -293,11 +293,11 @@ public class MenuItemSelect : MonoBehaviour
 			{
 				currentSlot = maxSlots - 1;
 			}
-			FPAudio.PlayMenuSfx(11);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 		}
 		else if (FPStage.menuInput.cancel)
 		{
-			FPAudio.PlayMenuSfx(2);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 			Instantiate(sourceMenu);
 			Destroy(this.gameObject);
 		}

@@ -179,12 +179,12 @@ public class MenuPhoto : MonoBehaviour {
 			menuSelection--;
 			if (menuSelection < 0)
 				menuSelection += buttonCount;
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		} else if (FPStage.menuInput.down) {
 			menuSelection++;
 			if (menuSelection >= buttonCount)
 				menuSelection -= buttonCount;
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		} else if (FPStage.menuInput.cancel) {
 			// Cancel first jumps to the last (exit) button. The timer then blocks confirm and
 			// cancel for 10 units, so the same press cannot also leave the menu.
@@ -192,7 +192,7 @@ public class MenuPhoto : MonoBehaviour {
 			{
 				menuSelection = buttonCount - 1;
 				genericTimer = 10;
-				FPAudio.PlayMenuSfx(1);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 			}
 		}
 		for (int i = 0; i < buttonCount; i++) {
@@ -254,7 +254,7 @@ public class MenuPhoto : MonoBehaviour {
 				}
 			}
 
-			FPAudio.PlayMenuSfx(11);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 		}
 		else if (menuSelection == 1 && FPStage.menuInput.confirm && !locked)
 		{
@@ -279,7 +279,7 @@ public class MenuPhoto : MonoBehaviour {
 				targetPlayer.animator.enabled = true;
 			}
 
-			FPAudio.PlayMenuSfx(2);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 			Instantiate(albumMenu);
 			Destroy(this.gameObject);
 		}
@@ -299,7 +299,7 @@ public class MenuPhoto : MonoBehaviour {
 				
 				if (sourceMenu != null)
 				{
-					FPAudio.PlayMenuSfx(2);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 					Instantiate(sourceMenu);
 					Destroy(this.gameObject);
 				}
@@ -311,7 +311,7 @@ public class MenuPhoto : MonoBehaviour {
 						FPStage.pauseMenuObj.GetComponent<FPPauseMenu>().ResetMenuPosition();
 					}
 					Destroy(this.gameObject);
-					FPAudio.PlayMenuSfx(2);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 				}
 			}
 		}

@@ -125,14 +125,14 @@ public class MenuSettings : MonoBehaviour {
 				menuSelection += buttonCount;
 			}
 
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		} else if (FPStage.menuInput.down) {
 			menuSelection++;
 			if (menuSelection >= buttonCount) {
 				menuSelection -= buttonCount;
 			}
 
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		} else if (FPStage.menuInput.cancel) {
 			// Cancel first jumps to the Back button. The 10-frame timer stops that same press from
 			// also triggering Back below.
@@ -140,7 +140,7 @@ public class MenuSettings : MonoBehaviour {
 				menuSelection = buttonCount-1;
 				genericTimer = 10f;
 
-				FPAudio.PlayMenuSfx(1);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 			}
 		}
 
@@ -154,19 +154,19 @@ public class MenuSettings : MonoBehaviour {
 		if (genericTimer > 0f) {
 			genericTimer -= FPStage.deltaTime;
 		} else if (FPStage.menuInput.confirm && menuSelection == 0) {
-			FPAudio.PlayMenuSfx(2);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 			
 			// Opening a submenu replaces this menu: the new one is spawned and this object
 			// destroyed.
 			Instantiate(controlsMenu);
 			Destroy(this.gameObject);
 		} else if (FPStage.menuInput.confirm && menuSelection == 1) {
-			FPAudio.PlayMenuSfx(2);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 			
 			Instantiate(audioMenu);
 			Destroy(this.gameObject);
 		} else if (FPStage.menuInput.confirm && menuSelection == 2) {
-			FPAudio.PlayMenuSfx(2);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 			
 			Instantiate(displayMenu);
 			Destroy(this.gameObject);
@@ -176,7 +176,7 @@ public class MenuSettings : MonoBehaviour {
 				// persist.
 				FPSaveManager.SavePrefs();
 				if (sourceMenu != null) {
-					FPAudio.PlayMenuSfx(2);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 					
 					Instantiate(sourceMenu);
 					Destroy(this.gameObject);
@@ -187,7 +187,7 @@ public class MenuSettings : MonoBehaviour {
 					}
 
 					Destroy(this.gameObject);
-					FPAudio.PlayMenuSfx(2);
+					FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 				}
 			}
 		}

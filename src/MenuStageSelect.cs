@@ -260,14 +260,14 @@ public class MenuStageSelect : MonoBehaviour {
 				menuSelection += buttonRange;
 			}
 			
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		} else if (FPStage.menuInput.down) {
 			menuSelection++;
 			if (menuSelection > maxButton) {
 				menuSelection -= buttonRange;
 			}
 			
-			FPAudio.PlayMenuSfx(1);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 		} else if (FPStage.menuInput.cancel) {
 			// Cancel moves to Back. The 10-frame lockout stops the same press from leaving at
 			// once.
@@ -275,7 +275,7 @@ public class MenuStageSelect : MonoBehaviour {
 				menuSelection = maxButton;
 				genericTimer = 10f;
 				
-				FPAudio.PlayMenuSfx(1);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_MOVE);
 			}
 		}
 		
@@ -301,12 +301,12 @@ public class MenuStageSelect : MonoBehaviour {
 			state = State_Transition;
 			cursor.optionSelected = true;
 			
-			FPAudio.PlayMenuSfx(2);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 			FPAudio.FadeMusic(0.03f);
 
 		} else if (menuSelection == 1) {
 			if (FPStage.menuInput.confirm || FPStage.menuInput.cancel) {
-				FPAudio.PlayMenuSfx(2);
+				FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
 				
 				Instantiate(sourceMenu);
 				Destroy(this.gameObject);
@@ -369,7 +369,7 @@ public class MenuStageSelect : MonoBehaviour {
 			screenTransition.SetTransitionColor(0, 0, 0);
 			screenTransition.BeginTransition();
 
-			FPAudio.PlayMenuSfx(3);
+			FPAudio.PlayMenuSfx(FPAudio.SFX_NEXT);
 			
 			// Disabling this component stops Update, so the transition starts only once.
 			this.enabled = false;

@@ -35,7 +35,7 @@ public class MenuVersionNotes : MonoBehaviour
         {
             cursor.optionSelected = true;
             state = State_ModeSelected;
-            FPAudio.PlayMenuSfx(2);
+            FPAudio.PlayMenuSfx(FPAudio.SFX_SELECT);
         }
     }
     void State_ModeSelected()
