@@ -460,9 +460,7 @@ public class FPResultsMenu : MonoBehaviour
 						if ( tallyTimer > 5 )
 						{
 							tallyTimer = 0;
-							// This passes the panel index constant (13) as the sound id; changing
-							// PF_TOTALPANEL would change the sound.
-							FPAudio.PlaySfx( PF_TOTALPANEL );
+							FPAudio.PlaySfx( FPAudio.SFX_TALLY );
 						}
 					}
 					
