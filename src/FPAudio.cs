@@ -123,16 +123,16 @@ public class FPAudio : MonoBehaviour
 			obj.transform.parent = base.gameObject.transform;
 			audioChannel[i] = obj.AddComponent<AudioSource>();
 		}
-		audioRef.audioChannel[0].clip = bgmStage;
-		audioRef.audioChannel[0].loop = true;
-		audioRef.audioChannel[0].Play();
+		audioRef.audioChannel[CHANNEL_MUSIC].clip = bgmStage;
+		audioRef.audioChannel[CHANNEL_MUSIC].loop = true;
+		audioRef.audioChannel[CHANNEL_MUSIC].Play();
 		// Lower Unity priority wins when voices run out, so the jingle outranks music, and plain
 		// sfx drop first.
-		audioRef.audioChannel[4].priority = 0;
-		audioRef.audioChannel[0].priority = 1;
-		audioRef.audioChannel[1].priority = 126;
-		audioRef.audioChannel[3].priority = 127;
-		audioRef.audioChannel[2].priority = 128;
+		audioRef.audioChannel[CHANNEL_JINGLE].priority = 0;
+		audioRef.audioChannel[CHANNEL_MUSIC].priority = 1;
+		audioRef.audioChannel[CHANNEL_MENU].priority = 126;
+		audioRef.audioChannel[CHANNEL_SFX_STATIC].priority = 127;
+		audioRef.audioChannel[CHANNEL_SFX].priority = 128;
 	}
 
 	public static void PlaySfx(int sfxID)
@@ -147,7 +147,7 @@ public class FPAudio : MonoBehaviour
 		}
 		// PlayOneShot overlaps sounds on one source, so repeated hits stack instead of cutting
 		// each other off.
-		audioRef.audioChannel[2].PlayOneShot(audioRef.sfxList[sfxID]);
+		audioRef.audioChannel[CHANNEL_SFX].PlayOneShot(audioRef.sfxList[sfxID]);
 	}
 
 	public static void PlaySfx(AudioClip sfxClip)
@@ -160,7 +160,7 @@ public class FPAudio : MonoBehaviour
 		{
 			return;
 		}
-		audioRef.audioChannel[2].PlayOneShot(sfxClip);
+		audioRef.audioChannel[CHANNEL_SFX].PlayOneShot(sfxClip);
 	}
 
 	public static void PlayStaticSfx(int sfxID)
@@ -175,9 +175,9 @@ public class FPAudio : MonoBehaviour
 		}
 		// The static channel holds one sound at a time; a new request cuts off the one still
 		// playing.
-		audioRef.audioChannel[3].Stop();
-		audioRef.audioChannel[3].clip = audioRef.sfxList[sfxID];
-		audioRef.audioChannel[3].Play();
+		audioRef.audioChannel[CHANNEL_SFX_STATIC].Stop();
+		audioRef.audioChannel[CHANNEL_SFX_STATIC].clip = audioRef.sfxList[sfxID];
+		audioRef.audioChannel[CHANNEL_SFX_STATIC].Play();
 	}
 
 	public static void PlayStaticSfx(AudioClip sfxClip)
@@ -190,9 +190,9 @@ public class FPAudio : MonoBehaviour
 		{
 			return;
 		}
-		audioRef.audioChannel[3].Stop();
-		audioRef.audioChannel[3].clip = sfxClip;
-		audioRef.audioChannel[3].Play();
+		audioRef.audioChannel[CHANNEL_SFX_STATIC].Stop();
+		audioRef.audioChannel[CHANNEL_SFX_STATIC].clip = sfxClip;
+		audioRef.audioChannel[CHANNEL_SFX_STATIC].Play();
 	}
 
 	public static void PlayMenuSfx(int sfxID)
@@ -205,7 +205,7 @@ public class FPAudio : MonoBehaviour
 		{
 			return;
 		}
-		audioRef.audioChannel[1].PlayOneShot(audioRef.sfxList[sfxID]);
+		audioRef.audioChannel[CHANNEL_MENU].PlayOneShot(audioRef.sfxList[sfxID]);
 	}
 
 	public static void PlayMenuSfx(AudioClip sfxClip)
@@ -218,17 +218,17 @@ public class FPAudio : MonoBehaviour
 		{
 			return;
 		}
-		audioRef.audioChannel[1].PlayOneShot(sfxClip);
+		audioRef.audioChannel[CHANNEL_MENU].PlayOneShot(sfxClip);
 	}
 
 	public static void PauseMusic()
 	{
-		audioRef.audioChannel[0].Pause();
+		audioRef.audioChannel[CHANNEL_MUSIC].Pause();
 	}
 
 	public static void ResumeMusic()
 	{
-		audioRef.audioChannel[0].UnPause();
+		audioRef.audioChannel[CHANNEL_MUSIC].UnPause();
 	}
 
 	/// <summary>
@@ -236,7 +236,7 @@ public class FPAudio : MonoBehaviour
 	/// </summary>
 	public static void PauseSfx()
 	{
-		audioRef.audioChannel[2].Pause();
+		audioRef.audioChannel[CHANNEL_SFX].Pause();
 		FPBaseObject obj = null;
 		while (FPStage.ForEach(FPPlayer.classID, ref obj))
 		{
@@ -250,7 +250,7 @@ public class FPAudio : MonoBehaviour
 
 	public static void ResumeSfx()
 	{
-		audioRef.audioChannel[2].UnPause();
+		audioRef.audioChannel[CHANNEL_SFX].UnPause();
 		FPBaseObject obj = null;
 		while (FPStage.ForEach(FPPlayer.classID, ref obj))
 		{
@@ -264,7 +264,7 @@ public class FPAudio : MonoBehaviour
 
 	public static void StopSfx()
 	{
-		audioRef.audioChannel[2].Stop();
+		audioRef.audioChannel[CHANNEL_SFX].Stop();
 	}
 
 	public static void StopSfx(AudioClip sfxClip)
@@ -276,9 +276,9 @@ public class FPAudio : MonoBehaviour
 	/// </summary>
 	public static void PlayMusic(AudioClip bgmMusic)
 	{
-		audioRef.audioChannel[0].clip = bgmMusic;
-		audioRef.audioChannel[0].loop = true;
-		audioRef.audioChannel[0].Play();
+		audioRef.audioChannel[CHANNEL_MUSIC].clip = bgmMusic;
+		audioRef.audioChannel[CHANNEL_MUSIC].loop = true;
+		audioRef.audioChannel[CHANNEL_MUSIC].Play();
 		musicFading = false;
 		musicFadeLevel = 0f;
 	}
@@ -300,16 +300,16 @@ public class FPAudio : MonoBehaviour
 			clip = audioRef.bgmBoss;
 			break;
 		}
-		audioRef.audioChannel[0].clip = clip;
-		audioRef.audioChannel[0].loop = true;
-		audioRef.audioChannel[0].Play();
+		audioRef.audioChannel[CHANNEL_MUSIC].clip = clip;
+		audioRef.audioChannel[CHANNEL_MUSIC].loop = true;
+		audioRef.audioChannel[CHANNEL_MUSIC].Play();
 		musicFading = false;
 		musicFadeLevel = 0f;
 	}
 
 	public static void StopMusic()
 	{
-		audioRef.audioChannel[0].Stop();
+		audioRef.audioChannel[CHANNEL_MUSIC].Stop();
 		musicFading = false;
 		musicFadeLevel = 0f;
 	}
@@ -333,8 +333,8 @@ public class FPAudio : MonoBehaviour
 	public static void PlayJingle(AudioClip bgmMusic)
 	{
 		PauseMusic();
-		audioRef.audioChannel[4].clip = bgmMusic;
-		audioRef.audioChannel[4].PlayOneShot(bgmMusic);
+		audioRef.audioChannel[CHANNEL_JINGLE].clip = bgmMusic;
+		audioRef.audioChannel[CHANNEL_JINGLE].PlayOneShot(bgmMusic);
 		isJinglePlaying = true;
 	}
 
@@ -359,37 +359,37 @@ public class FPAudio : MonoBehaviour
 			break;
 		}
 		PauseMusic();
-		audioRef.audioChannel[4].clip = clip;
-		audioRef.audioChannel[4].PlayOneShot(clip);
+		audioRef.audioChannel[CHANNEL_JINGLE].clip = clip;
+		audioRef.audioChannel[CHANNEL_JINGLE].PlayOneShot(clip);
 		isJinglePlaying = true;
 	}
 
 	public static void StopJingle()
 	{
-		audioRef.audioChannel[4].Stop();
+		audioRef.audioChannel[CHANNEL_JINGLE].Stop();
 		isJinglePlaying = false;
 		ResumeMusic();
 	}
 
 	public static void PauseJingle()
 	{
-		audioRef.audioChannel[4].Pause();
+		audioRef.audioChannel[CHANNEL_JINGLE].Pause();
 	}
 
 	public static void ResumeJingle()
 	{
-		audioRef.audioChannel[4].UnPause();
+		audioRef.audioChannel[CHANNEL_JINGLE].UnPause();
 	}
 
 	private void Update()
 	{
 		// Fade is a 0..1 level subtracted from the saved music volume; at 0.5 with volume 0.8 the
 		// source plays at 0.4.
-		audioRef.audioChannel[0].volume = FPSaveManager.volumeMusic * (1f - musicFadeLevel);
-		audioRef.audioChannel[4].volume = FPSaveManager.volumeMusic;
-		audioRef.audioChannel[1].volume = FPSaveManager.volumeSfx;
-		audioRef.audioChannel[2].volume = FPSaveManager.volumeSfx;
-		audioRef.audioChannel[3].volume = FPSaveManager.volumeSfx;
+		audioRef.audioChannel[CHANNEL_MUSIC].volume = FPSaveManager.volumeMusic * (1f - musicFadeLevel);
+		audioRef.audioChannel[CHANNEL_JINGLE].volume = FPSaveManager.volumeMusic;
+		audioRef.audioChannel[CHANNEL_MENU].volume = FPSaveManager.volumeSfx;
+		audioRef.audioChannel[CHANNEL_SFX].volume = FPSaveManager.volumeSfx;
+		audioRef.audioChannel[CHANNEL_SFX_STATIC].volume = FPSaveManager.volumeSfx;
 		// With the default 0.01 the level goes up by 0.01 per unit of FPStage.deltaTime, so about
 		// 100 units to silence, then the track stops.
 		if (musicFading && musicFadeLevel < 1f)
@@ -407,7 +407,7 @@ public class FPAudio : MonoBehaviour
 		}
 		// Skipped while paused, because a paused jingle reports not playing and would otherwise
 		// resume the music early.
-		if (FPStage.state != FPStageState.STATE_PAUSED && isJinglePlaying && !audioRef.audioChannel[4].isPlaying)
+		if (FPStage.state != FPStageState.STATE_PAUSED && isJinglePlaying && !audioRef.audioChannel[CHANNEL_JINGLE].isPlaying)
 		{
 			isJinglePlaying = false;
 			currentJingle = 0;
