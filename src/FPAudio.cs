@@ -290,13 +290,13 @@ public class FPAudio : MonoBehaviour
 		// plays nothing.
 		switch (bgmID)
 		{
-		case 0:
+		case BGM_STAGE:
 			clip = audioRef.bgmStage;
 			break;
-		case 1:
+		case BGM_MINI_BOSS:
 			clip = audioRef.bgmMiniBoss;
 			break;
-		case 2:
+		case BGM_BOSS:
 			clip = audioRef.bgmBoss;
 			break;
 		}
@@ -345,16 +345,16 @@ public class FPAudio : MonoBehaviour
 		// channel.
 		switch (bgmID)
 		{
-		case 0:
+		case JINGLE_INVINCIBILITY:
 			clip = audioRef.jingleInvincibility;
 			break;
-		case 1:
+		case JINGLE_STAGE_COMPLETE:
 			clip = audioRef.jingleStageComplete;
 			break;
-		case 2:
+		case JINGLE_GAME_OVER:
 			clip = audioRef.jingleGameOver;
 			break;
-		case 3:
+		case JINGLE_1UP:
 			clip = audioRef.jingle1up;
 			break;
 		}
