@@ -129,15 +129,15 @@ public partial class FPPlayer : FPBase360
 			{
 				// Both engine loops restart on any frame they are stopped, except while throwing
 				// the disc from a jump.
-				if(!audioChannel[3].isPlaying && state != State_Carol_JumpDiscThrow)
+				if(!audioChannel[CHANNEL_BIKEIDLE].isPlaying && state != State_Carol_JumpDiscThrow)
 				{
-					audioChannel[3].loop = true;
-					audioChannel[3].Play();
+					audioChannel[CHANNEL_BIKEIDLE].loop = true;
+					audioChannel[CHANNEL_BIKEIDLE].Play();
 				}
-				if(!audioChannel[4].isPlaying && state != State_Carol_JumpDiscThrow)
+				if(!audioChannel[CHANNEL_BIKEMOVE].isPlaying && state != State_Carol_JumpDiscThrow)
 				{
-					audioChannel[4].loop = true;
-					audioChannel[4].Play();
+					audioChannel[CHANNEL_BIKEMOVE].loop = true;
+					audioChannel[CHANNEL_BIKEMOVE].Play();
 				}
 				// The target speed is groundVel on the ground, the full velocity length on ladders
 				// and walls, and horizontal speed in the air.
@@ -155,14 +155,14 @@ public partial class FPPlayer : FPBase360
 				else if(rpm < rpmTarget)
 					rpm += 0.25f;
 				// Pitch rises 0.1 per rpm unit; e.g. rpm 10 gives pitch 2.0.
-				audioChannel[3].pitch = (rpm * 0.1f) + 1.0f;
+				audioChannel[CHANNEL_BIKEIDLE].pitch = (rpm * 0.1f) + 1.0f;
 				// The idle loop fades out as rpm rises and is silent from rpm 20 up, while the
 				// second loop grows at 0.2 per rpm.
-				audioChannel[3].volume = 1.0f - Mathf.Min(rpm * 0.05f, 1.0f);
-				audioChannel[3].volume *= FPSaveManager.volumeSfx * 3.0f;
-				audioChannel[4].pitch = (rpm * 0.1f) + 1.0f;
-				audioChannel[4].volume = Mathf.Max((rpm * 0.2f), 0.0f);
-				audioChannel[4].volume *= FPSaveManager.volumeSfx * 3.0f;
+				audioChannel[CHANNEL_BIKEIDLE].volume = 1.0f - Mathf.Min(rpm * 0.05f, 1.0f);
+				audioChannel[CHANNEL_BIKEIDLE].volume *= FPSaveManager.volumeSfx * 3.0f;
+				audioChannel[CHANNEL_BIKEMOVE].pitch = (rpm * 0.1f) + 1.0f;
+				audioChannel[CHANNEL_BIKEMOVE].volume = Mathf.Max((rpm * 0.2f), 0.0f);
+				audioChannel[CHANNEL_BIKEMOVE].volume *= FPSaveManager.volumeSfx * 3.0f;
 				bikeExhaustTimer += FPStage.deltaTime;
 				// An exhaust puff spawns every 4 time units, then the timer restarts from 0.
 				if(bikeExhaustTimer > 4.0f)

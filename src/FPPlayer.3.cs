@@ -283,7 +283,7 @@ public partial class FPPlayer
 			return;
 		// Channel 1 is for ordinary sound effects and can be stopped by Action_StopSound; channel
 		// 2 is never stopped in this file, and channel 0 is for voice.
-		audioChannel[1].PlayOneShot (sfxClip);
+		audioChannel[CHANNEL_ATTACKSFX].PlayOneShot (sfxClip);
 	}
 	
 	public void Action_PlaySoundUninterruptable (AudioClip sfxClip)
@@ -292,7 +292,7 @@ public partial class FPPlayer
 			return;
 		if (this == null)
 			return;
-		audioChannel[2].PlayOneShot (sfxClip);
+		audioChannel[CHANNEL_SFX].PlayOneShot (sfxClip);
 	}
 	
 	public void Action_PlaySoundCarolAttack ()
@@ -304,12 +304,12 @@ public partial class FPPlayer
 			return;
 		if (this == null)
 			return;
-		audioChannel[1].PlayOneShot (sfxArray[id]);
+		audioChannel[CHANNEL_ATTACKSFX].PlayOneShot (sfxArray[id]);
 	}
 	
 	public void Action_StopSound ()
 	{
-		audioChannel[1].Stop ();
+		audioChannel[CHANNEL_ATTACKSFX].Stop ();
 	}
 	
 	public void Action_PlayVoice (AudioClip voiceClip)
@@ -320,8 +320,8 @@ public partial class FPPlayer
 			return;
 		// Voice lines cut off the previous line instead of overlapping it. Nothing plays while
 		// isTalking is set.
-		audioChannel[0].Stop ();
-		audioChannel[0].PlayOneShot (voiceClip);
+		audioChannel[CHANNEL_VOICE].Stop ();
+		audioChannel[CHANNEL_VOICE].PlayOneShot (voiceClip);
 	}
 	
 	public void Action_PlayVoiceArray (string voiceArray)
@@ -330,41 +330,41 @@ public partial class FPPlayer
 			return;
 		if (this == null)
 			return;
-		audioChannel[0].Stop ();
+		audioChannel[CHANNEL_VOICE].Stop ();
 		// An unknown key has already stopped the current voice but plays nothing. An empty clip
 		// array makes the index out of range.
 		switch (voiceArray)
 		{
 		case "Attack":
 			int rndClip = Random.Range (0, vaAttack.Length);
-			audioChannel[0].PlayOneShot (vaAttack[rndClip]);
+			audioChannel[CHANNEL_VOICE].PlayOneShot (vaAttack[rndClip]);
 			break;
 		case "HardAttack":
 			rndClip = Random.Range (0, vaHardAttack.Length);
-			audioChannel[0].PlayOneShot (vaHardAttack[rndClip]);
+			audioChannel[CHANNEL_VOICE].PlayOneShot (vaHardAttack[rndClip]);
 			break;
 		case "SpecialA":
 			rndClip = Random.Range (0, vaSpecialA.Length);
-			audioChannel[0].PlayOneShot (vaSpecialA[rndClip]);
+			audioChannel[CHANNEL_VOICE].PlayOneShot (vaSpecialA[rndClip]);
 			break;
 		case "SpecialB":
 			rndClip = Random.Range (0, vaSpecialB.Length);
-			audioChannel[0].PlayOneShot (vaSpecialB[rndClip]);
+			audioChannel[CHANNEL_VOICE].PlayOneShot (vaSpecialB[rndClip]);
 			break;
 		case "Clear":
 			rndClip = Random.Range (0, vaClear.Length);
-			audioChannel[0].PlayOneShot (vaClear[rndClip]);
+			audioChannel[CHANNEL_VOICE].PlayOneShot (vaClear[rndClip]);
 			break;
 		case "ItemGet":
 			rndClip = Random.Range (0, vaItemGet.Length);
-			audioChannel[0].PlayOneShot (vaItemGet[rndClip]);
+			audioChannel[CHANNEL_VOICE].PlayOneShot (vaItemGet[rndClip]);
 			break;
 		}
 	}
 	
 	public void Action_StopVoice ()
 	{
-		audioChannel[0].Stop ();
+		audioChannel[CHANNEL_VOICE].Stop ();
 	}
 	
 	private void AttackModifier ()

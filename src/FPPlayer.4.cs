@@ -904,7 +904,7 @@ public partial class FPPlayer : FPBase360
          if (this.flashTime <= 0f)
          {
             this.Action_StopVoice();
-            this.audioChannel[0].PlayOneShot(this.vaHit[Random.Range(0, this.vaHit.Length)]);
+            this.audioChannel[CHANNEL_VOICE].PlayOneShot(this.vaHit[Random.Range(0, this.vaHit.Length)]);
          }
          this.invincibilityTime = Mathf.Max(this.invincibilityTime, 60f);
          this.flashTime = 60f;
@@ -1032,8 +1032,8 @@ public partial class FPPlayer : FPBase360
          {
             this.childSprite.childSprite.enabled = true;
          }
-         this.audioChannel[3].Stop();
-         this.audioChannel[4].Stop();
+         this.audioChannel[CHANNEL_BIKEIDLE].Stop();
+         this.audioChannel[CHANNEL_BIKEMOVE].Stop();
          for (int i = 0; i < this.debrisSprites.Length; i++)
          {
             Debris debris = (Debris)FPStage.CreateStageObject(Debris.classID, this.position.x, this.position.y);
@@ -1170,7 +1170,7 @@ public partial class FPPlayer : FPBase360
             guardFlash.parentObject = this;
             this.Action_SpawnShieldOrb();
             this.state = new FPObjectState(this.State_KO_Recover);
-            this.audioChannel[0].PlayOneShot(this.vaRevive[Random.Range(0, this.vaRevive.Length)]);
+            this.audioChannel[CHANNEL_VOICE].PlayOneShot(this.vaRevive[Random.Range(0, this.vaRevive.Length)]);
          }
       }
    }

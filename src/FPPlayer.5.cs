@@ -163,7 +163,7 @@ public partial class FPPlayer : FPBase360
 				{
 					Action_Carol_JumpDiscWarp(carolJumpDisc);
 					useSpecialItem = true;
-					audioChannel[0].PlayOneShot(vaSpecialB[UnityEngine.Random.Range(0, vaSpecialB.Length)]);
+					audioChannel[CHANNEL_VOICE].PlayOneShot(vaSpecialB[UnityEngine.Random.Range(0, vaSpecialB.Length)]);
 				}
 			}
 		}
@@ -365,7 +365,7 @@ public partial class FPPlayer : FPBase360
 					Action_Carol_JumpDiscWarp(carolJumpDisc2);
 					useSpecialItem = false;
 					Action_PlaySoundUninterruptable(sfxPounce);
-					audioChannel[0].PlayOneShot(vaSpecialB[UnityEngine.Random.Range(0, vaSpecialB.Length)]);
+					audioChannel[CHANNEL_VOICE].PlayOneShot(vaSpecialB[UnityEngine.Random.Range(0, vaSpecialB.Length)]);
 				}
 			}
 		}
@@ -443,7 +443,7 @@ public partial class FPPlayer : FPBase360
 				{
 					Action_Carol_JumpDiscWarp(carolJumpDisc);
 					useSpecialItem = true;
-					audioChannel[0].PlayOneShot(vaSpecialB[UnityEngine.Random.Range(0, vaSpecialB.Length)]);
+					audioChannel[CHANNEL_VOICE].PlayOneShot(vaSpecialB[UnityEngine.Random.Range(0, vaSpecialB.Length)]);
 				}
 			}
 		}
@@ -621,7 +621,7 @@ public partial class FPPlayer : FPBase360
 					Action_Carol_JumpDiscWarp(carolJumpDisc2);
 					useSpecialItem = false;
 					Action_PlaySoundUninterruptable(sfxPounce);
-					audioChannel[0].PlayOneShot(vaSpecialB[UnityEngine.Random.Range(0, vaSpecialB.Length)]);
+					audioChannel[CHANNEL_VOICE].PlayOneShot(vaSpecialB[UnityEngine.Random.Range(0, vaSpecialB.Length)]);
 				}
 			}
 		}
@@ -839,7 +839,7 @@ public partial class FPPlayer : FPBase360
 				genericTimer = 0f;
 				state = State_InAir;
 				SetPlayerAnimation("Jumping", 0f, 0f);
-				audioChannel[0].PlayOneShot(vaSpecialA[UnityEngine.Random.Range(0, vaSpecialA.Length)]);
+				audioChannel[CHANNEL_VOICE].PlayOneShot(vaSpecialA[UnityEngine.Random.Range(0, vaSpecialA.Length)]);
 			}
 			else if (onGround)
 			{

@@ -30,8 +30,8 @@ public partial class FPPlayer : FPBase360
 				energy = 0.0f;
 
 				Action_PlaySoundUninterruptable(sfxRolling);
-				audioChannel[3].Stop();
-				audioChannel[4].Stop();
+				audioChannel[CHANNEL_BIKEIDLE].Stop();
+				audioChannel[CHANNEL_BIKEMOVE].Stop();
 
 				// The stat swap only happens when leaving the bike form. Other characters throw
 				// the disc without changing stats.

@@ -492,7 +492,7 @@ public partial class FPPlayer : FPBase360 {
 
             // Channel 0 is CHANNEL_VOICE, so it uses the voice volume instead of the SFX volume
             // set in the loop.
-            audioChannel[0].volume = FPSaveManager.volumeVoices;
+            audioChannel[CHANNEL_VOICE].volume = FPSaveManager.volumeVoices;
             audioChannel[CHANNEL_BIKEIDLE].clip = sfxIdle;
             audioChannel[CHANNEL_BIKEMOVE].clip = sfxMove;
 
@@ -510,7 +510,7 @@ public partial class FPPlayer : FPBase360 {
                 audioChannel[i].volume = FPSaveManager.volumeSfx;
             }
 
-            audioChannel[0].volume = FPSaveManager.volumeVoices;
+            audioChannel[CHANNEL_VOICE].volume = FPSaveManager.volumeVoices;
 
         }
 

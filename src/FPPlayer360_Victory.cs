@@ -27,8 +27,8 @@ public partial class FPPlayer : FPBase360
 			// Energy is emptied so no boost can start from the pose.
 			this.energy = 0f;
 			this.Action_PlaySoundUninterruptable(this.sfxBoostCharge);
-			this.audioChannel[3].Stop();
-			this.audioChannel[4].Stop();
+			this.audioChannel[CHANNEL_BIKEIDLE].Stop();
+			this.audioChannel[CHANNEL_BIKEMOVE].Stop();
 			this.characterID = this.swapCharacter.characterID;
 			this.topSpeed = this.swapCharacter.topSpeed;
 			this.acceleration = this.swapCharacter.acceleration;
