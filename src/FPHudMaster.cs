@@ -602,7 +602,7 @@ public class FPHudMaster : MonoBehaviour {
 			if (hudHealth != targetPlayer.health) {
 				if (!isHudPetalFlashing[i]) {
 					isHudPetalFlashing[i] = true;
-					hudLifePetals[i].GetComponentInParent<Renderer>().material = FPResources.material[2];
+					hudLifePetals[i].GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_PLAYERHIT];
 				}
 				hudLifePetals[i].transform.position = new Vector3(hudLifePetals[i].transform.position.x, -31+Random.Range(-2f,2f)+hudPosition.y, hudLifePetals[i].transform.position.z);
 			} else {
@@ -610,7 +610,7 @@ public class FPHudMaster : MonoBehaviour {
 				// to -31 on the following frame.
 				if (isHudPetalFlashing[i]) {
 					isHudPetalFlashing[i] = false;
-					hudLifePetals[i].GetComponentInParent<Renderer>().material = FPResources.material[0];
+					hudLifePetals[i].GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 				} else {
 					hudLifePetals[i].transform.position = new Vector3(hudLifePetals[i].transform.position.x, -31+hudPosition.y, hudLifePetals[i].transform.position.z);
 				}

@@ -93,7 +93,7 @@ public partial class FPPlayer : FPBase360
 			{
 				// The first flashing frame always starts on material 2, whatever the phase of
 				// flashTime.
-				render.material = FPResources.material[2];
+				render.material = FPResources.material[FPResources.MATERIAL_PLAYERHIT];
 				flashing = true;
 			}
 			else
@@ -101,18 +101,18 @@ public partial class FPPlayer : FPBase360
 				// flashTime cycles through a 7.5-unit period: material 2 for the first 2.5,
 				// material 0 for the middle, material 3 above 5.
 				if(flashTime % 7.5f < 2.5f)
-					render.material = FPResources.material[2];
+					render.material = FPResources.material[FPResources.MATERIAL_PLAYERHIT];
 				else if(flashTime % 7.5f > 5.0f)
-					render.material = FPResources.material[3];
+					render.material = FPResources.material[FPResources.MATERIAL_PLAYERHIT2];
 				else
-					render.material = FPResources.material[0];
+					render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 			}
 		}
 		else if(flashing)
 		{
 			// The default material is restored once the flash ends, so a flash never leaves the
 			// player tinted.
-			render.material = FPResources.material[0];
+			render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 			flashing = false;
 		}
 		switch(characterID)
@@ -795,7 +795,7 @@ public partial class FPPlayer : FPBase360
 		ProjectileBasic spawnProjectile = (ProjectileBasic)FPStage.CreateStageObject(ProjectileBasic.classID, position.x, position.y);
 		spawnProjectile.velocity.x = 0.0f;
 		spawnProjectile.velocity.y = GUARD_VULNERABILITY_PERIOD;
-		spawnProjectile.animatorController = FPResources.animator[2];
+		spawnProjectile.animatorController = FPResources.animator[FPResources.ANIMATOR_BIGWAVE];
 		spawnProjectile.animator = spawnProjectile.GetComponent<Animator>();
 		spawnProjectile.animator.runtimeAnimatorController = spawnProjectile.animatorController;
 		spawnProjectile.direction = direction;
@@ -807,7 +807,7 @@ public partial class FPPlayer : FPBase360
 		ProjectileBasic spawnSecondProjectile = (ProjectileBasic)FPStage.CreateStageObject(ProjectileBasic.classID, position.x, position.y);
 		spawnSecondProjectile.velocity.x = 0.0f;
 		spawnSecondProjectile.velocity.y = -15.0f;
-		spawnSecondProjectile.animatorController = FPResources.animator[2];
+		spawnSecondProjectile.animatorController = FPResources.animator[FPResources.ANIMATOR_BIGWAVE];
 		spawnSecondProjectile.animator = spawnSecondProjectile.GetComponent<Animator>();
 		spawnSecondProjectile.animator.runtimeAnimatorController = spawnSecondProjectile.animatorController;
 		spawnSecondProjectile.direction = direction;

@@ -679,7 +679,7 @@ public partial class FPPlayer : FPBase360
          if (!this.guardEffectFlag)
          {
             GuardFlash guardFlash = (GuardFlash)FPStage.CreateStageObject(GuardFlash.classID, this.position.x, this.position.y);
-            guardFlash.render.material = FPResources.material[0];
+            guardFlash.render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
             FPAudio.PlaySfx(FPAudio.SFX_GUARDSUCCESS);
             this.guardEffectFlag = true;
             this.hitStun = Mathf.Max(this.hitStun, 5f);
@@ -776,7 +776,7 @@ public partial class FPPlayer : FPBase360
          if (!this.guardEffectFlag)
          {
             GuardFlash guardFlash = (GuardFlash)FPStage.CreateStageObject(GuardFlash.classID, this.position.x, this.position.y);
-            guardFlash.render.material = FPResources.material[0];
+            guardFlash.render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
             FPAudio.PlaySfx(FPAudio.SFX_GUARDSUCCESS);
             this.guardEffectFlag = true;
             this.hitStun = Mathf.Max(this.hitStun, 5f);
@@ -1025,7 +1025,7 @@ public partial class FPPlayer : FPBase360
          this.sfxIdle = this.swapCharacter.sfxIdle;
          this.sfxMove = this.swapCharacter.sfxMove;
          this.swapCharacter = this.swapCharacter.swapCharacter;
-         this.animator.runtimeAnimatorController = FPResources.animator[0];
+         this.animator.runtimeAnimatorController = FPResources.animator[FPResources.ANIMATOR_CAROL];
          this.hasSpecialItem = false;
          this.hasSwitchedAnimators = true;
          if (this.childSprite != null)

@@ -973,7 +973,7 @@ public partial class FPPlayer : FPBase360
 				sfxIdle = swapCharacter.sfxIdle;
 				sfxMove = swapCharacter.sfxMove;
 				swapCharacter = swapCharacter.swapCharacter;
-				animator.runtimeAnimatorController = FPResources.animator[0];
+				animator.runtimeAnimatorController = FPResources.animator[FPResources.ANIMATOR_CAROL];
 				hasSpecialItem = true;
 				hasSwitchedAnimators = true;
 				if (childSprite != null)

@@ -55,7 +55,7 @@ public partial class FPPlayer : FPBase360
 						// The swap target is replaced by the next link, so the next swap does not
 						// return to the same character.
 						swapCharacter = swapCharacter.swapCharacter;
-						animator.runtimeAnimatorController = FPResources.animator[0];
+						animator.runtimeAnimatorController = FPResources.animator[FPResources.ANIMATOR_CAROL];
 						hasSpecialItem = true;
 						hasSwitchedAnimators = true;
 
@@ -215,7 +215,7 @@ public partial class FPPlayer : FPBase360
 								swapCharacter = swapCharacter.swapCharacter;
 								// Animator index 1 is used here, while the bike throw uses index
 								// 0.
-								animator.runtimeAnimatorController = FPResources.animator[1];
+								animator.runtimeAnimatorController = FPResources.animator[FPResources.ANIMATOR_BIKECAROL];
 								hasSwitchedAnimators = true;
 
 								if (childSprite != null)

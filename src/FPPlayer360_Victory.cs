@@ -47,7 +47,7 @@ public partial class FPPlayer : FPBase360
 			this.swapCharacter = this.swapCharacter.swapCharacter;
 			// The animator controller is replaced, so animations after this line come from
 			// FPResources.animator[0] and not from the bike set.
-			this.animator.runtimeAnimatorController = FPResources.animator[0];
+			this.animator.runtimeAnimatorController = FPResources.animator[FPResources.ANIMATOR_CAROL];
 			this.hasSpecialItem = true;
 			this.hasSwitchedAnimators = true;
 			if (this.childSprite != null)
