@@ -32,7 +32,7 @@ public partial class FPPlayer : FPBase360
 			healthRegenTimer -= FPStage.deltaTime;
 		if(state != State_KO && state != State_KO_Recover)
 		{
-			if(IsPowerupActive(FPPowerup.REGENERATION, FPPowerup.STORY_MODE) || potions[3] > 0)
+			if(IsPowerupActive(FPPowerup.REGENERATION, FPPowerup.STORY_MODE) || potions[FPSaveManager.POTION_REGENERATION] > 0)
 			{
 				// Regen fires only on a whole stage second divisible by 10, and only once the
 				// timer is spent, so one tick per window.
@@ -44,7 +44,7 @@ public partial class FPPlayer : FPBase360
 
 					// Each unit in potions[3] adds 0.25 health; e.g. 2 potions plus the
 					// regeneration powerup gives 0.5 + 0.5 = 1.0.
-					float healValue = potions[3] * 0.25f;
+					float healValue = potions[FPSaveManager.POTION_REGENERATION] * 0.25f;
 					if(IsPowerupActive(FPPowerup.REGENERATION, FPPowerup.STORY_MODE))
 						healValue += 0.5f;
 					health += healValue;

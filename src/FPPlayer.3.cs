@@ -375,9 +375,9 @@ public partial class FPPlayer
 		{
 			attackPower *= 1.2f;
 		}
-		else if (potions[4] > 0)
+		else if (potions[FPSaveManager.POTION_ATTACK_UP] > 0)
 		{
-			attackPower *= 1 + (potions[4] * 0.04f);
+			attackPower *= 1 + (potions[FPSaveManager.POTION_ATTACK_UP] * 0.04f);
 		}
 		// With no lives left, the ring multiplies on top, for example 2 × 1.2 × 1.25 = 3.
 		if (IsPowerupActive (FPPowerup.PAYBACK_RING) && lives <= 0)

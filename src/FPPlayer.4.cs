@@ -718,11 +718,11 @@ public partial class FPPlayer : FPBase360
          {
             this.flashTime = 120f;
          }
-         else if (this.potions[5] > 0)
+         else if (this.potions[FPSaveManager.POTION_STRONG_SHIELDS] > 0)
          {
             // The flash time grows with potion slot 5. For example, 50 potions give 30 + 6 = 36
             // frames.
-            this.flashTime = 30f + (float)this.potions[5] * 0.12f;
+            this.flashTime = 30f + (float)this.potions[FPSaveManager.POTION_STRONG_SHIELDS] * 0.12f;
          }
          else
          {
@@ -1143,9 +1143,9 @@ public partial class FPPlayer : FPBase360
                this.SetPlayerAnimation("GuardAir", 0f, 0f);
             }
             this.nextAttack = 0;
-            if (this.potions[1] > 0)
+            if (this.potions[FPSaveManager.POTION_STRONG_REVIVALS] > 0)
             {
-               this.health = (float)this.potions[1] * 0.5f;
+               this.health = (float)this.potions[FPSaveManager.POTION_STRONG_REVIVALS] * 0.5f;
             }
             else if (this.IsPowerupActive(FPPowerup.STRONG_REVIVALS, FPPowerup.STORY_MODE))
             {

@@ -522,7 +522,7 @@ public partial class FPPlayer : FPBase360 {
                 // per four units, slot 2 lowers the stock cost by 15 per unit.
                 switch (i)
                 {
-                    case 0:
+                    case FPSaveManager.POTION_EXTRA_STOCK:
                         // Lives, crystals and health are granted only on a fresh start. A
                         // checkpoint restart keeps what the player already has, so applying them
                         // again would stack them.
@@ -531,7 +531,7 @@ public partial class FPPlayer : FPBase360 {
                             lives += potions[i] / 4;
                         }
                         break;
-                    case 2:
+                    case FPSaveManager.POTION_CHEAPER_STOCKS:
                         // extraLifeCost always changes, even on a checkpoint restart, because it
                         // is a rate and not a stock. crystals moves by the same amount so the
                         // progress toward the next life stays the same.
@@ -548,16 +548,16 @@ public partial class FPPlayer : FPBase360 {
             // Indexes 6 and 7 are read without a length check, so a non-empty potions array
             // shorter than 8 throws here. Each level adds 5% speed or 4% jump, so potions[6] = 2
             // gives a speed multiplier of 1.1.
-            speedMultiplier = 1f + potions[6] * 0.05f;
-            jumpMultiplier = 1f + potions[7] * 0.04f;
+            speedMultiplier = 1f + potions[FPSaveManager.POTION_SPEED_UP] * 0.05f;
+            jumpMultiplier = 1f + potions[FPSaveManager.POTION_JUMP_UP] * 0.04f;
         }
 
         // Reads potions[0] (the extra-stock slot) even when the array is empty, so potions must hold
         // at least one entry. Each level past a multiple of four takes off a quarter of extraLifeCost; for
         // example, potions[0] = 6 and extraLifeCost = 100 take 2 * 100 * 0.25 = 50 crystals.
-        if (!FPStage.checkpointEnabled && potions[0] > 0)
+        if (!FPStage.checkpointEnabled && potions[FPSaveManager.POTION_EXTRA_STOCK] > 0)
         {
-            crystals -= (int)((potions[0] % 4) * extraLifeCost * 0.25);
+            crystals -= (int)((potions[FPSaveManager.POTION_EXTRA_STOCK] % 4) * extraLifeCost * 0.25);
         }
         #region powerups
         if (powerups.Length > 0)

@@ -508,28 +508,28 @@ public class FPSaveManager : MonoBehaviour
 	{
 		switch (item)
 		{
-			case 0: // EXTRA_STOCK
+			case POTION_EXTRA_STOCK:
 				return "You begin the stage with 25% towards your next stock. 4 units gives you an extra stock.";
 
-			case 1: // STRONG_REVIVALS
+			case POTION_STRONG_REVIVALS:
 				return "Increases the number of life petals you recover when reviving by 0.5.";
 
-			case 2: // CHEAPER_STOCKS
+			case POTION_CHEAPER_STOCKS:
 				return "Reduces the number of crystals you need for a stock by 15.";
 
-			case 3: // REGENERATION
+			case POTION_REGENERATION:
 				return "Increases life petal regeneration by 0.25 petals. Regeneration occurs every 10 seconds.";
 
-			case 4: // ATTACK_UP
+			case POTION_ATTACK_UP:
 				return "Increases the damage of your physical attacks by 4%.";
 
-			case 5: // STRONG_SHIELDS
+			case POTION_STRONG_SHIELDS:
 				return "Increases shield invulnerability time by 0.2 seconds.";
 
-			case 6: // SPEED_UP
+			case POTION_SPEED_UP:
 				return "Increases your maximum running speed on flat ground by 5%.";
 
-			case 7: // JUMP_UP
+			case POTION_JUMP_UP:
 				return "Increases jumping power by 4%.";
 
 			default:
