@@ -216,7 +216,7 @@ public partial class FPPlayer : FPBase360
 		}
 		// Oxygen drains only underwater without shield 2; 0.25 * 60 * 12 = 180 ticks per oxygen
 		// level lost.
-		if(targetWaterSurface != null && shieldID != 2)
+		if(targetWaterSurface != null && shieldID != SHIELD_WATER)
 		{
 			oxygenTimer += FPStage.deltaTime;
 			if(oxygenTimer >= 0.25f * 60 * 12)

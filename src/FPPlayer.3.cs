@@ -249,23 +249,23 @@ public partial class FPPlayer
 				switch (powerups[i])
 				{
 				case FPPowerup.WOOD_CHARM:
-					shieldID = 0;
+					shieldID = SHIELD_WOOD;
 					orb.animator.Play ("Wood", 0, 0f);
 					break;
 				case FPPowerup.EARTH_CHARM:
-					shieldID = 1;
+					shieldID = SHIELD_EARTH;
 					orb.animator.Play ("Earth", 0, 0f);
 					break;
 				case FPPowerup.WATER_CHARM:
-					shieldID = 2;
+					shieldID = SHIELD_WATER;
 					orb.animator.Play ("Water", 0, 0f);
 					break;
 				case FPPowerup.FIRE_CHARM:
-					shieldID = 3;
+					shieldID = SHIELD_FIRE;
 					orb.animator.Play ("Fire", 0, 0f);
 					break;
 				case FPPowerup.METAL_CHARM:
-					shieldID = 4;
+					shieldID = SHIELD_METAL;
 					orb.animator.Play ("Metal", 0, 0f);
 					break;
 				}

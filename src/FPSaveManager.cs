@@ -686,7 +686,7 @@ public class FPSaveManager : MonoBehaviour
 
 		// Only shield 3, while it still has health, builds up toward a petal drop. Any other
 		// shield state resets the count.
-		if (targetPlayer.shieldID == 3 && targetPlayer.shieldHealth > 0)
+		if (targetPlayer.shieldID == FPPlayer.SHIELD_FIRE && targetPlayer.shieldHealth > 0)
 		{
 			targetPlayer.crystalsToPetalDrop++;
 		}
