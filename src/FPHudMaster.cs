@@ -678,7 +678,7 @@ public class FPHudMaster : MonoBehaviour {
 			if (targetPlayer.lives <= 0) {
 				transition.sceneToLoad = "MainMenu";
 				// Tells the main menu which menu to open when it loads.
-				FPSaveManager.menuToLoad = 1;
+				FPSaveManager.menuToLoad = FPSaveManager.MENU_CONTINUE;
 			} else {
 				/* Restart the level. */
 				transition.sceneToLoad = SceneManager.GetActiveScene ().name;

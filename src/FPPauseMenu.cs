@@ -466,7 +466,7 @@ public class FPPauseMenu : MonoBehaviour
 						case MENU_QUIT:
 							sceneToLoad = "MainMenu";
 							// Tells the main menu which of its screens to open after quitting.
-							FPSaveManager.menuToLoad = 2;
+							FPSaveManager.menuToLoad = FPSaveManager.MENU_MAIN;
 							state = STATE_OPTION_CONFIRM;
 
 							ResetMenuPosition();

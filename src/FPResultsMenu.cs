@@ -571,12 +571,12 @@ public class FPResultsMenu : MonoBehaviour
 						if ( challengeMode )
 						{
 							screenTransition.sceneToLoad = "ArenaMenu";
-							FPSaveManager.menuToLoad = 0;
+							FPSaveManager.menuToLoad = FPSaveManager.MENU_ARENA;
 						}
 						else
 						{
 							screenTransition.sceneToLoad = "MainMenu";
-							FPSaveManager.menuToLoad = 2;
+							FPSaveManager.menuToLoad = FPSaveManager.MENU_MAIN;
 						}
 						screenTransition.SetTransitionColor( 0, 0, 0 );
 						screenTransition.BeginTransition();

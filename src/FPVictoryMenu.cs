@@ -124,12 +124,12 @@ public class FPVictoryMenu : MonoBehaviour
                     {
                         transitionControl.sceneToLoad = "ArenaMenu";
                         // menuToLoad picks which submenu the loaded scene opens on.
-                        FPSaveManager.menuToLoad = 0;
+                        FPSaveManager.menuToLoad = FPSaveManager.MENU_ARENA;
                     }
                     else
                     {
                         transitionControl.sceneToLoad = "MainMenu";
-                        FPSaveManager.menuToLoad = 2;
+                        FPSaveManager.menuToLoad = FPSaveManager.MENU_MAIN;
                     }
                     transitionControl.SetTransitionColor(0, 0, 0);
                     transitionControl.BeginTransition();

@@ -322,7 +322,7 @@ public class MenuArena : MonoBehaviour
 					transitionControl.transitionType = FPTransitionTypes.WIPE;
 					transitionControl.transitionSpeed = 48;
 					transitionControl.sceneToLoad = "MainMenu";
-					FPSaveManager.menuToLoad = 2;
+					FPSaveManager.menuToLoad = FPSaveManager.MENU_MAIN;
 					transitionControl.SetTransitionColor(0, 0, 0);
 					transitionControl.BeginTransition();
 				}
