@@ -794,7 +794,7 @@ public partial class FPPlayer : FPBase360
 		// Two waves are spawned, one going up and one going down at 15.
 		ProjectileBasic spawnProjectile = (ProjectileBasic)FPStage.CreateStageObject(ProjectileBasic.classID, position.x, position.y);
 		spawnProjectile.velocity.x = 0.0f;
-		spawnProjectile.velocity.y = GUARD_VULNERABILITY_PERIOD;
+		spawnProjectile.velocity.y = 15.0f;
 		spawnProjectile.animatorController = FPResources.animator[FPResources.ANIMATOR_BIGWAVE];
 		spawnProjectile.animator = spawnProjectile.GetComponent<Animator>();
 		spawnProjectile.animator.runtimeAnimatorController = spawnProjectile.animatorController;

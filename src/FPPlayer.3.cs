@@ -97,22 +97,22 @@ public partial class FPPlayer
 	{
 		float x = 40;
 		float y = -12;
-		// Four ice walls fan out. The launch angle for wall i is i * GUARD_VULNERABILITY_PERIOD +
-		// GUARD_TIME degrees, and horizontal speed drops 8, 6, 4, 2 while vertical speed
+		// Four ice walls fan out. The launch angle for wall i is i * 15 + 25 degrees, and
+		// horizontal speed drops 8, 6, 4, 2 while vertical speed
 		// alternates between 9 and 12.
 		for (int i = 0; i < 4; i++)
 		{
 			float velX, velY;
 			if (onGround)
 			{
-				velX = (Mathf.Cos (0.017453292f * (i * GUARD_VULNERABILITY_PERIOD + GUARD_TIME))) * (8 - i * 2);
-				velY = (Mathf.Sin (0.017453292f * (i * GUARD_VULNERABILITY_PERIOD + GUARD_TIME))) * (9 + (i % 2) * 3);
+				velX = (Mathf.Cos (0.017453292f * (i * 15f + 25f))) * (8 - i * 2);
+				velY = (Mathf.Sin (0.017453292f * (i * 15f + 25f))) * (9 + (i % 2) * 3);
 			}
 			else
 			{
-				velX = (Mathf.Cos (0.017453292f * (i * GUARD_VULNERABILITY_PERIOD + GUARD_TIME))) * (8 - i * 2);
+				velX = (Mathf.Cos (0.017453292f * (i * 15f + 25f))) * (8 - i * 2);
 				// In the air every wall gets 3 less upward speed than on the ground.
-				velY = ((Mathf.Sin (0.017453292f * (i * GUARD_VULNERABILITY_PERIOD + GUARD_TIME))) * (9 + (i % 2) * 3)) - 3;
+				velY = ((Mathf.Sin (0.017453292f * (i * 15f + 25f))) * (9 + (i % 2) * 3)) - 3;
 			}
 			ProjectileBasic icewall;
 			if (direction == FPDirection.FACING_LEFT)

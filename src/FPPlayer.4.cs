@@ -125,9 +125,9 @@ public partial class FPPlayer : FPBase360
          }
          else
          {
-            // The camera pans up only after up has been held for GUARD_VULNERABILITY_PERIOD
+            // The camera pans up only after up has been held for 15
             // frames. genericTimer stops counting once it reaches that value.
-            if (this.genericTimer >= GUARD_VULNERABILITY_PERIOD)
+            if (this.genericTimer >= 15f)
             {
                if(FPCamera.stageCamera.targetPlayer == this)
                {

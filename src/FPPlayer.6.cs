@@ -263,10 +263,10 @@ public partial class FPPlayer : FPBase360
 						ApplyGravityForce();
 				}
 
-				// The roll cannot be left before GUARD_VULNERABILITY_PERIOD has passed. After that
+				// The roll cannot be left before 15 frames have passed. After that
 				// it ends on releasing down, slowing below 2 on the ground, or starting to fall in
 				// the air.
-				if (genericTimer > GUARD_VULNERABILITY_PERIOD && (!input.down || (onGround && Mathf.Abs(groundVel) < 2.0f) || (!onGround && velocity.y < 0.0f)))
+				if (genericTimer > 15.0f && (!input.down || (onGround && Mathf.Abs(groundVel) < 2.0f) || (!onGround && velocity.y < 0.0f)))
 				{
 						if (onGround)
 						{
@@ -761,8 +761,8 @@ public partial class FPPlayer : FPBase360
 								SetPlayerAnimation(tempString, 0.0f, 0.0f);
 						}
 
-						// Facing stays locked through the release until GUARD_VULNERABILITY_PERIOD
-						// passes.
+						// Facing stays locked through the release until 15 frames
+						// pass.
 						directionLock = true;
 						state = new FPObjectState(State_Milla_ShieldRelease);
 						idleTimer = -fightStanceTime;
@@ -801,7 +801,7 @@ public partial class FPPlayer : FPBase360
 
 				genericTimer += FPStage.deltaTime;
 
-				if (genericTimer > GUARD_VULNERABILITY_PERIOD)
+				if (genericTimer > 15.0f)
 				{
 						directionLock = false;
 						deceleration = 1.327500f * 1.0f / 12.0f;

@@ -588,9 +588,9 @@ public partial class FPPlayer : FPBase360
 		{
 			this.jumpAbilityFlag = false;
 		}
-		// The wind-up lasts GUARD_TIME. The voice line plays once: adding 10 pushes the timer out
+		// The wind-up lasts 25 frames. The voice line plays once: adding 10 pushes the timer out
 		// of the 10 to 20 window.
-		if (this.genericTimer < GUARD_TIME)
+		if (this.genericTimer < 25f)
 		{
 			this.genericTimer += FPStage.deltaTime;
 			this.SetPlayerAnimation("Rolling", 0f, 0f);
@@ -671,7 +671,7 @@ public partial class FPPlayer : FPBase360
 	public void State_Lilac_DragonBoostPt1()
 	{
 		// The player stays invincible while charging and boosting.
-		this.invincibilityTime = Mathf.Max(this.invincibilityTime, GUARD_VULNERABILITY_PERIOD);
+		this.invincibilityTime = Mathf.Max(this.invincibilityTime, 15f);
 		if (this.onGround)
 		{
 			this.ApplyGroundForces();
@@ -844,7 +844,7 @@ public partial class FPPlayer : FPBase360
 	
 	public void State_Lilac_DragonBoostPt2()
 	{
-		this.invincibilityTime = Mathf.Max(this.invincibilityTime, GUARD_VULNERABILITY_PERIOD);
+		this.invincibilityTime = Mathf.Max(this.invincibilityTime, 15f);
 		if (this.useSpecialItem)
 		{
 			this.screenShake = Mathf.Max(this.screenShake, 10f);
@@ -881,8 +881,8 @@ public partial class FPPlayer : FPBase360
 					boostFireball2.direction = this.direction;
 					if (this.direction == FPDirection.FACING_LEFT)
 					{
-						boostFireball.xOffset = this.genericTimer * 2f * GUARD_VULNERABILITY_PERIOD - 16f;
-						boostFireball2.xOffset = this.genericTimer * 2f * GUARD_VULNERABILITY_PERIOD - 10f;
+						boostFireball.xOffset = this.genericTimer * 2f * 15f - 16f;
+						boostFireball2.xOffset = this.genericTimer * 2f * 15f - 10f;
 					}
 					else
 					{
@@ -908,9 +908,9 @@ public partial class FPPlayer : FPBase360
 				{
 					this.groundVel = 24f;
 				}
-				else if (!this.useSpecialItem && this.groundVel < GUARD_VULNERABILITY_PERIOD)
+				else if (!this.useSpecialItem && this.groundVel < 15f)
 				{
-					this.groundVel = GUARD_VULNERABILITY_PERIOD;
+					this.groundVel = 15f;
 				}
 				if (this.colliderWall != null && this.onGroundLastFrame)
 				{
