@@ -152,14 +152,14 @@ public partial class FPPlayer : FPBase360
 	{
 		if (hasSpecialItem && input.guardHold)
 		{
-			FPBaseObject obj3 = null;
+			FPBaseObject obj = null;
 			// A warp only goes to one of this player's own discs. The disc must be less than 320
 			// units away and not already warped to. Each matching disc triggers a warp.
-			while (FPStage.ForEach(CarolJumpDisc.classID, ref obj3))
+			while (FPStage.ForEach(CarolJumpDisc.classID, ref obj))
 			{
-				CarolJumpDisc carolJumpDisc = (CarolJumpDisc)obj3;
-				float num10 = Mathf.Sqrt(Mathf.Pow(carolJumpDisc.position.x - position.x, 2f) + Mathf.Pow(carolJumpDisc.position.y - position.y, 2f));
-				if (carolJumpDisc.parentObject == this && Mathf.Abs(num10) < 320f && !carolJumpDisc.parentHasWarped)
+				CarolJumpDisc carolJumpDisc = (CarolJumpDisc)obj;
+				float discDistance = Mathf.Sqrt(Mathf.Pow(carolJumpDisc.position.x - position.x, 2f) + Mathf.Pow(carolJumpDisc.position.y - position.y, 2f));
+				if (carolJumpDisc.parentObject == this && Mathf.Abs(discDistance) < 320f && !carolJumpDisc.parentHasWarped)
 				{
 					Action_Carol_JumpDiscWarp(carolJumpDisc);
 					useSpecialItem = true;
@@ -355,14 +355,14 @@ public partial class FPPlayer : FPBase360
 				// Returning here keeps the same press from also warping in this step.
 				return;
 			}
-			FPBaseObject obj4 = null;
-			while (FPStage.ForEach(CarolJumpDisc.classID, ref obj4))
+			FPBaseObject obj = null;
+			while (FPStage.ForEach(CarolJumpDisc.classID, ref obj))
 			{
-				CarolJumpDisc carolJumpDisc2 = (CarolJumpDisc)obj4;
-				float num11 = Mathf.Sqrt(Mathf.Pow(carolJumpDisc2.position.x - position.x, 2f) + Mathf.Pow(carolJumpDisc2.position.y - position.y, 2f));
-				if (carolJumpDisc2.parentObject == this && Mathf.Abs(num11) < 320f && !carolJumpDisc2.parentHasWarped)
+				CarolJumpDisc carolJumpDisc = (CarolJumpDisc)obj;
+				float discDistance = Mathf.Sqrt(Mathf.Pow(carolJumpDisc.position.x - position.x, 2f) + Mathf.Pow(carolJumpDisc.position.y - position.y, 2f));
+				if (carolJumpDisc.parentObject == this && Mathf.Abs(discDistance) < 320f && !carolJumpDisc.parentHasWarped)
 				{
-					Action_Carol_JumpDiscWarp(carolJumpDisc2);
+					Action_Carol_JumpDiscWarp(carolJumpDisc);
 					useSpecialItem = false;
 					Action_PlaySoundUninterruptable(sfxPounce);
 					audioChannel[CHANNEL_VOICE].PlayOneShot(vaSpecialB[UnityEngine.Random.Range(0, vaSpecialB.Length)]);
@@ -434,12 +434,12 @@ public partial class FPPlayer : FPBase360
 		}
 		if (hasSpecialItem && input.guardHold)
 		{
-			FPBaseObject obj3 = null;
-			while (FPStage.ForEach(CarolJumpDisc.classID, ref obj3))
+			FPBaseObject obj = null;
+			while (FPStage.ForEach(CarolJumpDisc.classID, ref obj))
 			{
-				CarolJumpDisc carolJumpDisc = (CarolJumpDisc)obj3;
-				float num10 = Mathf.Sqrt(Mathf.Pow(carolJumpDisc.position.x - position.x, 2f) + Mathf.Pow(carolJumpDisc.position.y - position.y, 2f));
-				if (carolJumpDisc.parentObject == this && Mathf.Abs(num10) < 320f && !carolJumpDisc.parentHasWarped)
+				CarolJumpDisc carolJumpDisc = (CarolJumpDisc)obj;
+				float discDistance = Mathf.Sqrt(Mathf.Pow(carolJumpDisc.position.x - position.x, 2f) + Mathf.Pow(carolJumpDisc.position.y - position.y, 2f));
+				if (carolJumpDisc.parentObject == this && Mathf.Abs(discDistance) < 320f && !carolJumpDisc.parentHasWarped)
 				{
 					Action_Carol_JumpDiscWarp(carolJumpDisc);
 					useSpecialItem = true;
@@ -611,14 +611,14 @@ public partial class FPPlayer : FPBase360
 				state = State_Carol_JumpDiscThrow;
 				return;
 			}
-			FPBaseObject obj4 = null;
-			while (FPStage.ForEach(CarolJumpDisc.classID, ref obj4))
+			FPBaseObject obj = null;
+			while (FPStage.ForEach(CarolJumpDisc.classID, ref obj))
 			{
-				CarolJumpDisc carolJumpDisc2 = (CarolJumpDisc)obj4;
-				float num11 = Mathf.Sqrt(Mathf.Pow(carolJumpDisc2.position.x - position.x, 2f) + Mathf.Pow(carolJumpDisc2.position.y - position.y, 2f));
-				if (carolJumpDisc2.parentObject == this && Mathf.Abs(num11) < 320f && !carolJumpDisc2.parentHasWarped)
+				CarolJumpDisc carolJumpDisc = (CarolJumpDisc)obj;
+				float discDistance = Mathf.Sqrt(Mathf.Pow(carolJumpDisc.position.x - position.x, 2f) + Mathf.Pow(carolJumpDisc.position.y - position.y, 2f));
+				if (carolJumpDisc.parentObject == this && Mathf.Abs(discDistance) < 320f && !carolJumpDisc.parentHasWarped)
 				{
-					Action_Carol_JumpDiscWarp(carolJumpDisc2);
+					Action_Carol_JumpDiscWarp(carolJumpDisc);
 					useSpecialItem = false;
 					Action_PlaySoundUninterruptable(sfxPounce);
 					audioChannel[CHANNEL_VOICE].PlayOneShot(vaSpecialB[UnityEngine.Random.Range(0, vaSpecialB.Length)]);
@@ -910,26 +910,26 @@ public partial class FPPlayer : FPBase360
 			CarolJumpDisc carolJumpDisc = (CarolJumpDisc)FPStage.CreateStageObject(CarolJumpDisc.classID, position.x, position.y);
 			carolJumpDisc.parentObject = this;
 			carolJumpDisc.faction = faction;
-			Vector2 vector = default(Vector2);
-			vector.x = velocity.x;
-			vector.y = velocity.y;
+			Vector2 throwerVelocity = default(Vector2);
+			throwerVelocity.x = velocity.x;
+			throwerVelocity.y = velocity.y;
 			// In the air the thrower's vertical speed is not added, so an aimed throw keeps its
 			// angle.
 			if (!onGround)
 			{
-				vector.y = 0f;
+				throwerVelocity.y = 0f;
 			}
 			if (direction == FPDirection.FACING_LEFT)
 			{
 				// Disc velocity is travelSpeed along the aim, mirrored for facing left, plus the
 				// thrower's velocity.
-				carolJumpDisc.velocity.x = Mathf.Cos(Mathf.PI / 180f * (float)specialAttackDirection) * carolJumpDisc.travelSpeed * -1f + vector.x;
+				carolJumpDisc.velocity.x = Mathf.Cos(Mathf.PI / 180f * (float)specialAttackDirection) * carolJumpDisc.travelSpeed * -1f + throwerVelocity.x;
 			}
 			else
 			{
-				carolJumpDisc.velocity.x = Mathf.Cos(Mathf.PI / 180f * (float)specialAttackDirection) * carolJumpDisc.travelSpeed + vector.x;
+				carolJumpDisc.velocity.x = Mathf.Cos(Mathf.PI / 180f * (float)specialAttackDirection) * carolJumpDisc.travelSpeed + throwerVelocity.x;
 			}
-			carolJumpDisc.velocity.y = Mathf.Sin(Mathf.PI / 180f * (float)specialAttackDirection) * carolJumpDisc.travelSpeed + vector.y;
+			carolJumpDisc.velocity.y = Mathf.Sin(Mathf.PI / 180f * (float)specialAttackDirection) * carolJumpDisc.travelSpeed + throwerVelocity.y;
 			energy = 0f;
 			Action_PlaySoundUninterruptable(sfxBoostRebound);
 		}
