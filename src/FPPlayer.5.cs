@@ -159,7 +159,7 @@ public partial class FPPlayer : FPBase360
 			{
 				CarolJumpDisc carolJumpDisc = (CarolJumpDisc)obj;
 				float discDistance = Mathf.Sqrt(Mathf.Pow(carolJumpDisc.position.x - position.x, 2f) + Mathf.Pow(carolJumpDisc.position.y - position.y, 2f));
-				if (carolJumpDisc.parentObject == this && Mathf.Abs(discDistance) < 320f && !carolJumpDisc.parentHasWarped)
+				if (carolJumpDisc.parentObject == this && discDistance < 320f && !carolJumpDisc.parentHasWarped)
 				{
 					Action_Carol_JumpDiscWarp(carolJumpDisc);
 					useSpecialItem = true;
@@ -360,7 +360,7 @@ public partial class FPPlayer : FPBase360
 			{
 				CarolJumpDisc carolJumpDisc = (CarolJumpDisc)obj;
 				float discDistance = Mathf.Sqrt(Mathf.Pow(carolJumpDisc.position.x - position.x, 2f) + Mathf.Pow(carolJumpDisc.position.y - position.y, 2f));
-				if (carolJumpDisc.parentObject == this && Mathf.Abs(discDistance) < 320f && !carolJumpDisc.parentHasWarped)
+				if (carolJumpDisc.parentObject == this && discDistance < 320f && !carolJumpDisc.parentHasWarped)
 				{
 					Action_Carol_JumpDiscWarp(carolJumpDisc);
 					useSpecialItem = false;
@@ -439,7 +439,7 @@ public partial class FPPlayer : FPBase360
 			{
 				CarolJumpDisc carolJumpDisc = (CarolJumpDisc)obj;
 				float discDistance = Mathf.Sqrt(Mathf.Pow(carolJumpDisc.position.x - position.x, 2f) + Mathf.Pow(carolJumpDisc.position.y - position.y, 2f));
-				if (carolJumpDisc.parentObject == this && Mathf.Abs(discDistance) < 320f && !carolJumpDisc.parentHasWarped)
+				if (carolJumpDisc.parentObject == this && discDistance < 320f && !carolJumpDisc.parentHasWarped)
 				{
 					Action_Carol_JumpDiscWarp(carolJumpDisc);
 					useSpecialItem = true;
@@ -616,7 +616,7 @@ public partial class FPPlayer : FPBase360
 			{
 				CarolJumpDisc carolJumpDisc = (CarolJumpDisc)obj;
 				float discDistance = Mathf.Sqrt(Mathf.Pow(carolJumpDisc.position.x - position.x, 2f) + Mathf.Pow(carolJumpDisc.position.y - position.y, 2f));
-				if (carolJumpDisc.parentObject == this && Mathf.Abs(discDistance) < 320f && !carolJumpDisc.parentHasWarped)
+				if (carolJumpDisc.parentObject == this && discDistance < 320f && !carolJumpDisc.parentHasWarped)
 				{
 					Action_Carol_JumpDiscWarp(carolJumpDisc);
 					useSpecialItem = false;
