@@ -681,19 +681,19 @@ public partial class FPPlayer : FPBase360
 		{
 			// Air drift slows toward zero by 0.125 per tick on each axis; it can step past zero by
 			// one small amount.
-			if ((float)this.velocity.x > 0f)
+			if (this.velocity.x > 0f)
 			{
 				this.velocity.x -= 0.125f * FPStage.deltaTime;
 			}
-			else if ((float)this.velocity.x < 0f)
+			else if (this.velocity.x < 0f)
 			{
 				this.velocity.x += 0.125f * FPStage.deltaTime;
 			}
-			if ((float)this.velocity.y > 0f)
+			if (this.velocity.y > 0f)
 			{
 				this.velocity.y -= 0.125f * FPStage.deltaTime;
 			}
-			else if ((float)this.velocity.y < 0f)
+			else if (this.velocity.y < 0f)
 			{
 				this.velocity.y += 0.125f * FPStage.deltaTime;
 			}
@@ -754,12 +754,11 @@ public partial class FPPlayer : FPBase360
 		}
 		else
 		{
-			int num = this.specialAttackDirection;
-			if (num != 0)
+			if (this.specialAttackDirection != 0)
 			{
-				if (num != 1)
+				if (this.specialAttackDirection != 1)
 				{
-					if (num == 2)
+					if (this.specialAttackDirection == 2)
 					{
 						if (this.onGround)
 						{
