@@ -121,7 +121,7 @@ public class ArenaHomeRun : MonoBehaviour
 						else
 						{
 							FPAudio.StopMusic();
-							FPAudio.PlayJingle(3);
+							FPAudio.PlayJingle(FPAudio.JINGLE_1UP);
 							FPAudio.currentJingle = 3;
 							state = STATE_COMPLETE;
 						}
@@ -141,7 +141,7 @@ public class ArenaHomeRun : MonoBehaviour
 							screenTransition.transitionSpeed = 48;
 							screenTransition.SetTransitionColor(0, 0, 0);
 							screenTransition.BeginTransition();
-							FPAudio.PlayMenuSfx(3);
+							FPAudio.PlayMenuSfx(FPAudio.SFX_NEXT);
 						}
 					}
 					else

@@ -318,7 +318,7 @@ public class ArenaSpawner : MonoBehaviour
 								 
 
 								FPAudio.StopMusic();
-								FPAudio.PlayJingle(3);
+								FPAudio.PlayJingle(FPAudio.JINGLE_1UP);
 								FPAudio.currentJingle = 3;
 							}
 							else

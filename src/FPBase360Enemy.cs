@@ -127,7 +127,7 @@ public class FPBase360Enemy : FPBase360
 				}
 				else
 				{
-					FPAudio.PlaySfx(5);
+					FPAudio.PlaySfx(FPAudio.SFX_HIT_MEDIUM);
 				}
 				return DAMAGED;
 			}
@@ -167,7 +167,7 @@ public class FPBase360Enemy : FPBase360
 						}
 						else
 						{
-							FPAudio.PlaySfx(7);
+							FPAudio.PlaySfx(FPAudio.SFX_HIT_DEEP);
 						}
 						return DAMAGED;
 					}
@@ -217,7 +217,7 @@ public class FPBase360Enemy : FPBase360
 					}
 					else
 					{
-						FPAudio.PlaySfx(5);
+						FPAudio.PlaySfx(FPAudio.SFX_HIT_MEDIUM);
 					}
 					return DAMAGED;
 				}
@@ -352,7 +352,7 @@ public class FPBase360Enemy : FPBase360
 					}
 					else
 					{
-						FPAudio.PlaySfx(5);
+						FPAudio.PlaySfx(FPAudio.SFX_HIT_MEDIUM);
 					}
 					return DAMAGED;
 				}
@@ -390,7 +390,7 @@ public class FPBase360Enemy : FPBase360
 					}
 					else
 					{
-						FPAudio.PlaySfx(5);
+						FPAudio.PlaySfx(FPAudio.SFX_HIT_MEDIUM);
 					}
 					return DAMAGED;
 				}
@@ -428,9 +428,9 @@ public class FPBase360Enemy : FPBase360
 					{
 						// Hits from a super shield use a different sound.
 						if (fp.superShield)
-							FPAudio.PlaySfx(6);
+							FPAudio.PlaySfx(FPAudio.SFX_HIT_HEAVY);
 						else
-							FPAudio.PlaySfx(5);
+							FPAudio.PlaySfx(FPAudio.SFX_HIT_MEDIUM);
 					}
 					return DAMAGED;
 				}
@@ -462,7 +462,7 @@ public class FPBase360Enemy : FPBase360
 					}
 					else
 					{
-						FPAudio.PlaySfx(5);
+						FPAudio.PlaySfx(FPAudio.SFX_HIT_MEDIUM);
 					}
 					return DAMAGED;
 				}
@@ -495,7 +495,7 @@ public class FPBase360Enemy : FPBase360
 					}
 					else
 					{
-						FPAudio.PlaySfx(7);
+						FPAudio.PlaySfx(FPAudio.SFX_HIT_DEEP);
 					}
 					return DAMAGED;
 				}
@@ -569,7 +569,7 @@ public class FPBase360Enemy : FPBase360
 						}
 						else
 						{
-							FPAudio.PlaySfx(5);
+							FPAudio.PlaySfx(FPAudio.SFX_HIT_MEDIUM);
 						}
 						return DAMAGED;
 					}
@@ -610,7 +610,7 @@ public class FPBase360Enemy : FPBase360
 						}
 						else
 						{
-							FPAudio.PlaySfx(5);
+							FPAudio.PlaySfx(FPAudio.SFX_HIT_MEDIUM);
 						}
 						return DAMAGED;
 					}
@@ -647,7 +647,7 @@ public class FPBase360Enemy : FPBase360
 						}
 						else
 						{
-							FPAudio.PlaySfx(6);
+							FPAudio.PlaySfx(FPAudio.SFX_HIT_HEAVY);
 						}
 						return DAMAGED;
 					}
@@ -683,7 +683,7 @@ public class FPBase360Enemy : FPBase360
 						}
 						else
 						{
-							FPAudio.PlaySfx(6);
+							FPAudio.PlaySfx(FPAudio.SFX_HIT_HEAVY);
 						}
 						return DAMAGED;
 					}
@@ -719,7 +719,7 @@ public class FPBase360Enemy : FPBase360
 						}
 						else
 						{
-							FPAudio.PlaySfx(5);
+							FPAudio.PlaySfx(FPAudio.SFX_HIT_MEDIUM);
 						}
 						return DAMAGED;
 					}
@@ -753,7 +753,7 @@ public class FPBase360Enemy : FPBase360
 						}
 						else
 						{
-							FPAudio.PlaySfx(7);
+							FPAudio.PlaySfx(FPAudio.SFX_HIT_DEEP);
 						}
 						return DAMAGED;
 					}
@@ -807,7 +807,7 @@ public class FPBase360Enemy : FPBase360
 				g.gravityStrength = -0.7f;
 				g.debrisSprite = Resources.Load<Sprite>("IceBlockDebris");
 			}
-			FPAudio.PlaySfx(9);
+			FPAudio.PlaySfx(FPAudio.SFX_GLASSBREAK);
 			// Once shattered, the enemy can never be frozen again. Later freeze attacks fall back
 			// to normal damage on the weak point.
 			cannotBeFrozen = true;

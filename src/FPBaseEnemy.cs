@@ -114,7 +114,7 @@ public class FPBaseEnemy : FPBaseObject {
 					deathSpinSpeed = -Mathf.Max (Mathf.Abs (bf.attackKnockback.x * 1.5f), 8f);
 					return KILLED;
 				} else {
-					FPAudio.PlaySfx (5);
+					FPAudio.PlaySfx (FPAudio.SFX_HIT_MEDIUM);
 					return DAMAGED;
 				}
 			}
@@ -150,7 +150,7 @@ public class FPBaseEnemy : FPBaseObject {
 							deathSpinSpeed = -Mathf.Max (Mathf.Abs (nf.attackKnockback.x * 1.5f), 8f);
 							return KILLED;
 						} else {
-							FPAudio.PlaySfx (7);
+							FPAudio.PlaySfx (FPAudio.SFX_HIT_DEEP);
 							return DAMAGED;
 						}
 					} else {
@@ -192,7 +192,7 @@ public class FPBaseEnemy : FPBaseObject {
 					}
 					return KILLED;
 				} else {
-					FPAudio.PlaySfx (5);
+					FPAudio.PlaySfx (FPAudio.SFX_HIT_MEDIUM);
 					return DAMAGED;
 				}
 			}
@@ -299,7 +299,7 @@ public class FPBaseEnemy : FPBaseObject {
 					}
 					return KILLED;
 				} else {
-					FPAudio.PlaySfx (5);
+					FPAudio.PlaySfx (FPAudio.SFX_HIT_MEDIUM);
 					return DAMAGED;
 				}
 			}
@@ -330,7 +330,7 @@ public class FPBaseEnemy : FPBaseObject {
 					}
 					return KILLED;
 				} else {
-					FPAudio.PlaySfx (5);
+					FPAudio.PlaySfx (FPAudio.SFX_HIT_MEDIUM);
 					return DAMAGED;
 				}
 			}
@@ -359,9 +359,9 @@ public class FPBaseEnemy : FPBaseObject {
 					return KILLED;
 				} else {
 					if (ms.superShield) {
-						FPAudio.PlaySfx (6);
+						FPAudio.PlaySfx (FPAudio.SFX_HIT_HEAVY);
 					} else {
-						FPAudio.PlaySfx (5);
+						FPAudio.PlaySfx (FPAudio.SFX_HIT_MEDIUM);
 					}
 					return DAMAGED;
 				}
@@ -386,7 +386,7 @@ public class FPBaseEnemy : FPBaseObject {
 					deathSpinSpeed = -Mathf.Max (Mathf.Abs (mc.attackKnockback.x * 1.5f), 8f);
 					return KILLED;
 				} else {
-					FPAudio.PlaySfx (5);
+					FPAudio.PlaySfx (FPAudio.SFX_HIT_MEDIUM);
 					return DAMAGED;
 				}
 			}
@@ -415,7 +415,7 @@ public class FPBaseEnemy : FPBaseObject {
 						deathSpinSpeed = -Mathf.Max (Mathf.Abs (niw.attackKnockback.x * 1.5f), 8f);
 						return KILLED;
 					} else {
-						FPAudio.PlaySfx (7);
+						FPAudio.PlaySfx (FPAudio.SFX_HIT_DEEP);
 						return DAMAGED;
 					}
 				}}
@@ -474,7 +474,7 @@ public class FPBaseEnemy : FPBaseObject {
 						deathSpinSpeed = -Mathf.Max (Mathf.Abs (pb.velocity.x * 1.5f), 8f);
 						return KILLED;
 					} else {
-						FPAudio.PlaySfx (5);
+						FPAudio.PlaySfx (FPAudio.SFX_HIT_MEDIUM);
 						return DAMAGED;
 					}
 				}
@@ -506,7 +506,7 @@ public class FPBaseEnemy : FPBaseObject {
 						deathSpinSpeed = -Mathf.Max (Mathf.Abs (zl.velocity.x * 1.5f), 8f);
 						return KILLED;
 					} else {
-						FPAudio.PlaySfx (5);
+						FPAudio.PlaySfx (FPAudio.SFX_HIT_MEDIUM);
 						return DAMAGED;
 					}
 				}
@@ -534,7 +534,7 @@ public class FPBaseEnemy : FPBaseObject {
 						deathSpinSpeed = -Mathf.Max (Mathf.Abs (zl.velocity.x * 1.5f), 8f);
 						return KILLED;
 					} else {
-						FPAudio.PlaySfx (6);
+						FPAudio.PlaySfx (FPAudio.SFX_HIT_HEAVY);
 						return DAMAGED;
 					}
 				}
@@ -562,7 +562,7 @@ public class FPBaseEnemy : FPBaseObject {
 						deathSpinSpeed = -Mathf.Max (Mathf.Abs (pher.velocity.x * 1.5f), 8f);
 						return KILLED;
 					} else {
-						FPAudio.PlaySfx (6);
+						FPAudio.PlaySfx (FPAudio.SFX_HIT_HEAVY);
 						return DAMAGED;
 					}
 				}
@@ -590,7 +590,7 @@ public class FPBaseEnemy : FPBaseObject {
 						deathSpinSpeed = -Mathf.Max (Mathf.Abs (ab.velocity.x * 1.5f), 8f);
 						return KILLED;
 					} else {
-						FPAudio.PlaySfx (5);
+						FPAudio.PlaySfx (FPAudio.SFX_HIT_MEDIUM);
 						return DAMAGED;
 					}
 				}
@@ -616,7 +616,7 @@ public class FPBaseEnemy : FPBaseObject {
 						deathSpinSpeed = -Mathf.Max (Mathf.Abs (ss.velocity.x * 1.5f), 8f);
 						return KILLED;
 					} else {
-						FPAudio.PlaySfx (7);
+						FPAudio.PlaySfx (FPAudio.SFX_HIT_DEEP);
 						return DAMAGED;
 					}
 				}
@@ -665,7 +665,7 @@ public class FPBaseEnemy : FPBaseObject {
 				obj.gravityStrength = -0.7f;
 				obj.debrisSprite = Resources.Load <Sprite> ("IceBlockDebris");
 			}
-			FPAudio.PlaySfx (9);
+			FPAudio.PlaySfx (FPAudio.SFX_GLASSBREAK);
 			// After the ice breaks the enemy can never be frozen again, and freeze hits do damage
 			// from then on.
 			cannotBeFrozen = true;

@@ -315,7 +315,7 @@ public class ItemChest : FPBaseObject {
 
 				timer = 0;
 				state = State_Done;
-				FPAudio.PlaySfx(10);
+				FPAudio.PlaySfx(FPAudio.SFX_ITEMGET);
 			}
 		}
     }

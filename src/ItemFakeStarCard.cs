@@ -93,7 +93,7 @@ public class ItemFakeStarCard : FPBaseObject {
 					spinSpeed = 3;
 					FPAudio.PlaySfx(sfxCardGet);
 					FPAudio.PlayMusic(playerClass.bgmResults);
-					FPAudio.PlayJingle(1);
+					FPAudio.PlayJingle(FPAudio.JINGLE_STAGE_COMPLETE);
 					FPAudio.currentJingle = 1;
 					
 					state = State_Collected;

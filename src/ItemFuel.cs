@@ -124,7 +124,7 @@ public class ItemFuel : FPBaseObject
 					playerClassRef.flashTime = Mathf.Max (playerClassRef.flashTime, 240);
 
 					//Play rec power sfx
-					FPAudio.PlaySfx (16);
+					FPAudio.PlaySfx (FPAudio.SFX_GUARDSUCCESS);
 				}
 
 				FPAudio.PlaySfx (sfxCollect);

@@ -147,7 +147,7 @@ public class ItemGoalLine : FPBaseObject
                         activationMode = FPActivationMode.ALWAYS_ACTIVE;
 
                         FPAudio.StopMusic();
-                        FPAudio.PlayJingle(3);
+                        FPAudio.PlayJingle(FPAudio.JINGLE_1UP);
                     }
                 }
             }

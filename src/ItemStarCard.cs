@@ -157,7 +157,7 @@ public class ItemStarCard : FPBaseObject
 				FPAudio.PlayMusic (playerClassRef.bgmResults); //play the *bgmResults bgm
 
 				//Play the results jingle
-				FPAudio.PlayJingle(1);
+				FPAudio.PlayJingle(FPAudio.JINGLE_STAGE_COMPLETE);
 				// Recorded as the current jingle so other code can see the results jingle is
 				// playing.
 				FPAudio.currentJingle = 1;

@@ -221,7 +221,7 @@ public class PlayerBoss : FPPlayer {
 			BoostFireball fp = (BoostFireball)o;
 			if (FPCollision.CheckOOBB (this, hbTouch, fp, fp.hbTouch)) {
 				fp.enemyCollision = true;
-				return TakeHit (fp, fp.attackPower, fp.attackEnemyInvTime, fp.attackKnockback, 2, 5);
+				return TakeHit (fp, fp.attackPower, fp.attackEnemyInvTime, fp.attackKnockback, 2, FPAudio.SFX_HIT_MEDIUM);
 			}
 		}
 
@@ -235,7 +235,7 @@ public class PlayerBoss : FPPlayer {
 			if (fp.faction != faction && FPCollision.CheckOOBB (this, hbTouch, fp, fp.hbTouch)) {
 				fp.enemyCollision = true;
 				if (cannotBeFrozen) {
-					return TakeHit (fp, fp.attackPower, fp.attackEnemyInvTime, fp.attackKnockback, 2, 7);
+					return TakeHit (fp, fp.attackPower, fp.attackEnemyInvTime, fp.attackKnockback, 2, FPAudio.SFX_HIT_DEEP);
 				}
 				// Freezing does not change health. It only stores the duration and reports FROZEN.
 				invincibility = fp.attackEnemyInvTime;
@@ -277,7 +277,7 @@ public class PlayerBoss : FPPlayer {
 		while (FPStage.ForEach (BoostExplosion.classID, ref o)) {
 			BoostExplosion fp = (BoostExplosion)o;
 			if (fp.faction != faction && FPCollision.CheckOOBB (this, hbTouch, fp, fp.hbAttack)) {
-				return TakeHit (fp, fp.attackPower, fp.attackEnemyInvTime, fp.attackKnockback, 2, 5);
+				return TakeHit (fp, fp.attackPower, fp.attackEnemyInvTime, fp.attackKnockback, 2, FPAudio.SFX_HIT_MEDIUM);
 			}
 		}
 
@@ -287,7 +287,7 @@ public class PlayerBoss : FPPlayer {
 			if (fp.faction != faction && FPCollision.CheckOOBB (this, hbTouch, fp, fp.hbTouch)) {
 				fp.hitStun = fp.attackHitStun;
 				fp.targetEnemy = this;
-				return TakeHit (fp, fp.attackPower, fp.attackEnemyInvTime, fp.attackKnockback, 2, 5);
+				return TakeHit (fp, fp.attackPower, fp.attackEnemyInvTime, fp.attackKnockback, 2, FPAudio.SFX_HIT_MEDIUM);
 			}
 		}
 
@@ -295,7 +295,7 @@ public class PlayerBoss : FPPlayer {
 		while (FPStage.ForEach (MillaShield.classID, ref o)) {
 			MillaShield fp = (MillaShield)o;
 			if (fp.faction != faction && FPCollision.CheckOOBB (o, fp.hbAttack, this, hbTouch)) {
-				return TakeHit (fp, fp.attackPower, fp.attackEnemyInvTime, fp.attackKnockback, 2, fp.superShield ? 6 : 5);
+				return TakeHit (fp, fp.attackPower, fp.attackEnemyInvTime, fp.attackKnockback, 2, fp.superShield ? FPAudio.SFX_HIT_HEAVY : FPAudio.SFX_HIT_MEDIUM);
 			}
 		}
 
@@ -304,7 +304,7 @@ public class PlayerBoss : FPPlayer {
 			MillaCube fp = (MillaCube)o;
 			if (fp.faction != faction && FPCollision.CheckOOBB (this, hbTouch, fp, fp.hbTouch)) {
 				fp.enemyCollision = true;
-				return TakeHit (fp, fp.attackPower, fp.attackEnemyInvTime, fp.attackKnockback, 2, 5);
+				return TakeHit (fp, fp.attackPower, fp.attackEnemyInvTime, fp.attackKnockback, 2, FPAudio.SFX_HIT_MEDIUM);
 			}
 		}
 
@@ -313,7 +313,7 @@ public class PlayerBoss : FPPlayer {
 			NeeraIceWall fp = (NeeraIceWall)o;
 			if (fp.faction != faction && FPCollision.CheckOOBB (this, hbTouch, fp, fp.hbTouch)) {
 				fp.enemyCollision = true;
-				return TakeHit (fp, fp.attackPower, fp.attackEnemyInvTime, fp.attackKnockback, 2, 7);
+				return TakeHit (fp, fp.attackPower, fp.attackEnemyInvTime, fp.attackKnockback, 2, FPAudio.SFX_HIT_DEEP);
 			}
 		}
 

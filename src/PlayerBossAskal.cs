@@ -368,7 +368,7 @@ public class PlayerBossAskal : PlayerBoss {
 		attackKnockback.x = 0;
 		attackKnockback.y = -12;
 
-		attackSfx = 6;
+		attackSfx = FPAudio.SFX_HIT_HEAVY;
 	}
 
 	public void AttackStats_Jab () {
@@ -379,7 +379,7 @@ public class PlayerBossAskal : PlayerBoss {
 		attackKnockback.x = 6;
 		attackKnockback.y = 0;
 
-		attackSfx = 6;
+		attackSfx = FPAudio.SFX_HIT_HEAVY;
 	}
 
 	public void AttackStats_DashPunch () {
@@ -390,7 +390,7 @@ public class PlayerBossAskal : PlayerBoss {
 		attackKnockback.x = 12;
 		attackKnockback.y = 0;
 
-		attackSfx = 6;
+		attackSfx = FPAudio.SFX_HIT_HEAVY;
 	}
 
 	public void AttackStats_HookPunch () {
@@ -401,7 +401,7 @@ public class PlayerBossAskal : PlayerBoss {
 		attackKnockback.x = 0;
 		attackKnockback.y = 0;
 
-		attackSfx = 7;
+		attackSfx = FPAudio.SFX_HIT_DEEP;
 	}
 
 	void State_Default () {

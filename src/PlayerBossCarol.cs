@@ -955,7 +955,7 @@ public class PlayerBossCarol : PlayerBoss
 							// A successful disc hit overrides the exit hop with a fixed upward
 							// bounce of 8.
 							velocity.y        = 8;
-							FPAudio.PlaySfx(6);
+							FPAudio.PlaySfx(FPAudio.SFX_HIT_HEAVY);
 						}
 					}
 					else
@@ -967,7 +967,7 @@ public class PlayerBossCarol : PlayerBoss
 						{
 							tempTarget.health -= 5;
 							velocity.y        = 8;
-							FPAudio.PlaySfx(6);
+							FPAudio.PlaySfx(FPAudio.SFX_HIT_HEAVY);
 						}
 					}
 				}

@@ -13,7 +13,7 @@ public class ProjectileBasic : FPBaseObject
 	public bool destroyOnHit;
 	public float gravityStrength;
 
-	public int sfxEnemyHit = 5;
+	public int sfxEnemyHit = FPAudio.SFX_HIT_MEDIUM;
 
 	public bool ignoreTerrain;
 

@@ -49,7 +49,7 @@ public class ProjectileRocket : FPBaseObject
 	public AudioClip sfxLaunch;
 	public AudioClip sfxExplode;
 
-	public int sfxEnemyHit = 5;
+	public int sfxEnemyHit = FPAudio.SFX_HIT_MEDIUM;
 
 	// Use this for initialization
 	void Start()
