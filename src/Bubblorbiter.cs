@@ -145,11 +145,11 @@ public class Bubblorbiter : FPBaseEnemy {
             if (flashTime > 0 && GetComponentInParent<Renderer>() != null) {
                 flashTime -= FPStage.deltaTime;
                 if (!flashing) {
-                    render.material = FPResources.material[1];
+                    render.material = FPResources.material[FPResources.MATERIAL_FLASH];
                     flashing = true;
                 }
             } else if (flashing && GetComponentInParent<Renderer>() != null) {
-                render.material = FPResources.material[0];
+                render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
                 flashing = false;
             }
         }
@@ -206,10 +206,10 @@ public class Bubblorbiter : FPBaseEnemy {
         // frames.
         if (!frozen && freezeTimer > 0) {
             // Ice block
-            iceBlockBack = Instantiate(FPResources.childSprite[1]);
+            iceBlockBack = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
             iceBlockBack.parentObject = this;
             iceBlockBack.yOffset = 6;
-            iceBlock = Instantiate(FPResources.childSprite[0]);
+            iceBlock = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
             iceBlock.parentObject = this;
             iceBlock.yOffset = 6;
             // Draws the front ice layer above the enemy sprite.

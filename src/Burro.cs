@@ -139,13 +139,13 @@ public class Burro : FPBase360Enemy {
                 flashTime -= FPStage.deltaTime;
                 if (!flashing) {
                     for (int i = 0; i < parts.Length; i++) {
-                        parts[i].material = FPResources.material[1];
+                        parts[i].material = FPResources.material[FPResources.MATERIAL_FLASH];
                     }
                     flashing = true;
                 }
             } else if (flashing && parts.Length > 0) {
                 for (int i = 0; i < parts.Length; i++) {
-                    parts[i].material = FPResources.material[0];
+                    parts[i].material = FPResources.material[FPResources.MATERIAL_DEFAULT];
                 }
                 flashing = false;
             }
@@ -164,13 +164,13 @@ public class Burro : FPBase360Enemy {
     private void State_Frozen() {
         if (!frozen && freezeTimer > 0) {
             // Ice block
-            iceBlockBack = Instantiate(FPResources.childSprite[1]);
+            iceBlockBack = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
             iceBlockBack.parentObject = this;
             // This offset is larger than the orb enemy's, and the back layer is pushed behind the
             // body with zOffset.
             iceBlockBack.yOffset = 20;
             iceBlockBack.zOffset = 8;
-            iceBlock = Instantiate(FPResources.childSprite[0]);
+            iceBlock = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
             iceBlock.parentObject = this;
             iceBlock.yOffset = 20;
 

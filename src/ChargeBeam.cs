@@ -37,7 +37,7 @@ public class ChargeBeam : FPBaseObject
 		state = new FPObjectState (State_Default);
 		this.explodeTimer = 200f;
 		// The additive material is used during the charge; it is replaced with
-		// FPResources.material[0] when the beam fires.
+		// FPResources.material[FPResources.MATERIAL_DEFAULT] when the beam fires.
 		render.material = Resources.Load<Material>("MatAdd");
 		parentObject = null;
 		parentOffset = new Vector2 (0,0);
@@ -87,7 +87,7 @@ public class ChargeBeam : FPBaseObject
 			state = new FPObjectState(State_Fire);
 			this.scale.y = 1;
 			chargeTime = 0f;
-			render.material = FPResources.material[0];
+			render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 			// The warning box is set with every edge off, and then only the edge for the firing
 			// direction is switched on.
 			Warning warning = (Warning)FPStage.CreateStageObject (Warning.classID, position.x, position.y);

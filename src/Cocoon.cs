@@ -164,11 +164,11 @@ public class Cocoon : FPBaseEnemy {
                 flashTime -= FPStage.deltaTime;
                 if (!flashing) {
                     // Unlike the other enemies, this does not check for a missing renderer.
-                    GetComponentInParent<Renderer>().material = FPResources.material[1];
+                    GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_FLASH];
                     flashing = true;
                 }
             } else if (flashing) {
-                GetComponentInParent<Renderer>().material = FPResources.material[0];
+                GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_DEFAULT];
                 flashing = false;
             }
         }
@@ -271,12 +271,12 @@ public class Cocoon : FPBaseEnemy {
     private void State_Frozen() {
         if (!frozen && freezeTimer > 0) {
             // Ice block
-            iceBlockBack = Instantiate(FPResources.childSprite[1]);
+            iceBlockBack = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
             iceBlockBack.parentObject = this;
             // The ice is stretched 1.25 times in height and moved down to cover the taller cocoon.
             iceBlockBack.transform.localScale = new Vector3(1, 1.25f, 1);
             iceBlockBack.yOffset = -12;
-            iceBlock = Instantiate(FPResources.childSprite[0]);
+            iceBlock = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
             iceBlock.parentObject = this;
             iceBlock.transform.localScale = new Vector3(1, 1.25f, 1);
             iceBlock.yOffset = -12;

@@ -86,13 +86,13 @@ public class CocoonSegment : FPBaseEnemy
                 flashTime -= FPStage.deltaTime;
                 if (!flashing)
                 {
-                    GetComponentInParent<Renderer>().material = FPResources.material[1];
+                    GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_FLASH];
                     flashing = true;
                 }
             }
             else if (flashing && GetComponentInParent<Renderer>())
             {
-                GetComponentInParent<Renderer>().material = FPResources.material[0];
+                GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_DEFAULT];
                 flashing = false;
             }
         }

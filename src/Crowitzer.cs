@@ -161,13 +161,13 @@ public class Crowitzer : FPBaseEnemy
                 flashTime -= FPStage.deltaTime;
                 if (!flashing)
                 {
-                    render.material = FPResources.material[1];
+                    render.material = FPResources.material[FPResources.MATERIAL_FLASH];
                     flashing = true;
                 }
             }
             else if (flashing && GetComponentInParent<Renderer>())
             {
-                render.material = FPResources.material[0];
+                render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
                 flashing = false;
             }
         }
@@ -279,12 +279,12 @@ public class Crowitzer : FPBaseEnemy
         // freezeTimer must be positive.
         if (!frozen && freezeTimer > 0)
         {
-            iceBlockBack = Instantiate(FPResources.childSprite[1]);
+            iceBlockBack = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
             iceBlockBack.parentObject = this;
             iceBlockBack.yOffset = 6;
             iceBlockBack.transform.localScale = new Vector3(1, 1.2f, 1);
 
-            iceBlock = Instantiate(FPResources.childSprite[0]);
+            iceBlock = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
             iceBlock.parentObject = this;
             iceBlock.yOffset = 6;
             iceBlock.GetComponent<SpriteRenderer>().sortingOrder = 5;

@@ -185,7 +185,7 @@ public class DartHog : FPBase360Enemy
                 {
                     for (int i = 0; i < parts.Length; i++)
                     {
-                        parts[i].material = FPResources.material[1];
+                        parts[i].material = FPResources.material[FPResources.MATERIAL_FLASH];
                     }
                     flashing = true;
                 }
@@ -194,7 +194,7 @@ public class DartHog : FPBase360Enemy
             {
                 for (int i = 0; i < parts.Length; i++)
                 {
-                    parts[i].material = FPResources.material[0];
+                    parts[i].material = FPResources.material[FPResources.MATERIAL_DEFAULT];
                 }
                 flashing = false;
             }
@@ -344,11 +344,11 @@ public class DartHog : FPBase360Enemy
     {
         if (!frozen && freezeTimer > 0)
         {
-            iceBlockBack = Instantiate(FPResources.childSprite[1]);
+            iceBlockBack = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
             iceBlockBack.parentObject = this;
             iceBlockBack.yOffset = 6;
 
-            iceBlock = Instantiate(FPResources.childSprite[0]);
+            iceBlock = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
             iceBlock.parentObject = this;
             iceBlock.yOffset = 6;
             iceBlock.GetComponent<SpriteRenderer>().sortingOrder = 3;

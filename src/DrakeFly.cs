@@ -231,7 +231,7 @@ public class DrakeFly : FPBaseEnemy
 
                 if (!flashing)
                 {
-                    render.material = FPResources.material[1];
+                    render.material = FPResources.material[FPResources.MATERIAL_FLASH];
                     flashing = true;
                 }
             }
@@ -239,7 +239,7 @@ public class DrakeFly : FPBaseEnemy
             {
                 if ((flashing) && (GetComponentInParent<Renderer>() != null))
                 {
-                    render.material = FPResources.material[0];
+                    render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
                     flashing = false;
                 }
             }
@@ -359,11 +359,11 @@ public class DrakeFly : FPBaseEnemy
     {
         if (frozen == false && freezeTimer > 0)
         {
-            iceBlockBack = Instantiate(FPResources.childSprite[1]);
+            iceBlockBack = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
             iceBlockBack.parentObject = this;
             iceBlockBack.yOffset = 6;
 
-            iceBlock = Instantiate(FPResources.childSprite[0]);
+            iceBlock = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
             iceBlock.parentObject = this;
             iceBlock.yOffset = 6;
 

@@ -53,7 +53,7 @@ public class Drawbridge : FPBaseObject
 			{
 				if (flashing == true)
 				{
-					GetComponentInParent<Renderer>().material = FPResources.material[0];
+					GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 					flashing=false;
 				}
 			}

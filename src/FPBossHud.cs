@@ -216,8 +216,8 @@ public class FPBossHud : MonoBehaviour
                     // The flag makes the material swap happen only when flashing starts or stops,
                     // not on every frame.
                     isHudPetalFlashing[i] = true;
-                    hudLifePetals[i].GetComponentInParent<Renderer>().material = FPResources.material[2];
-                    pfHudBase.GetComponentInParent<Renderer>().material = FPResources.material[2];
+                    hudLifePetals[i].GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_PLAYERHIT];
+                    pfHudBase.GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_PLAYERHIT];
                 }
 
 				// Update flashing petal position every frame
@@ -229,8 +229,8 @@ public class FPBossHud : MonoBehaviour
                 if (isHudPetalFlashing[i])
                 {
                     isHudPetalFlashing[i] = false;
-                    hudLifePetals[i].GetComponentInParent<Renderer>().material = FPResources.material[0];
-                    pfHudBase.GetComponentInParent<Renderer>().material = FPResources.material[0];
+                    hudLifePetals[i].GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_DEFAULT];
+                    pfHudBase.GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_DEFAULT];
                     // Set final position of full petals after flashing once
                     hudLifePetals[i].transform.position =
                         new Vector3(hudPosition.x - barWidth / 4 + i * petalOffset, hudPosition.y + 10, -i);

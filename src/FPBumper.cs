@@ -58,7 +58,7 @@ public class FPBumper : MonoBehaviour
                     // While bounceTimer is above zero, no player is checked, so one contact cannot
                     // bounce twice in a row.
                     bounceTimer = 8;
-                    render.material = FPResources.material[4];
+                    render.material = FPResources.material[FPResources.MATERIAL_LOWFLASH];
                     for (int i = 0; i < 4; i++)
                     {
                         Spark spark = (Spark)FPStage.CreateStageObject(Spark.classID, transform.position.x, transform.position.y);
@@ -90,7 +90,7 @@ public class FPBumper : MonoBehaviour
             scale = Mathf.Sin(Mathf.Deg2Rad * (bounceTimer * 50)) * bounceTimer * 0.035f;
             if (bounceTimer <= 0)
             {
-                render.material = FPResources.material[0];
+                render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
             }
         }
         transform.localScale = new Vector3(scale + 1, scale + 1, 1);

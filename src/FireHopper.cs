@@ -322,7 +322,7 @@ public class FireHopper : FPBase360Enemy
 
                 if (!flashing)
                 {
-                    GetComponentInParent<Renderer>().material = FPResources.material[1];
+                    GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_FLASH];
                     flashing = true;
                 }
             }
@@ -330,7 +330,7 @@ public class FireHopper : FPBase360Enemy
             {
                 if (flashing)
                 {
-                    GetComponentInParent<Renderer>().material = FPResources.material[0];
+                    GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_DEFAULT];
                     flashing = false;
                 }
             }
@@ -482,11 +482,11 @@ public class FireHopper : FPBase360Enemy
     {
         if (frozen == false && freezeTimer > 0)
         {
-            iceBlockBack = Instantiate(FPResources.childSprite[1]);
+            iceBlockBack = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
             iceBlockBack.transform.localScale = new Vector3(1, 1.5f, 1);
             iceBlockBack.parentObject = this;
 
-            iceBlock = Instantiate(FPResources.childSprite[0]);
+            iceBlock = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
             iceBlock.transform.localScale = new Vector3(1, 1.5f, 1);
             iceBlock.parentObject = this;
 

@@ -183,13 +183,13 @@ public class FlashMouth : FPBaseEnemy
 				
 				if (!flashing)
 				{
-					render.material = FPResources.material[1];
+					render.material = FPResources.material[FPResources.MATERIAL_FLASH];
 					flashing = true;
 				}
 			}
 			else if (flashing && GetComponentInParent<Renderer>() != null)
 			{
-				render.material = FPResources.material[0];
+				render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 				flashing = false;
 			}
 		}
@@ -280,12 +280,12 @@ public class FlashMouth : FPBaseEnemy
 	{
 		if (!frozen && freezeTimer > 0)
 		{
-			FPChildSprite iceBlockBack0 = FPResources.childSprite[1];
+			FPChildSprite iceBlockBack0 = FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK];
 			iceBlockBack = Instantiate(iceBlockBack0) as FPChildSprite;
 			iceBlockBack.parentObject = this;
 			iceBlockBack.yOffset = 6;
 			
-			FPChildSprite iceBlock0 = FPResources.childSprite[0];
+			FPChildSprite iceBlock0 = FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK];
 			iceBlock = Instantiate(iceBlock0) as FPChildSprite;
 			iceBlock.parentObject = this;
 			iceBlock.yOffset = 6;

@@ -178,13 +178,13 @@ public class FlyingSaucer : FPBaseEnemy
 				
 				if (!flashing)
 				{
-					render.material = FPResources.material[1];
+					render.material = FPResources.material[FPResources.MATERIAL_FLASH];
 					flashing = true;
 				}
 			}
 			else if (flashing && GetComponentInParent<Renderer>() != null)
 			{
-				render.material = FPResources.material[0];
+				render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 				flashing = false;
 			}
 		}
@@ -400,13 +400,13 @@ public class FlyingSaucer : FPBaseEnemy
 	{
 		if (!frozen && freezeTimer > 0)
 		{
-			FPChildSprite iceBlockBack0 = FPResources.childSprite[1];
+			FPChildSprite iceBlockBack0 = FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK];
 			iceBlockBack = Instantiate(iceBlockBack0) as FPChildSprite;
 			iceBlockBack.parentObject = this;
 			iceBlockBack.xOffset = 4;
 			iceBlockBack.yOffset = -10;
 			
-			FPChildSprite iceBlock0 = FPResources.childSprite[0];
+			FPChildSprite iceBlock0 = FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK];
 			iceBlock = Instantiate(iceBlock0) as FPChildSprite;
 			iceBlock.parentObject = this;
 			iceBlock.xOffset = 4;

@@ -190,7 +190,7 @@ public class FoldingSnake : FPBase360Enemy
 					{
 						if (render[i] != null)
 						{
-							render[i].material = FPResources.material[1];
+							render[i].material = FPResources.material[FPResources.MATERIAL_FLASH];
 						}
 					}
 					
@@ -205,7 +205,7 @@ public class FoldingSnake : FPBase360Enemy
 					{
 						if (render[i] != null)
 						{
-							render[i].material = FPResources.material[0];
+							render[i].material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 						}
 					}
 					
@@ -315,12 +315,12 @@ public class FoldingSnake : FPBase360Enemy
     {
         if (frozen == false && freezeTimer > 0.0f)
         {
-            iceBlockBack = Object.Instantiate(FPResources.childSprite[1]) as FPChildSprite;
+            iceBlockBack = Object.Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]) as FPChildSprite;
             iceBlockBack.parentObject = this;
             iceBlockBack.xOffset = head.transform.localPosition.x;
             iceBlockBack.yOffset = head.transform.localPosition.y;
 
-            iceBlock = Object.Instantiate(FPResources.childSprite[0]) as FPChildSprite;
+            iceBlock = Object.Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]) as FPChildSprite;
             iceBlock.parentObject = this;
             iceBlock.xOffset = head.transform.localPosition.x;
             iceBlock.yOffset = head.transform.localPosition.y;

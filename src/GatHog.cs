@@ -215,7 +215,7 @@ public class GatHog : FPBase360Enemy
 				{
 					for (int i = 0; i < parts.Length; i++)
 					{
-						parts[i].material = FPResources.material[1];
+						parts[i].material = FPResources.material[FPResources.MATERIAL_FLASH];
 					}
 					
 					flashing = true;
@@ -227,7 +227,7 @@ public class GatHog : FPBase360Enemy
 				{
 					for (int i = 0; i < parts.Length; i++)
 					{
-						parts[i].material = FPResources.material[0];
+						parts[i].material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 					}
 					
 					flashing = false;
@@ -507,12 +507,12 @@ public class GatHog : FPBase360Enemy
         {
             useScaling = false;
 
-            iceBlockBack = Object.Instantiate(FPResources.childSprite[1]) as FPChildSprite;
+            iceBlockBack = Object.Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]) as FPChildSprite;
             iceBlockBack.parentObject = this;
             iceBlockBack.transform.localScale = new Vector3(2.0f, 1.0f, 1.0f);
             iceBlockBack.yOffset = 6;
 
-            iceBlock = Object.Instantiate(FPResources.childSprite[0]) as FPChildSprite;
+            iceBlock = Object.Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]) as FPChildSprite;
             iceBlock.parentObject = this;
             iceBlock.transform.localScale = new Vector3(2.0f, 1.0f, 1.0f);
             iceBlock.yOffset = 6;

@@ -297,13 +297,13 @@ public class Girder : FPBase360Enemy
                 flashTime -= FPStage.deltaTime;
                 if (!flashing)
                 {
-                    render.material = FPResources.material[1];
+                    render.material = FPResources.material[FPResources.MATERIAL_FLASH];
                     flashing = true;
                 }
             }
             else if (flashing && GetComponentInParent<Renderer>() != null)
             {
-                render.material = FPResources.material[0];
+                render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
                 flashing = false;
             }
         }
@@ -555,10 +555,10 @@ public class Girder : FPBase360Enemy
         //Create the ice block
         if (!frozen && freezeTimer > 0)
         {
-            iceBlockBack = Instantiate(FPResources.childSprite[1]);
+            iceBlockBack = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
             iceBlockBack.parentObject = this;
             iceBlockBack.yOffset = 6;
-            iceBlock = Instantiate(FPResources.childSprite[0]);
+            iceBlock = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
             iceBlock.parentObject = this;
             iceBlock.yOffset = 6;
             iceBlock.GetComponent<SpriteRenderer>().sortingOrder = 3;

@@ -226,7 +226,7 @@ public class Hellpo : FPBaseEnemy
                 {
                     for (int i = 0; i < parts.Length; ++i)
                     {
-                        parts[i].material = FPResources.material[1];
+                        parts[i].material = FPResources.material[FPResources.MATERIAL_FLASH];
                     }
                     flashing = true;
                 }
@@ -235,7 +235,7 @@ public class Hellpo : FPBaseEnemy
             {
                 for (int i = 0; i < parts.Length; ++i)
                 {
-                    parts[i].material = FPResources.material[0];
+                    parts[i].material = FPResources.material[FPResources.MATERIAL_DEFAULT];
                 }
                 flashing = false;
             }
@@ -352,9 +352,9 @@ public class Hellpo : FPBaseEnemy
         //Create the ice block
         if (!frozen && freezeTimer > 0)
         {
-            iceBlockBack = Instantiate(FPResources.childSprite[1]);
+            iceBlockBack = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
             iceBlockBack.parentObject = this;
-            iceBlock = Instantiate(FPResources.childSprite[0]);
+            iceBlock = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
             iceBlock.parentObject = this;
             frozen = true;
         }

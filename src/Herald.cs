@@ -270,13 +270,13 @@ public class Herald : FPBase360Enemy {
 				if(flashTime > 0){
 					flashTime -= FPStage.deltaTime;
 					if(flashing == false) {
-						childWeakpoint.GetComponentInParent<Renderer>().material = FPResources.material[1];
-						childTorso.GetComponentInParent<Renderer>().material = FPResources.material[1];
+						childWeakpoint.GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_FLASH];
+						childTorso.GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_FLASH];
 						flashing = true;
 					}
 				} else if(flashing == true){
-					childWeakpoint.GetComponentInParent<Renderer>().material = FPResources.material[0];
-					childTorso.GetComponentInParent<Renderer>().material = FPResources.material[0];
+					childWeakpoint.GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_DEFAULT];
+					childTorso.GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 					flashing = false;
 				}
 			}

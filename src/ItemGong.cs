@@ -181,14 +181,14 @@ public class ItemGong : FPBaseEnemy
 				if (flashing == false)
 				{
 					//Change material
-					render.material = FPResources.material[1];
+					render.material = FPResources.material[FPResources.MATERIAL_FLASH];
 					flashing = true;
 				}
 			}
 			else if (flashing == true && GetComponentInParent<Renderer>() != null)
 			{
 				//Turn off flashing effect
-				render.material = FPResources.material[0];
+				render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 				flashing = false;
 			}
 		}

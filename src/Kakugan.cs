@@ -190,7 +190,7 @@ public class Kakugan : FPBase360Enemy
 				{
 					for (int i = 0; i < this.armor.Length; i++)
 					{
-						((Component)this.armor[i]).GetComponent<Renderer>().material = FPResources.material[1];
+						((Component)this.armor[i]).GetComponent<Renderer>().material = FPResources.material[FPResources.MATERIAL_FLASH];
 					}
 					this.flashing = true;
 					return;
@@ -200,7 +200,7 @@ public class Kakugan : FPBase360Enemy
 			{
 				for (int j = 0; j < this.armor.Length; j++)
 				{
-					((Component)this.armor[j]).GetComponent<Renderer>().material = FPResources.material[0];
+					((Component)this.armor[j]).GetComponent<Renderer>().material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 				}
 				this.flashing = false;
 			}

@@ -203,13 +203,13 @@ public class KakuganMine : FPBaseObject
 				// not on every frame.
 				if(!flashing)
 				{
-					GetComponentInChildren<Renderer>().material = FPResources.material[4];
+					GetComponentInChildren<Renderer>().material = FPResources.material[FPResources.MATERIAL_LOWFLASH];
 					flashing = true;
 				}
 			} 
 			else if (flashing)
 			{
-				GetComponentInChildren<Renderer>().material = FPResources.material[0];
+				GetComponentInChildren<Renderer>().material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 				flashing = false;
 			}
 		}

@@ -274,7 +274,7 @@ public class Lancer : FPBase360Enemy
 				flashTime -= FPStage.deltaTime;
 				if (flashing == false)
 				{
-					head.GetComponentInParent<Renderer>().material = FPResources.material[1];
+					head.GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_FLASH];
 					flashing = true;
 				}
 			}
@@ -282,7 +282,7 @@ public class Lancer : FPBase360Enemy
 			
 			if (flashing == true)
 			{
-				head.GetComponentInParent<Renderer>().material = FPResources.material[0];
+				head.GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 				flashing = false;
 			}
 		}

@@ -176,13 +176,13 @@ public class Macer : FPBaseEnemy
 			{
 				flashTime -= FPStage.deltaTime;
 				if (!flashing) {
-					render.material = FPResources.material[1];
+					render.material = FPResources.material[FPResources.MATERIAL_FLASH];
 					flashing = true;
 				}
 			}
 			else if (flashing && GetComponentInParent<Renderer>() != null)
 			{
-				render.material = FPResources.material[0];
+				render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 				flashing = false;
 			}
 		}
@@ -277,11 +277,11 @@ public class Macer : FPBaseEnemy
 	{
 		// Builds the ice block once; the frozen flag stops later frames from creating more.
 		if (frozen == false && freezeTimer > 0) {
-			iceBlockBack = Object.Instantiate(FPResources.childSprite[1]);
+			iceBlockBack = Object.Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
 			iceBlockBack.parentObject = this;
 			iceBlockBack.transform.localScale = new Vector3 (1.25f, 1.25f, 1);
 
-			iceBlock = Object.Instantiate(FPResources.childSprite[0]);
+			iceBlock = Object.Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
 			iceBlock.parentObject = this;
 			iceBlock.transform.localScale = new Vector3 (1.25f, 1.25f, 1);
 			frozen = true;

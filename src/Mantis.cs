@@ -182,13 +182,13 @@ public class Mantis : FPBase360Enemy
 			{
 				flashTime -= FPStage.deltaTime;
 				if (!flashing) {
-					GetComponentInChildren<Renderer>().material = FPResources.material[1];
+					GetComponentInChildren<Renderer>().material = FPResources.material[FPResources.MATERIAL_FLASH];
 					flashing = true;
 				}
 			}
 			else if (flashing)
 			{
-				GetComponentInChildren<Renderer>().material = FPResources.material[0];
+				GetComponentInChildren<Renderer>().material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 				flashing = false;
 			}
 		}
@@ -398,13 +398,13 @@ public class Mantis : FPBase360Enemy
 	void State_Frozen ()
 	{
 		if (frozen == false && freezeTimer > 0) {
-			iceBlockBack = Object.Instantiate(FPResources.childSprite[1]);
+			iceBlockBack = Object.Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
 			iceBlockBack.parentObject = this;
 			iceBlockBack.transform.localScale = new Vector3 (2, 1, 1);
 			iceBlockBack.yOffset = 6;
 			iceBlockBack.GetComponent<SpriteRenderer>().sortingOrder = -2;
 
-			iceBlock = Object.Instantiate(FPResources.childSprite[0]);
+			iceBlock = Object.Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
 			iceBlock.parentObject = this;
 			iceBlock.transform.localScale = new Vector3 (2, 1, 1);
 			iceBlock.yOffset = 6;

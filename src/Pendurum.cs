@@ -300,14 +300,14 @@ public class Pendurum : FPBaseEnemy
                 {
                     // Material index 1 is the white flash and index 0 is the default, so
                     // FPResources must keep that order.
-                    render.material = FPResources.material[1]; //FlashWhite
+                    render.material = FPResources.material[FPResources.MATERIAL_FLASH]; //FlashWhite
                     flashing = true;
                 }
             }
             else if (flashing && GetComponentInParent<Renderer>() != null)
             {
                 //End white flash
-                render.material = FPResources.material[0];  //Default
+                render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];  //Default
                 flashing = false;
             }
         }
@@ -443,11 +443,11 @@ public class Pendurum : FPBaseEnemy
         // instantiated again each frame.
         if (!frozen && freezeTimer > 0)
         {
-            iceBlockBack = Instantiate(FPResources.childSprite[1]);
+            iceBlockBack = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
             iceBlockBack.parentObject = this;
             iceBlockBack.yOffset = 6;
 
-            iceBlock = Instantiate(FPResources.childSprite[0]);
+            iceBlock = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
             iceBlock.parentObject = this;
             iceBlock.yOffset = 6;
             frozen = true;

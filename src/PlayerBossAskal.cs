@@ -305,11 +305,11 @@ public class PlayerBossAskal : PlayerBoss {
 				// Flash alternates materials every 2.5 time units. Material 2 is the flash and
 				// material 0 is normal.
 				if (rockSpireFlashTimer [i] % 5 < 2.5f)
-					rockSpireRenderer [i].material = FPResources.material [2];
+					rockSpireRenderer [i].material = FPResources.material [FPResources.MATERIAL_PLAYERHIT];
 				else
-					rockSpireRenderer [i].material = FPResources.material [0];
+					rockSpireRenderer [i].material = FPResources.material [FPResources.MATERIAL_DEFAULT];
 			} else {
-				rockSpireRenderer [i].material = FPResources.material [0];
+				rockSpireRenderer [i].material = FPResources.material [FPResources.MATERIAL_DEFAULT];
 			}
 		}
 	}
@@ -321,10 +321,10 @@ public class PlayerBossAskal : PlayerBoss {
 	public void State_Frozen () {
 		if (!frozen) {
 			if (freezeTimer > 0) {
-				iceBlockBack = (FPChildSprite)Instantiate (FPResources.childSprite [1]);
+				iceBlockBack = (FPChildSprite)Instantiate (FPResources.childSprite [FPResources.CHILDSPRITE_ICEBLOCKBACK]);
 				iceBlockBack.parentObject = this;
 				iceBlockBack.yOffset = 6;
-				iceBlock = (FPChildSprite)Instantiate (FPResources.childSprite [0]);
+				iceBlock = (FPChildSprite)Instantiate (FPResources.childSprite [FPResources.CHILDSPRITE_ICEBLOCK]);
 				iceBlock.parentObject = this;
 				iceBlock.yOffset = 6;
 				frozen = true;

@@ -222,11 +222,11 @@ public class PlayerBossCarol : PlayerBoss
 		// from being instantiated again.
 		if (!frozen && freezeTimer > 0)
 		{
-			iceBlockBack             = Instantiate(FPResources.childSprite[1]);
+			iceBlockBack             = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
 			iceBlockBack.parentObject = this;
 			iceBlockBack.yOffset      = 6;
 
-			iceBlock             = Instantiate(FPResources.childSprite[0]);
+			iceBlock             = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
 			iceBlock.parentObject = this;
 			iceBlock.yOffset      = 6;
 

@@ -195,11 +195,11 @@ public class PlayerBossCorazon : PlayerBoss {
 	public void State_Frozen() {
 		// Create ice block
 		if (!frozen && freezeTimer > 0) {
-			iceBlockBack = Instantiate(FPResources.childSprite[1]);
+			iceBlockBack = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
 			iceBlockBack.parentObject = this;
 			iceBlockBack.yOffset = 6;
 
-			iceBlock = Instantiate(FPResources.childSprite[0]);
+			iceBlock = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
 			iceBlock.parentObject = this;
 			iceBlock.yOffset = 6;
 

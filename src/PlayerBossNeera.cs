@@ -236,10 +236,10 @@ public class PlayerBossNeera : PlayerBoss
 		if (frozen == false && freezeTimer > 0)
 		{
 			// Regenerate
-			iceBlockBack = Instantiate(FPResources.childSprite[1]);
+			iceBlockBack = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
 			iceBlockBack.parentObject = this;
 			iceBlockBack.yOffset = 6;
-			iceBlock = Instantiate(FPResources.childSprite[0]);
+			iceBlock = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
 			iceBlock.parentObject = this;
 			iceBlock.yOffset = 6;
 			frozen = true;

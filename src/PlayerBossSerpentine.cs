@@ -208,10 +208,10 @@ public class PlayerBossSerpentine : PlayerBoss {
 		// positive.
 		if (!frozen && freezeTimer > 0)
 		{
-			iceBlockBack = Instantiate(FPResources.childSprite[1]) as FPChildSprite; 
+			iceBlockBack = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]) as FPChildSprite; 
 			iceBlockBack.parentObject = this;
 			iceBlockBack.yOffset = 6;
-			iceBlock = Instantiate(FPResources.childSprite[0]) as FPChildSprite; 
+			iceBlock = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]) as FPChildSprite; 
 			iceBlock.parentObject = this;
 			iceBlock.yOffset = 6;
 			frozen = true;

@@ -318,7 +318,7 @@ public class PogoSnail : FPBase360Enemy
                 {
                     for (int i = 0; i < parts.Length; ++i)
                     {
-                        parts[i].material = FPResources.material[1]; //FlashWhite
+                        parts[i].material = FPResources.material[FPResources.MATERIAL_FLASH]; //FlashWhite
                     }
                     flashing = true;
                 }
@@ -328,7 +328,7 @@ public class PogoSnail : FPBase360Enemy
                 //End white flash
                 for (int i = 0; i < parts.Length; ++i)
                 {
-                    parts[i].material = FPResources.material[0];  //Default
+                    parts[i].material = FPResources.material[FPResources.MATERIAL_DEFAULT];  //Default
                 }
                 flashing = false;
             }
@@ -443,12 +443,12 @@ public class PogoSnail : FPBase360Enemy
             // Scaling is turned off so the stretched ice blocks aren't mirrored. The blocks are
             // double height and sit 24 below, around the legs.
             useScaling = false;
-            iceBlockBack = Instantiate(FPResources.childSprite[1]);
+            iceBlockBack = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
             iceBlockBack.parentObject = this;
             iceBlockBack.transform.localScale = new Vector3(1.0f, 2.0f, 1.0f);
             iceBlockBack.yOffset = -24;
 
-            iceBlock = Instantiate(FPResources.childSprite[0]);
+            iceBlock = Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
             iceBlock.parentObject = this;
             iceBlock.transform.localScale = new Vector3(1.0f, 2.0f, 1.0f);
             iceBlock.yOffset = -24;

@@ -265,13 +265,13 @@ public class RifleTrooper : FPBase360Enemy
 
         if(!flashing)
         {
-          render.material = FPResources.material[1];
+          render.material = FPResources.material[FPResources.MATERIAL_FLASH];
           flashing = true;
         }
       }
       else if(flashing && GetComponentInParent<Renderer>() != null)
       {
-        render.material = FPResources.material[0];
+        render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
         flashing = false;
       }
     }
@@ -560,11 +560,11 @@ public class RifleTrooper : FPBase360Enemy
     if(frozen == false && freezeTimer > 0.0f)
     {
       // create ice block
-      iceBlockBack = (FPChildSprite)Instantiate(FPResources.childSprite[1]);
+      iceBlockBack = (FPChildSprite)Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
       iceBlockBack.parentObject = this;
       iceBlockBack.yOffset = 6.0f;
       iceBlockBack.GetComponent<SpriteRenderer>().sortingOrder = -2;
-      iceBlock = (FPChildSprite)Instantiate(FPResources.childSprite[0]);
+      iceBlock = (FPChildSprite)Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
       iceBlock.parentObject = this;
       iceBlock.yOffset = 6.0f;
       frozen = true;

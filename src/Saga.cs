@@ -127,13 +127,13 @@ public class Saga : FPBaseEnemy
 
         if(!flashing)
         {
-          render.material = FPResources.material[1];
+          render.material = FPResources.material[FPResources.MATERIAL_FLASH];
           flashing = true;
         }
       }
       else if(flashing &&  GetComponentInParent<Renderer>() != null)
       {
-        render.material = FPResources.material[0];
+        render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
         flashing = false;
       }
     }
@@ -184,7 +184,7 @@ public class Saga : FPBaseEnemy
     if(frozen == false && freezeTimer > 0.0f)
     {
       // create ice block
-      iceBlock = (FPChildSprite)Instantiate(FPResources.childSprite[0]);
+      iceBlock = (FPChildSprite)Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
       iceBlock.parentObject = this;
       iceBlock.transform.localScale = new Vector3(0.8f, 0.8f, 1.0f);
       iceBlock.yOffset = 0.0f;

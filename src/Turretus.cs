@@ -124,14 +124,14 @@ public class Turretus : FPBaseEnemy
                 this.flashTime -= FPStage.deltaTime;
                 if (!this.flashing)
                 {
-                    this.render.material = FPResources.material[1];
+                    this.render.material = FPResources.material[FPResources.MATERIAL_FLASH];
                     this.flashing = true;
                     return;
                 }
             }
             else if (this.flashing && GetComponentInParent<Renderer>() != null)
             {
-                this.render.material = FPResources.material[0];
+                this.render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
                 this.flashing = false;
             }
         }
@@ -213,10 +213,10 @@ public class Turretus : FPBaseEnemy
     {
         if (!this.frozen && this.freezeTimer > 0f)
         {
-            this.iceBlockBack = (FPChildSprite)Instantiate(FPResources.childSprite[1]);
+            this.iceBlockBack = (FPChildSprite)Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
             this.iceBlockBack.parentObject = this;
             this.iceBlockBack.yOffset = 6f;
-            this.iceBlock = (FPChildSprite)Instantiate(FPResources.childSprite[0]);
+            this.iceBlock = (FPChildSprite)Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
             this.iceBlock.parentObject = this;
             this.iceBlock.yOffset = 6f;
             this.iceBlock.GetComponent<SpriteRenderer>().sortingOrder = 3;

@@ -135,14 +135,14 @@ public class WoodHopper : FPBase360Enemy
                 this.flashTime -= FPStage.deltaTime;
                 if (!this.flashing)
                 {
-                    base.GetComponentInParent<Renderer>().material = FPResources.material[1];
+                    base.GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_FLASH];
                     this.flashing = true;
                     return;
                 }
             }
             else if (this.flashing)
             {
-                base.GetComponentInParent<Renderer>().material = FPResources.material[0];
+                base.GetComponentInParent<Renderer>().material = FPResources.material[FPResources.MATERIAL_DEFAULT];
                 this.flashing = false;
             }
         }
@@ -347,9 +347,9 @@ public class WoodHopper : FPBase360Enemy
     {
         if (!this.frozen && this.freezeTimer > 0f)
         {
-            this.iceBlockBack = (FPChildSprite)Instantiate(FPResources.childSprite[1]);
+            this.iceBlockBack = (FPChildSprite)Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCKBACK]);
             this.iceBlockBack.parentObject = this;
-            this.iceBlock = (FPChildSprite)Instantiate(FPResources.childSprite[0]);
+            this.iceBlock = (FPChildSprite)Instantiate(FPResources.childSprite[FPResources.CHILDSPRITE_ICEBLOCK]);
             this.iceBlock.parentObject = this;
             this.frozen = true;
         }

@@ -311,11 +311,11 @@ public class ZombieTrooper : FPBase360Enemy {
 				if (flashing == false) {
 					// The material is swapped only on the transition into or out of flashing, not
 					// every frame. Index 1 is the flash material and 0 is the normal one.
-					render.material = FPResources.material[1];
+					render.material = FPResources.material[FPResources.MATERIAL_FLASH];
 					flashing = true;
 				}
 			} else if (flashing == true && GetComponentInParent<Renderer>() != null) {
-				render.material = FPResources.material[0];
+				render.material = FPResources.material[FPResources.MATERIAL_DEFAULT];
 				flashing = false;
 			}
 		}
