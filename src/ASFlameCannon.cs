@@ -327,7 +327,7 @@ public class ASFlameCannon : FPBaseObject
 			{
 				if (fpPlayer.invincibilityTime <= 0)
                 {
-					fpPlayer.damageType = 3;
+					fpPlayer.damageType = FPResources.ELEMENT_FIRE;
 					if (fpPlayer.guardTime <= 15)
 						fpPlayer.hitStun = 3;
 					fpPlayer.hurtKnockbackX = Mathf.Cos(Mathf.Deg2Rad * Vector2.Angle(Vector2.right, fpPlayer.position - position)) * (-5);
@@ -337,7 +337,7 @@ public class ASFlameCannon : FPBaseObject
 				}
 				else if (fpPlayer.state == fpPlayer.State_Hurt && fpPlayer.invincibilityTime <= 54)
 				{
-					fpPlayer.damageType = 3;
+					fpPlayer.damageType = FPResources.ELEMENT_FIRE;
 					if (fpPlayer.guardTime <= 15)
 						fpPlayer.hitStun = 3;
 					fpPlayer.hurtKnockbackX = Mathf.Cos(Mathf.Deg2Rad * Vector2.Angle(Vector2.right, fpPlayer.position - position)) * (-5);

@@ -98,7 +98,7 @@ public class AcidBall : FPBase360 {
 					// at least -5.
 					if (p.invincibilityTime >= -5) {
 						p.healthDamage = Mathf.Max(p.healthDamage, 0.5f);
-						p.damageType = 0;
+						p.damageType = FPResources.ELEMENT_WOOD;
 					}
 				}
 			}

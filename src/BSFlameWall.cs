@@ -329,7 +329,7 @@ public class BSFlameWall : FPBaseObject
 						if(player.invincibilityTime <= 0)
 						{
 							player.healthDamage += 0.5f;
-							player.damageType = 3;
+							player.damageType = FPResources.ELEMENT_FIRE;
 							player.Action_HitSpark(this);
 						}
 					}

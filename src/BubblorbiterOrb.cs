@@ -83,7 +83,7 @@ public class BubblorbiterOrb : FPBaseObject {
 				// Hits only other factions and players who are not invincible, setting knockback
 				// to 60% of the bubble's horizontal speed.
 				if(faction != p.faction && p.invincibilityTime <= 0) {
-					p.damageType = 2;
+					p.damageType = FPResources.ELEMENT_WATER;
 					p.healthDamage = Mathf.Max(p.healthDamage, 0.5f);
 					p.hurtKnockbackX = velocity.x * 0.6f;
 					CreateExplosion();

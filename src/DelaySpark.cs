@@ -119,7 +119,7 @@ public class DelaySpark : FPBaseObject
 			if (FPCollision.CheckOOBB (this, hbTouch, _tempObj, _tempObject.hbTouch) == true && _tempObject.invincibilityTime <= 0f) 
 			{
 				_tempObject.healthDamage += 0.5f;
-				_tempObject.damageType = 4;
+				_tempObject.damageType = FPResources.ELEMENT_METAL;
 				_tempObject.hurtKnockbackX = velocity.x * 0.6f;
 			}
 		}

@@ -621,11 +621,11 @@ public class ItemBox : FPBaseObject
 			
 			switch (itemType)
 			{
-				case FPItemBoxTypes.BOX_WOODSHIELD: p.shieldID = 0; break;
-				case FPItemBoxTypes.BOX_EARTHSHIELD: p.shieldID = 1; break;
-				case FPItemBoxTypes.BOX_WATERSHIELD: p.shieldID = 2; break;
-				case FPItemBoxTypes.BOX_FIRESHIELD: p.shieldID = 3; break;
-				case FPItemBoxTypes.BOX_METALSHIELD: p.shieldID = 4; break;
+				case FPItemBoxTypes.BOX_WOODSHIELD: p.shieldID = FPPlayer.SHIELD_WOOD; break;
+				case FPItemBoxTypes.BOX_EARTHSHIELD: p.shieldID = FPPlayer.SHIELD_EARTH; break;
+				case FPItemBoxTypes.BOX_WATERSHIELD: p.shieldID = FPPlayer.SHIELD_WATER; break;
+				case FPItemBoxTypes.BOX_FIRESHIELD: p.shieldID = FPPlayer.SHIELD_FIRE; break;
+				case FPItemBoxTypes.BOX_METALSHIELD: p.shieldID = FPPlayer.SHIELD_METAL; break;
 			}
 			
 			// shieldID indexes sfxShield, so the array needs at least five clips, ordered wood,

@@ -113,7 +113,7 @@ public class ItemCrystal : FPBaseObject {
             FPPlayer playerClass = (FPPlayer)obj;
 			
 			if (state == State_Idle) {
-				if (isMagnetic || (playerClass.shieldID == 1 && playerClass.shieldHealth > 0)) {
+				if (isMagnetic || (playerClass.shieldID == FPPlayer.SHIELD_EARTH && playerClass.shieldHealth > 0)) {
 					if (playerClass.position.x > position.x - magnetRange.x && playerClass.position.x < position.x + magnetRange.x) {
 						if (playerClass.position.y > position.y - magnetRange.y && playerClass.position.y < position.y + magnetRange.y) {
 							targetPlayer = playerClass;

@@ -186,7 +186,7 @@ public class ItemPetal : FPBaseObject
 			if (state == State_Idle)
 			{
 				//If you're magnetic, you follow the player!
-				if (isMagnetic || (playerClassRef.shieldID == 1 && playerClassRef.shieldHealth > 0))
+				if (isMagnetic || (playerClassRef.shieldID == FPPlayer.SHIELD_EARTH && playerClassRef.shieldHealth > 0))
 				{
 					if (playerClassRef.position.x > position.x - magnetRange.x
 					 && playerClassRef.position.x < position.x + magnetRange.x

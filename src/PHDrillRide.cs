@@ -154,7 +154,7 @@ public class PHDrillRide : FPBaseObject {
 			FPPlayer currentPlayer = (FPPlayer)player;
 			if (FPCollision.CheckOOBB (this, hbAttack, player, currentPlayer.hbTouch)) {
 				if (currentPlayer.invincibilityTime <= 0) {
-					currentPlayer.damageType = 4;
+					currentPlayer.damageType = FPResources.ELEMENT_METAL;
 					currentPlayer.healthDamage += 0.5f;
 					currentPlayer.Action_HitSpark(this);
 				}

@@ -149,7 +149,7 @@ public class RGSpikePillar : FPBaseObject
 			// Touch damage applies only while the player has no invincibility time left.
 			if (FPCollision.CheckOOBB(this, hbTouch, checkObject, player.hbTouch) && player.invincibilityTime <= 0.0f)
 			{
-				player.damageType = 4;
+				player.damageType = FPResources.ELEMENT_METAL;
 				player.healthDamage += 0.5f;
 				player.Action_HitSpark(this);
 			}

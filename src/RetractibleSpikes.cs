@@ -109,7 +109,7 @@ public class RetractibleSpikes : FPBaseObject
                         {
                             if (tempPlayer.colliderGround == boxCollider)
                             {
-                                tempPlayer.damageType = 4;
+                                tempPlayer.damageType = FPResources.ELEMENT_METAL;
                                 // Damage accumulates each frame the contact lasts.
                                 tempPlayer.healthDamage += 0.5f;
                                 tempPlayer.Action_HitSpark(this);
@@ -119,7 +119,7 @@ public class RetractibleSpikes : FPBaseObject
                         {
                             if (tempPlayer.colliderWall == boxCollider)
                             {
-                                tempPlayer.damageType = 4;
+                                tempPlayer.damageType = FPResources.ELEMENT_METAL;
                                 tempPlayer.healthDamage += 0.5f;
                                 tempPlayer.Action_HitSpark(this);
                             }
@@ -128,7 +128,7 @@ public class RetractibleSpikes : FPBaseObject
                         {
                             if (tempPlayer.colliderRoof == boxCollider)
                             {
-                                tempPlayer.damageType = 4;
+                                tempPlayer.damageType = FPResources.ELEMENT_METAL;
                                 tempPlayer.healthDamage += 0.5f;
                                 tempPlayer.Action_HitSpark(this);
                             }
@@ -137,7 +137,7 @@ public class RetractibleSpikes : FPBaseObject
                         {
                             if (tempPlayer.colliderWall == boxCollider)
                             {
-                                tempPlayer.damageType = 4;
+                                tempPlayer.damageType = FPResources.ELEMENT_METAL;
                                 tempPlayer.healthDamage += 0.5f;
                                 tempPlayer.Action_HitSpark(this);
                             }

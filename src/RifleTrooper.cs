@@ -458,7 +458,7 @@ public class RifleTrooper : FPBase360Enemy
         if(player.invincibilityTime <= 0.0f)
         {
           player.healthDamage += 0.5f;
-          player.damageType = 4;
+          player.damageType = FPResources.ELEMENT_METAL;
           // Knockback pushes the player away in the direction the trooper faces.
           if(direction == FPDirection.FACING_RIGHT) { player.hurtKnockbackX = 4.0f; }
           else { player.hurtKnockbackX = -4.0f; }

@@ -84,7 +84,7 @@ public class SABuzzSaw : FPBaseObject
 
 			if (FPCollision.CheckOOBB(this, hbTouch, checkObject, player.hbTouch) && player.invincibilityTime <= 0.0f)
 			{
-				player.damageType = 4;
+				player.damageType = FPResources.ELEMENT_METAL;
 				player.healthDamage += 0.5f;
 				player.Action_HitSpark(this);
 			}
