@@ -241,14 +241,14 @@ public class BSFlameWall : FPBaseObject
 		{
 			// All flames go out during the pause, and only the new trailing side is lit when it
 			// ends.
-			fireAnimator[0].Play("flame_off");
-			fireAnimator[1].Play("flame_off");
-			hbFire[0].enabled = false;
-			hbFire[1].enabled = false;
-			fireAnimator[2].Play("flame_off");
-			fireAnimator[3].Play("flame_off");
-			hbFire[2].enabled = false;
-			hbFire[3].enabled = false;
+			fireAnimator[FIRE_TOPLEFT].Play("flame_off");
+			fireAnimator[FIRE_BOTTOMLEFT].Play("flame_off");
+			hbFire[FIRE_TOPLEFT].enabled = false;
+			hbFire[FIRE_BOTTOMLEFT].enabled = false;
+			fireAnimator[FIRE_TOPRIGHT].Play("flame_off");
+			fireAnimator[FIRE_BOTTOMRIGHT].Play("flame_off");
+			hbFire[FIRE_TOPRIGHT].enabled = false;
+			hbFire[FIRE_BOTTOMRIGHT].enabled = false;
 			pauseTimer -= FPStage.deltaTime;
 			if(pauseTimer <= 0)
 			{
@@ -257,17 +257,17 @@ public class BSFlameWall : FPBaseObject
 
 				if(direction == FPDirection.FACING_RIGHT)
 				{
-					fireAnimator[0].Play("flame_on");
-					fireAnimator[1].Play("flame_on");
-					hbFire[0].enabled = true;
-					hbFire[1].enabled = true;
+					fireAnimator[FIRE_TOPLEFT].Play("flame_on");
+					fireAnimator[FIRE_BOTTOMLEFT].Play("flame_on");
+					hbFire[FIRE_TOPLEFT].enabled = true;
+					hbFire[FIRE_BOTTOMLEFT].enabled = true;
 				}
 				else
 				{
-					fireAnimator[2].Play("flame_on");
-					fireAnimator[3].Play("flame_on");
-					hbFire[2].enabled = true;
-					hbFire[3].enabled = true;
+					fireAnimator[FIRE_TOPRIGHT].Play("flame_on");
+					fireAnimator[FIRE_BOTTOMRIGHT].Play("flame_on");
+					hbFire[FIRE_TOPRIGHT].enabled = true;
+					hbFire[FIRE_BOTTOMRIGHT].enabled = true;
 				}
 
 				FPAudio.PlaySfx(sfxStart);

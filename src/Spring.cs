@@ -93,7 +93,7 @@ public class Spring : FPBaseObject {
 		FPBaseObject gb = null;
 
 		switch (springType) {
-		case 0: //Vertical Spring Up
+		case SPRING_UP: //Vertical Spring Up
 			while (FPStage.ForEach(FPPlayer.classID, ref gb)) {
 				FPPlayer thisPlayer = (FPPlayer)gb;
 				if (thisPlayer.colliderGround == colliderSpring || (diagonal && thisPlayer.colliderWall == colliderSpring)) {
@@ -143,7 +143,7 @@ public class Spring : FPBaseObject {
 				}
 			}
 			break;
-		case 1: //Horizontal Spring Left
+		case SPRING_LEFT: //Horizontal Spring Left
 			while (FPStage.ForEach(FPPlayer.classID, ref gb)) {
 				FPPlayer thisPlayer = (FPPlayer)gb;
 				// Only players on the spring's left side are pushed, so touching its back does
@@ -173,7 +173,7 @@ public class Spring : FPBaseObject {
 				}
 			}
 			break;
-		case 2: //Vertical Spring Down
+		case SPRING_DOWN: //Vertical Spring Down
 			while (FPStage.ForEach(FPPlayer.classID, ref gb)) {
 				FPPlayer thisPlayer = (FPPlayer)gb;
 				if (thisPlayer.colliderRoof == colliderSpring || (diagonal && thisPlayer.colliderWall == colliderSpring)) {
@@ -209,7 +209,7 @@ public class Spring : FPBaseObject {
 				}
 			}
 			break;
-		case 3: //Horizontal Spring Right
+		case SPRING_RIGHT: //Horizontal Spring Right
 			while (FPStage.ForEach(FPPlayer.classID, ref gb)) {
 				FPPlayer thisPlayer = (FPPlayer)gb;
 				if (thisPlayer.position.x > this.position.x && thisPlayer.colliderWall == colliderSpring) {
