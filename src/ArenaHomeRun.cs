@@ -47,7 +47,7 @@ public class ArenaHomeRun : MonoBehaviour
 		{
 			// The HUD state and disabled timer are set again every unpaused frame, which keeps
 			// this challenge's display in control.
-			stageHud.state = 2;
+			stageHud.state = FPHudMaster.STATE_MOVE_OUT;
 			FPStage.timeEnabled = false;
 			switch (state)
 			{

@@ -298,7 +298,7 @@ public class ArenaSpawner : MonoBehaviour
 
 								FPStage.timeEnabled = false;
 
-								stageHud.state = 2;
+								stageHud.state = FPHudMaster.STATE_MOVE_OUT;
 
 								resultsMenu = Instantiate(resultsMenu);
 								resultsMenu.stageHud = stageHud;

@@ -81,7 +81,7 @@ public class ItemFakeStarCard : FPBaseObject {
 					// Stops the stage timer and sets the HUD to state 2 for the duration of the
 					// fake result; both are restored at 400.
 					FPStage.timeEnabled = false;
-					stageHud.state = 2;
+					stageHud.state = FPHudMaster.STATE_MOVE_OUT;
 					// Clamps upward speed to zero so the victory pose does not carry the player's
 					// jump.
 					playerClass.velocity.y = Mathf.Min(playerClass.velocity.y, 0);
@@ -162,7 +162,7 @@ public class ItemFakeStarCard : FPBaseObject {
 					targetPlayer.state = targetPlayer.State_Ground; 
 					genericTimer = 0;
 					FPStage.timeEnabled = true;
-					stageHud.state = 1;
+					stageHud.state = FPHudMaster.STATE_MOVE_IN;
 					state = State_Faked;
 					activationMode = FPActivationMode.XY_RANGE;
 				}

@@ -123,7 +123,7 @@ public class ItemGoalLine : FPBaseObject
                             FPStage.timeEnabled = false;
                             FPStage.timeEnabled = false;
 
-                            stageHud.state = 2;
+                            stageHud.state = FPHudMaster.STATE_MOVE_OUT;
                             // Replaces the prefab reference with the new instance, so a second
                             // trigger would clone that instance.
                             resultsMenu = Instantiate(resultsMenu);

@@ -131,7 +131,7 @@ public class ItemStarCard : FPBaseObject
 				FPStage.timeEnabled = false;
 
 				//Update HUD UI Appearance
-				stageHud.state = 2; // transition to this state
+				stageHud.state = FPHudMaster.STATE_MOVE_OUT; // transition to this state
 
 				//Create a new menu object to navigate to the Hub World
 				resultsMenu = Instantiate (resultsMenu);

@@ -763,7 +763,7 @@ public class Lancer : FPBase360Enemy
 		FPBossHud bossHud = gameObject.GetComponent<FPBossHud>();
 		if (bossHud != null)
 		{
-			bossHud.state = 2;
+			bossHud.state = FPBossHud.STATE_MOVE_OUT;
 		}
 		genericTimer += FPStage.deltaTime;
 		if (genericTimer > 5)
