@@ -328,7 +328,7 @@ public class ASFlameCannon : FPBaseObject
 				if (fpPlayer.invincibilityTime <= 0)
                 {
 					fpPlayer.damageType = FPResources.ELEMENT_FIRE;
-					if (fpPlayer.guardTime <= 15)
+					if (fpPlayer.guardTime <= FPPlayer.GUARD_VULNERABILITY_PERIOD)
 						fpPlayer.hitStun = 3;
 					fpPlayer.hurtKnockbackX = Mathf.Cos(Mathf.Deg2Rad * Vector2.Angle(Vector2.right, fpPlayer.position - position)) * (-5);
 					fpPlayer.hurtKnockbackY = Mathf.Sin(Mathf.Deg2Rad * Vector2.Angle(Vector2.right, fpPlayer.position - position)) * (-5) + 3;
@@ -338,7 +338,7 @@ public class ASFlameCannon : FPBaseObject
 				else if (fpPlayer.state == fpPlayer.State_Hurt && fpPlayer.invincibilityTime <= 54)
 				{
 					fpPlayer.damageType = FPResources.ELEMENT_FIRE;
-					if (fpPlayer.guardTime <= 15)
+					if (fpPlayer.guardTime <= FPPlayer.GUARD_VULNERABILITY_PERIOD)
 						fpPlayer.hitStun = 3;
 					fpPlayer.hurtKnockbackX = Mathf.Cos(Mathf.Deg2Rad * Vector2.Angle(Vector2.right, fpPlayer.position - position)) * (-5);
 					fpPlayer.hurtKnockbackY = Mathf.Sin(Mathf.Deg2Rad * Vector2.Angle(Vector2.right, fpPlayer.position - position)) * (-5) + 3;

@@ -128,7 +128,7 @@ public class CarolJumpDisc : FPBase360
 						this.hitStun = attackHitStun;
 						this.targetEnemy = _tempObject;
 						// A small hitStun is set only while guardTime is 15 or less.
-						if (_tempObject.guardTime <= 15f) {
+						if (_tempObject.guardTime <= FPPlayer.GUARD_VULNERABILITY_PERIOD) {
 							_tempObject.hitStun = 4f;
 						}
 						
@@ -148,7 +148,7 @@ public class CarolJumpDisc : FPBase360
 						{
 							this.hitStun = attackHitStun;
 							this.targetEnemy = _tempObject;
-							if (_tempObject.guardTime <= 15f) {
+							if (_tempObject.guardTime <= FPPlayer.GUARD_VULNERABILITY_PERIOD) {
 								_tempObject.hitStun = 4f;
 							}
 

@@ -364,13 +364,13 @@ public class Mantis : FPBase360Enemy
 			{
 				if (player.invincibilityTime <= 0)
 				{
-					if (player.guardTime <= 15) SetPlayerKnockback(player);
+					if (player.guardTime <= FPPlayer.GUARD_VULNERABILITY_PERIOD) SetPlayerKnockback(player);
 					player.healthDamage += 0.5f;
 					player.Action_HitSpark(this);
 				}
 				else if (player.state == player.State_Hurt && player.invincibilityTime <= 48)
 				{
-					if (player.guardTime <= 15) SetPlayerKnockback(player);
+					if (player.guardTime <= FPPlayer.GUARD_VULNERABILITY_PERIOD) SetPlayerKnockback(player);
 					player.healthDamage += 0.5f;
 					player.invincibilityTime = 0;
 					player.Action_HitSpark(this);

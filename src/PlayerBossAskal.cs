@@ -202,7 +202,7 @@ public class PlayerBossAskal : PlayerBoss {
 						checkObject.superArmor = false;
 						// A guard held longer than 15 frames blocks the hitstun but not the
 						// damage.
-						if (checkObject.guardTime <= 15) {
+						if (checkObject.guardTime <= FPPlayer.GUARD_VULNERABILITY_PERIOD) {
 							checkObject.hitStun = 4;
 						}
 						// Knockback follows the horizontal direction from boss to player.
@@ -214,7 +214,7 @@ public class PlayerBossAskal : PlayerBoss {
 					} else if (checkObject.state == checkObject.State_Hurt || checkObject.state == checkObject.State_Ground || checkObject.state == checkObject.State_InAir) {
 						if (checkObject.invincibilityTime <= 57) {
 							checkObject.superArmor = false;
-							if (checkObject.guardTime <= 15) {
+							if (checkObject.guardTime <= FPPlayer.GUARD_VULNERABILITY_PERIOD) {
 								checkObject.hitStun = 4;
 							}
 							checkObject.hurtKnockbackX = Mathf.Cos (Mathf.Deg2Rad * Vector2.Angle (Vector2.right, (checkObject.position - position))) * 5;

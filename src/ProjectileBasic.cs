@@ -138,7 +138,7 @@ public class ProjectileBasic : FPBaseObject
 						{
 							tempPlayer.superArmor = false;
 							// Hit stun is applied only when guardTime is 15 or less.
-							if (tempPlayer.guardTime <= 15)
+							if (tempPlayer.guardTime <= FPPlayer.GUARD_VULNERABILITY_PERIOD)
 							{
 								tempPlayer.hitStun = 4;
 							}
@@ -152,7 +152,7 @@ public class ProjectileBasic : FPBaseObject
 							if (tempPlayer.invincibilityTime <= 57)
 							{
 								tempPlayer.superArmor = false;
-								if (tempPlayer.guardTime <= 15)
+								if (tempPlayer.guardTime <= FPPlayer.GUARD_VULNERABILITY_PERIOD)
 								{
 									tempPlayer.hitStun = 4;
 								}
