@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The arena (J15-J17, J20, J76-J78) as play/ArenaScenes builds it: the arena menu with its challenge select
+/// The arena as play/ArenaScenes builds it: the arena menu with its challenge select
 /// and item viewer, the challenge scene's rounds of mantises and its crowd, the home run and the victory
 /// menu. (The arena menu's exit and the item viewer's way back are in JoinTests.)
 /// </summary>
@@ -74,7 +74,7 @@ public class ArenaTests : IDisposable
 		return GameObject.Find("Stage Audio").GetComponentsInChildren<AudioSource>()[i];
 	}
 
-	// ---- Arena menu (J15) ----
+	// ---- Arena menu ----
 
 	// Each category shows its completed and unlocked challenges; confirm on the battles opens their select.
 	[Fact]
@@ -92,7 +92,7 @@ public class ArenaTests : IDisposable
 		Assert.Null(Game.Find<MenuArena>());
 	}
 
-	// ---- Challenge select (J16) ----
+	// ---- Challenge select ----
 
 	// The list shows every open challenge; Start on the chosen one wipes into its scene with its spawn ID.
 	[Fact]
@@ -144,7 +144,7 @@ public class ArenaTests : IDisposable
 		Assert.Equal("ArenaMenu", Game.Scene);
 	}
 
-	// ---- Item viewer (J17) ----
+	// ---- Item viewer ----
 
 	// The viewer lists the empty slot and the collected potions; left and right step through them with
 	// each one's name, bonus and description.
@@ -187,7 +187,7 @@ public class ArenaTests : IDisposable
 		Assert.Equal("Select this to leave the slot empty.", menu.ItemDescription.textMesh.text);
 	}
 
-	// ---- Battle challenge (J76) ----
+	// ---- Battle challenge ----
 
 	// The round is beamed in; once its mantis is knocked out the challenge ends in the results with the
 	// reward, in full the first time and a quarter after, the 1-up jingle, then the player's victory pose.
@@ -254,7 +254,7 @@ public class ArenaTests : IDisposable
 		Assert.Equal(new Vector2(200, ArenaScenes.Ground + 32), player.position);
 	}
 
-	// ---- Crowd flashes (J77) ----
+	// ---- Crowd flashes ----
 
 	// Camera flashes pop up in the stands and shrink away; when the clock stops the crowd cheers and they
 	// come thicker and the crowd gets louder.
@@ -286,7 +286,7 @@ public class ArenaTests : IDisposable
 		Assert.True(crowd.isPlaying);
 	}
 
-	// ---- Home run (J78) ----
+	// ---- Home run ----
 
 	// Three rounds: the player drops into the launcher and is batted across the field, scoring for the
 	// gongs the flight knocks down and lands; then the field is wiped back for the next round. After the
@@ -329,7 +329,7 @@ public class ArenaTests : IDisposable
 		Assert.Equal("1up Jingle", Channel(4).clip.name);
 	}
 
-	// ---- Victory menu (J20) ----
+	// ---- Victory menu ----
 
 	// Confirm wipes to the arena menu after a challenge, else to the main menu's difficulty screen.
 	[Theory]

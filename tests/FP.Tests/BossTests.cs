@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 6: a rival boss (PlayerBossNeera on PlayerBoss) placed in the stage beside the player: it wakes, is hurt,
+/// A rival boss (PlayerBossNeera on PlayerBoss) placed in the stage beside the player: it wakes, is hurt,
 /// frozen and knocked out by the player's attacks.
 /// </summary>
 public class BossTests

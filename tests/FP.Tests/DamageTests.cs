@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Damage, knockouts and lives (J41-J44): hits as a hazard deals them (healthDamage, knockback, damage type)
+/// Damage, knockouts and lives: hits as a hazard deals them (healthDamage, knockback, damage type)
 /// to the real player in play/'s running stage, the KO and its revive, regeneration and the lives bonus.
 /// </summary>
 public class DamageTests : IDisposable
@@ -55,7 +55,7 @@ public class DamageTests : IDisposable
 		return player;
 	}
 
-	// ---- Hits (J41) ----
+	// ---- Hits ----
 
 	// A hit costs its damage (twice with double damage) and stuns for 20 ticks; only a hit taken with
 	// no health left knocks out.
@@ -129,7 +129,7 @@ public class DamageTests : IDisposable
 		Assert.True(player.invincibilityTime > 25, "invincible for " + player.invincibilityTime);
 	}
 
-	// ---- Knockout and revive (J42) ----
+	// ---- Knockout and revive ----
 
 	// The KO falls at quarter speed; then eight presses revive for a life, with health from the revival
 	// potion or item.
@@ -201,7 +201,7 @@ public class DamageTests : IDisposable
 		Assert.Equal(lives - 1, Game.Player.lives);
 	}
 
-	// ---- Regeneration (J43) ----
+	// ---- Regeneration ----
 
 	// On every tenth second the regeneration item heals half a point and each regeneration potion a
 	// quarter, with two hearts; then not again that second.
@@ -227,7 +227,7 @@ public class DamageTests : IDisposable
 		Assert.Equal(3 + heal, player.health);
 	}
 
-	// ---- Lives (J44) ----
+	// ---- Lives ----
 
 	// The results pay 50 crystals for each life past the one the stock items start from.
 	[Theory]

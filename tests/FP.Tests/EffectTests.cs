@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 5: pooled effects, attack objects, child sprites and HUD digits, in the stage as play/ builds it.
+/// Pooled effects, attack objects, child sprites and HUD digits, in the stage as play/ builds it.
 /// </summary>
 public class EffectTests
 {

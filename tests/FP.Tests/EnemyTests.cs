@@ -3,9 +3,9 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Enemies and stage bosses (J73, J74) in play/'s running stage: its mantis, a pooled enemy shot, a
+/// Enemies and stage bosses in play/'s running stage: its mantis, a pooled enemy shot, a
 /// Herald placed on the high ground as a boss stage would hold it, and a cannon that fires through its clip's
-/// event. The rival player bosses (J75) are in BossTests and ArenaTests.
+/// event. The rival player bosses are in BossTests and ArenaTests.
 /// </summary>
 public class EnemyTests
 {
@@ -104,7 +104,7 @@ public class EnemyTests
 		return GameObject.Find("Stage Audio").GetComponentsInChildren<AudioSource>()[0];
 	}
 
-	// ---- Regular enemies (J73) ----
+	// ---- Regular enemies ----
 
 	// A hit takes its attack power off the mantis; the knockout flings it, and where it comes down it
 	// bursts into debris and an explosion and leaves a core.
@@ -331,7 +331,7 @@ public class EnemyTests
 		Assert.Equal(1, Count(Explosion.classID));
 	}
 
-	// ---- Stage bosses (J74) ----
+	// ---- Stage bosses ----
 
 	// The Herald sleeps until the player comes within 400; then its HUD moves in, it drops in and lands
 	// with its theme. Its defeat slows the game, stops the music, and after the explosions leaves the

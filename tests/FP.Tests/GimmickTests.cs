@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The stage gimmicks (J62-J72): each placed in play/'s running stage as its scene file would hold it, with
+/// The stage gimmicks: each placed in play/'s running stage as its scene file would hold it, with
 /// the real player put on it and keys fed.
 /// </summary>
 public class GimmickTests

@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// The stage HUD, the boss HUD, the stage camera and its zones, and the backgrounds (J56-J60), in play/'s
+/// The stage HUD, the boss HUD, the stage camera and its zones, and the backgrounds, in play/'s
 /// running stage. What the stage does not place (a boss HUD, camera zones, background layers and triggers) is
 /// added as a scene file would hold it.
 /// </summary>
@@ -69,7 +69,7 @@ public class HudCameraTests : IDisposable
 		return background;
 	}
 
-	// ---- Stage HUD (J56) ----
+	// ---- Stage HUD ----
 
 	[Fact]
 	public void HudSlidesInAfterTheTitleCardAndShowsHealthCrystalsLivesEnergyAndClock()
@@ -157,7 +157,7 @@ public class HudCameraTests : IDisposable
 		Assert.Equal(new[] { action, key }, prompt.GetComponentsInChildren<TextMesh>().Select(t => t.text));
 	}
 
-	// ---- Boss HUD (J57) ----
+	// ---- Boss HUD ----
 
 	[Fact]
 	public void BossHudSlidesInShowsTheBossHealthAndLeavesWhenItDies()
@@ -191,7 +191,7 @@ public class HudCameraTests : IDisposable
 		Assert.False(FPStage.timeEnabled);
 	}
 
-	// ---- Camera (J58) ----
+	// ---- Camera ----
 
 	[Fact]
 	public void CameraFollowsThePlayerWithinItsSlackAndKeepsToTheStage()
@@ -259,7 +259,7 @@ public class HudCameraTests : IDisposable
 		Assert.Equal(Vector2.zero, new Vector2(Camera.shakeX, Camera.shakeY));
 	}
 
-	// ---- Camera zones (J59) ----
+	// ---- Camera zones ----
 
 	[Fact]
 	public void CameraZoneHoldsTheViewToItsEdgesWhileThePlayerIsInside()
@@ -328,7 +328,7 @@ public class HudCameraTests : IDisposable
 		Assert.Equal(size, camera.orthographicSize, 3);
 	}
 
-	// ---- Backgrounds (J60) ----
+	// ---- Backgrounds ----
 
 	[Fact]
 	public void ScrollTriggerEasesTheBackgroundIntoItsScrollOncePassed()

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The items (J45-J55) and the crystal rule they rest on (FPSaveManager.AddCrystal): each collected or
+/// The items and the crystal rule they rest on (FPSaveManager.AddCrystal): each collected or
 /// broken by the real player in play/'s running stage. Items the stage does not place are added as its
 /// scene file would hold them.
 /// </summary>

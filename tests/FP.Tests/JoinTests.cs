@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// Issue 10: the parts nothing joined — the save at the end of a stage, the checkpoint, the arena menu's exit and the
+/// The save at the end of a stage, the checkpoint, the arena menu's exit and the
 /// item viewer's way back.
 /// </summary>
 public class JoinTests : IDisposable

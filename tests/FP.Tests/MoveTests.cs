@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The characters' move sets on the stage of play/ (jobs J33-J40): running, jumping, looking and
+/// The characters' move sets on the stage of play/: running, jumping, looking and
 /// crouching, the guard, Lilac's, Carol's, the bike's, Milla's and Neera's moves, and the victory and
 /// item-get poses, driven by the game's keys (arrows, Z jump, X attack, C special, Space guard).
 /// </summary>
@@ -32,7 +32,7 @@ public class MoveTests
 		return n;
 	}
 
-	// J33: running builds ground speed, jumping leaves the ground at jumpStrength and lands again.
+	// Running builds ground speed, jumping leaves the ground at jumpStrength and lands again.
 	[Fact]
 	public void RunningAndJumping()
 	{
@@ -122,7 +122,7 @@ public class MoveTests
 		Assert.Equal(StageScene.HighGround + 32, player.position.y, 1);
 	}
 
-	// J34: the guard gives 40 ticks of guard time and a flash.
+	// The guard gives 40 ticks of guard time and a flash.
 	[Fact]
 	public void GuardPressStartsTheGuard()
 	{
@@ -135,7 +135,7 @@ public class MoveTests
 		Game.Until(() => State(player) == "State_Ground", 60);
 	}
 
-	// J35: special held at full energy charges the Dragon Boost, which launches with a flame and drains
+	// Special held at full energy charges the Dragon Boost, which launches with a flame and drains
 	// energy.
 	[Fact]
 	public void LilacDragonBoost()
@@ -240,7 +240,7 @@ public class MoveTests
 		Assert.Equal(0, Count<BoostFlame>() + Count<CarolJumpDisc>() + Count<NeeraFreeze>());
 	}
 
-	// J36: special at full energy throws the jump disc (using the energy up); special again warps Carol
+	// Special at full energy throws the jump disc (using the energy up); special again warps Carol
 	// to it.
 	[Fact]
 	public void CarolJumpDiscThrowAndWarp()
@@ -310,7 +310,7 @@ public class MoveTests
 		Assert.Equal(-5, player.velocity.x);
 	}
 
-	// J37: the bike's special throws the bike as a disc and Carol goes on foot (stats and animator
+	// The bike's special throws the bike as a disc and Carol goes on foot (stats and animator
 	// of Carol); guard then warps her onto it and she rides again.
 	[Fact]
 	public void BikeThrowAndRemount()
@@ -343,7 +343,7 @@ public class MoveTests
 		Assert.Equal(3, Count<Spark>());
 	}
 
-	// J38: special held raises Milla's shield in front of her; letting go fires it, the one shot of the
+	// Special held raises Milla's shield in front of her; letting go fires it, the one shot of the
 	// release (replaying the aim clip fires no other).
 	[Fact]
 	public void MillaShieldAndShot()
@@ -404,7 +404,7 @@ public class MoveTests
 		Assert.Equal("Digging", player.currentAnimation);
 	}
 
-	// J39: special at full energy plays the freeze, whose clip (not the state) fires the freeze shot of her
+	// Special at full energy plays the freeze, whose clip (not the state) fires the freeze shot of her
 	// faction; it uses all energy.
 	[Fact]
 	public void NeeraFreezeShot()
@@ -490,7 +490,7 @@ public class MoveTests
 		Assert.True(player.velocity.y < player.jumpStrength);
 	}
 
-	// J40: touching the star card ends the stage in the victory pose with a voice line.
+	// Touching the star card ends the stage in the victory pose with a voice line.
 	[Fact]
 	public void StarCardGivesTheVictoryPose()
 	{

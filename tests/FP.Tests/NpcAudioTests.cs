@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Hub NPCs (J79, J80) and the stage audio (J81) in play/'s running stage. The stage holds no NPCs, so the
+/// Hub NPCs and the stage audio in play/'s running stage. The stage holds no NPCs, so the
 /// dialog box controller and the NPCs are added to it as a hub scene would hold them, on the low ground
 /// near the spawn point (160, -568).
 /// </summary>
@@ -100,7 +100,7 @@ public class NpcAudioTests
 		return GameObject.Find("Stage Audio").GetComponentsInChildren<AudioSource>()[i];
 	}
 
-	// ---- Hub NPC talk (J79) ----
+	// ---- Hub NPC talk ----
 
 	// Beside an NPC the player is offered "Talk"; up holds the player, walks them to 60 units off and
 	// opens the box with the NPC's name and first line, wrapped at 32, and its voice. Confirm shows the
@@ -156,7 +156,7 @@ public class NpcAudioTests
 		Assert.Equal("State_Default", controller.state.Method.Name);
 	}
 
-	// ---- NPC idle chats and wandering (J80) ----
+	// ---- NPC idle chats and wandering ----
 
 	// Two NPCs 50-100 apart whose cooldown has run out turn to each other and chat under talk bubbles
 	// for 200 ticks, then go back to their day until the cooldown has run again.
@@ -204,7 +204,7 @@ public class NpcAudioTests
 		Assert.True(least > 900 - 50 - 30 && most < 900 + 50 + 30, least + " to " + most);
 	}
 
-	// ---- Audio (J81) ----
+	// ---- Audio ----
 
 	// A jingle holds the stage music while it plays; when it ends the music goes on.
 	[Fact]

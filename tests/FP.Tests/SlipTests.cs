@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 11: lines of the first commit that gave wrong results — the potion slots and stock items at the start of
+/// The potion slots and stock items at the start of
 /// a stage, the gold-gem chest, riders on a rising column, and the invincibility jingle over a pause.
 /// </summary>
 public class SlipTests : IDisposable

@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// The stage flow (J18, J19, J25-J32, J61): the player's arrival and loadout, the title card, the time limit,
+/// The stage flow: the player's arrival and loadout, the title card, the time limit,
 /// the pause menu's choices (return to the checkpoint among them), and the endings (star card, fake star card, goal line) with the
 /// results menu, all in play/'s running stage.
 /// </summary>
@@ -116,7 +116,7 @@ public class StageFlowTests : IDisposable
 		return n;
 	}
 
-	// ---- Arrival (J25-J27) ----
+	// ---- Arrival ----
 
 	[Theory]
 	[InlineData(FPCharacterID.LILAC, 3)]
@@ -203,7 +203,7 @@ public class StageFlowTests : IDisposable
 		Game.Until(() => Game.Find<Ready>() == null, 60);
 	}
 
-	// ---- Time limit (J28) ----
+	// ---- Time limit ----
 
 	[Fact]
 	public void TimeLimitCountsDownToTheTargetTimeAndThenLapses()
@@ -224,7 +224,7 @@ public class StageFlowTests : IDisposable
 		Assert.True(FPStage.timeEnabled);
 	}
 
-	// ---- Pause menu (J18, J29) ----
+	// ---- Pause menu ----
 
 	[Fact]
 	public void PauseMovesTheHudOutOfViewAndResumeBringsItBack()
@@ -385,7 +385,7 @@ public class StageFlowTests : IDisposable
 		Assert.Equal(FPStageState.STATE_PAUSED, FPStage.state);
 	}
 
-	// ---- Endings (J19, J30-J32) ----
+	// ---- Endings ----
 
 	[Fact]
 	public void StarCardStopsTheClockAndOpensTheResultsInVictory()
