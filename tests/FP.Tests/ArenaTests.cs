@@ -6,7 +6,7 @@ using Xunit;
 /// <summary>
 /// The arena as play/ArenaScenes builds it: the arena menu with its challenge select
 /// and item viewer, the challenge scene's rounds of mantises and its crowd, the home run and the victory
-/// menu. (The arena menu's exit and the item viewer's way back are in JoinTests.)
+/// menu. (The arena menu's exit and the item viewer's way back are in ProgressAndExitTests.)
 /// </summary>
 public class ArenaTests : IDisposable
 {

@@ -8,7 +8,7 @@ using Xunit;
 /// The save at the end of a stage, the checkpoint, the arena menu's exit and the
 /// item viewer's way back.
 /// </summary>
-public class JoinTests : IDisposable
+public class ProgressAndExitTests : IDisposable
 {
 	// The progress is static: every test leaves it empty.
 	public void Dispose()

@@ -6,7 +6,7 @@ using Xunit;
 /// The potion slots and stock items at the start of
 /// a stage, the gold-gem chest, riders on a rising column, and the invincibility jingle over a pause.
 /// </summary>
-public class SlipTests : IDisposable
+public class StageDetailTests : IDisposable
 {
 	// The loadout is static: every test leaves it empty.
 	public void Dispose()
