@@ -26,25 +26,25 @@ public class ASCannonLaser : FPBaseObject
 		if (hbTouch.visible)
 		{
 			Gizmos.color = new Color(1, 0.5f, 0, 1);
-			start.x = base.transform.position.x + (float)hbTouch.left;
-			end.x = base.transform.position.x + (float)hbTouch.right;
-			start.y = base.transform.position.y + (float)hbTouch.top;
-			end.y = base.transform.position.y + (float)hbTouch.top;
+			start.x = base.transform.position.x + hbTouch.left;
+			end.x = base.transform.position.x + hbTouch.right;
+			start.y = base.transform.position.y + hbTouch.top;
+			end.y = base.transform.position.y + hbTouch.top;
 			Gizmos.DrawLine(start, end);
-			start.x = base.transform.position.x + (float)hbTouch.left;
-			end.x = base.transform.position.x + (float)hbTouch.right;
-			start.y = base.transform.position.y + (float)hbTouch.bottom;
-			end.y = base.transform.position.y + (float)hbTouch.bottom;
+			start.x = base.transform.position.x + hbTouch.left;
+			end.x = base.transform.position.x + hbTouch.right;
+			start.y = base.transform.position.y + hbTouch.bottom;
+			end.y = base.transform.position.y + hbTouch.bottom;
 			Gizmos.DrawLine(start, end);
-			start.x = base.transform.position.x + (float)hbTouch.left;
-			end.x = base.transform.position.x + (float)hbTouch.left;
-			start.y = base.transform.position.y + (float)hbTouch.top;
-			end.y = base.transform.position.y + (float)hbTouch.bottom;
+			start.x = base.transform.position.x + hbTouch.left;
+			end.x = base.transform.position.x + hbTouch.left;
+			start.y = base.transform.position.y + hbTouch.top;
+			end.y = base.transform.position.y + hbTouch.bottom;
 			Gizmos.DrawLine(start, end);
-			start.x = base.transform.position.x + (float)hbTouch.right;
-			end.x = base.transform.position.x + (float)hbTouch.right;
-			start.y = base.transform.position.y + (float)hbTouch.top;
-			end.y = base.transform.position.y + (float)hbTouch.bottom;
+			start.x = base.transform.position.x + hbTouch.right;
+			end.x = base.transform.position.x + hbTouch.right;
+			start.y = base.transform.position.y + hbTouch.top;
+			end.y = base.transform.position.y + hbTouch.bottom;
 			Gizmos.DrawLine(start, end);
 		}
 	}

@@ -46,25 +46,25 @@ public class ASFlameCannon : FPBaseObject
 		if (hbTouch.visible)
 		{
 			Gizmos.color = new Color(0, 1, 0, 1);
-			start.x = base.transform.position.x + (float)hbTouch.left;
-			end.x = base.transform.position.x + (float)hbTouch.right;
-			start.y = base.transform.position.y + (float)hbTouch.top;
-			end.y = base.transform.position.y + (float)hbTouch.top;
+			start.x = base.transform.position.x + hbTouch.left;
+			end.x = base.transform.position.x + hbTouch.right;
+			start.y = base.transform.position.y + hbTouch.top;
+			end.y = base.transform.position.y + hbTouch.top;
 			Gizmos.DrawLine(start, end);
-			start.x = base.transform.position.x + (float)hbTouch.left;
-			end.x = base.transform.position.x + (float)hbTouch.right;
-			start.y = base.transform.position.y + (float)hbTouch.bottom;
-			end.y = base.transform.position.y + (float)hbTouch.bottom;
+			start.x = base.transform.position.x + hbTouch.left;
+			end.x = base.transform.position.x + hbTouch.right;
+			start.y = base.transform.position.y + hbTouch.bottom;
+			end.y = base.transform.position.y + hbTouch.bottom;
 			Gizmos.DrawLine(start, end);
-			start.x = base.transform.position.x + (float)hbTouch.left;
-			end.x = base.transform.position.x + (float)hbTouch.left;
-			start.y = base.transform.position.y + (float)hbTouch.top;
-			end.y = base.transform.position.y + (float)hbTouch.bottom;
+			start.x = base.transform.position.x + hbTouch.left;
+			end.x = base.transform.position.x + hbTouch.left;
+			start.y = base.transform.position.y + hbTouch.top;
+			end.y = base.transform.position.y + hbTouch.bottom;
 			Gizmos.DrawLine(start, end);
-			start.x = base.transform.position.x + (float)hbTouch.right;
-			end.x = base.transform.position.x + (float)hbTouch.right;
-			start.y = base.transform.position.y + (float)hbTouch.top;
-			end.y = base.transform.position.y + (float)hbTouch.bottom;
+			start.x = base.transform.position.x + hbTouch.right;
+			end.x = base.transform.position.x + hbTouch.right;
+			start.y = base.transform.position.y + hbTouch.top;
+			end.y = base.transform.position.y + hbTouch.bottom;
 			Gizmos.DrawLine(start, end);
 		}
 
@@ -74,26 +74,26 @@ public class ASFlameCannon : FPBaseObject
 			Gizmos.color = new Color(1, 1, 1, 1);
 			// Matches the preview to Start, where offset past 60 frames moves the cannon as if it
 			// had already travelled.
-			float startX = base.transform.position.x + (((float)this.offset - 60) * moveSpeed);
-			start.x = startX + (float)hbTouch.left;
-			end.x = startX + (float)hbTouch.right;
-			start.y = base.transform.position.y + (float)hbTouch.top;
-			end.y = base.transform.position.y + (float)hbTouch.top;
+			float startX = base.transform.position.x + ((this.offset - 60) * moveSpeed);
+			start.x = startX + hbTouch.left;
+			end.x = startX + hbTouch.right;
+			start.y = base.transform.position.y + hbTouch.top;
+			end.y = base.transform.position.y + hbTouch.top;
 			Gizmos.DrawLine(start, end);
-			start.x = startX + (float)hbTouch.left;
-			end.x = startX + (float)hbTouch.right;
-			start.y = base.transform.position.y + (float)hbTouch.bottom;
-			end.y = base.transform.position.y + (float)hbTouch.bottom;
+			start.x = startX + hbTouch.left;
+			end.x = startX + hbTouch.right;
+			start.y = base.transform.position.y + hbTouch.bottom;
+			end.y = base.transform.position.y + hbTouch.bottom;
 			Gizmos.DrawLine(start, end);
-			start.x = startX + (float)hbTouch.left;
-			end.x = startX + (float)hbTouch.left;
-			start.y = base.transform.position.y + (float)hbTouch.top;
-			end.y = base.transform.position.y + (float)hbTouch.bottom;
+			start.x = startX + hbTouch.left;
+			end.x = startX + hbTouch.left;
+			start.y = base.transform.position.y + hbTouch.top;
+			end.y = base.transform.position.y + hbTouch.bottom;
 			Gizmos.DrawLine(start, end);
-			start.x = startX + (float)hbTouch.right;
-			end.x = startX + (float)hbTouch.right;
-			start.y = base.transform.position.y + (float)hbTouch.top;
-			end.y = base.transform.position.y + (float)hbTouch.bottom;
+			start.x = startX + hbTouch.right;
+			end.x = startX + hbTouch.right;
+			start.y = base.transform.position.y + hbTouch.top;
+			end.y = base.transform.position.y + hbTouch.bottom;
 			Gizmos.DrawLine(start, end);
 		}
 	}

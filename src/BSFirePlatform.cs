@@ -203,11 +203,11 @@ public class BSFirePlatform : FPBaseObject
 
 		if(pillars.Length > 0)
 		{
-			for(int i = 0; i < (int)pillars.Length; i++)
+			for(int i = 0; i < pillars.Length; i++)
 			{
 				// 2.8125 degrees per unit of offset, so 64 units turn the pillars half a circle.
 				// The two pillars are 180 degrees apart and z changes their draw order.
-				float x = (float)Mathf.Cos((offset * 2.8125f + (i * 180)) * (Mathf.PI / 180)) * pillarWidth;
+				float x = Mathf.Cos((offset * 2.8125f + (i * 180)) * (Mathf.PI / 180)) * pillarWidth;
 				float y = pillars[i].transform.localPosition.y;
 				float z = (Mathf.Sin((offset * 2.8125f + (i * 180)) * (Mathf.PI / 180))) * -1;
 				
@@ -217,7 +217,7 @@ public class BSFirePlatform : FPBaseObject
 
 		if(pillarSprites.Length > 0)
 		{
-			for(int i = 0; i < (int)pillarSprites.Length; i++)
+			for(int i = 0; i < pillarSprites.Length; i++)
 			{
 				// Pillars are shaded in pairs (i/2), darkening to 0.5 on the hidden half of the
 				// turn.

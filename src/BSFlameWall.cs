@@ -44,7 +44,7 @@ public class BSFlameWall : FPBaseObject
 
 		if(hbFire.Length > 0)
 		{
-			for(int i = 0; i < (int)hbFire.Length; i++)
+			for(int i = 0; i < hbFire.Length; i++)
 			{
 				if(hbFire[i].visible)
 				{
@@ -319,7 +319,7 @@ public class BSFlameWall : FPBaseObject
 			}
 			if(hbFire.Length > 0)
 			{
-				for(int i = 0; i < (int)hbFire.Length; i++)
+				for(int i = 0; i < hbFire.Length; i++)
 				{
 
 					if(FPCollision.CheckOOBB(this, hbFire[i], nextObject, player.hbTouch))
@@ -343,7 +343,7 @@ public class BSFlameWall : FPBaseObject
 		{
 			ItemBox item = (ItemBox)nextObject;
 
-			for(int i = 0; i < (int)hbFire.Length; i++)
+			for(int i = 0; i < hbFire.Length; i++)
 			{
 				if(FPCollision.CheckOOBB(this, hbFire[i], nextObject, item.hbSolid))
 				{

@@ -172,7 +172,7 @@ public class Bubblorbiter : FPBaseEnemy {
         }
         // The bob runs from startY (sine 1) up to startY + 2 * bounceHeight (sine -1), so with 24
         // it spans 48 units above the spawn point.
-        position.y = startY + bounceHeight - (Mathf.Sin((float)bounceTimer * Mathf.Deg2Rad) * bounceHeight);
+        position.y = startY + bounceHeight - (Mathf.Sin(bounceTimer * Mathf.Deg2Rad) * bounceHeight);
         // Orb orbit behaviour
         for (int i = 0; i < numberOfOrbs; i++) {
             if (orbs[i] != null) {
@@ -186,7 +186,7 @@ public class Bubblorbiter : FPBaseEnemy {
                     float tempAngle = bounceTimer + (float)i * (360.0f / (float)numberOfOrbs);
                     // The radius pulses with the bob between 0.5 and 1.5 times orbRadius, so 50 to
                     // 150 with the default of 100.
-                    orbs[i].xOffset = Mathf.Sin(tempAngle * Mathf.Deg2Rad) * (orbRadius + (Mathf.Sin((float)bounceTimer * Mathf.Deg2Rad) * orbRadius * 0.5f));
+                    orbs[i].xOffset = Mathf.Sin(tempAngle * Mathf.Deg2Rad) * (orbRadius + (Mathf.Sin(bounceTimer * Mathf.Deg2Rad) * orbRadius * 0.5f));
                     // Keeps the orbs 20 units below the spawn line plus the current bob height, so
                     // they follow the body downward.
                     orbs[i].yOffset = -Mathf.Abs(position.y - startY) - 20.0f;

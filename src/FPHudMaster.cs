@@ -573,7 +573,7 @@ public class FPHudMaster : MonoBehaviour {
 			transform.position = hudPosition;
 		} else {
 			// While in pause, move the HUD off-view
-			transform.position = (Vector2)new Vector2(1000,1000);
+			transform.position = new Vector2(1000,1000);
 		}
 
 		// Only the ones digit of lives is shown.

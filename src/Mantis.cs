@@ -444,7 +444,7 @@ public class Mantis : FPBase360Enemy
 			for (int i = 0; i < debrisSprites.Length; i ++)
 			{
 				Sprite temp = debrisSprites[i];
-				int ind = (int)Random.Range(i, debrisSprites.Length);
+				int ind = Random.Range(i, debrisSprites.Length);
 				debrisSprites[i] = debrisSprites[ind];
 				debrisSprites[ind] = temp;
 			}

@@ -165,7 +165,7 @@ public class MenuDisplay : MonoBehaviour
 				case 0:
 				{
 					// Clamped to 0..1 to match the two slider positions.
-					FPSaveManager.screenFiltering = (int)Mathf.Min(FPSaveManager.screenFiltering + 1, 1);
+					FPSaveManager.screenFiltering = Mathf.Min(FPSaveManager.screenFiltering + 1, 1);
 					FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 					cursor.Refresh();
 					FPCamera.stageCamera.UpdateScreenFilter();
@@ -174,7 +174,7 @@ public class MenuDisplay : MonoBehaviour
 				case 1:
 				{
 					// Clamped to 1..4; the resolution is applied right away.
-					FPSaveManager.screenSize = (int)Mathf.Min(FPSaveManager.screenSize + 1, 4);
+					FPSaveManager.screenSize = Mathf.Min(FPSaveManager.screenSize + 1, 4);
 					FPSaveManager.SetResolution(FPSaveManager.screenSize);
 					FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 					cursor.Refresh();
@@ -183,14 +183,14 @@ public class MenuDisplay : MonoBehaviour
 				case 2:
 				{
 					// Clamped to 0..3.
-					FPSaveManager.autoZoom = (int)Mathf.Min(FPSaveManager.autoZoom + 1, 3);
+					FPSaveManager.autoZoom = Mathf.Min(FPSaveManager.autoZoom + 1, 3);
 					FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 					cursor.Refresh();
 					break;
 				}
 				case 3:
 				{
-					FPSaveManager.targetFPS = (int)Mathf.Min(FPSaveManager.screenFiltering + 300, 300);
+					FPSaveManager.targetFPS = Mathf.Min(FPSaveManager.screenFiltering + 300, 300);
 					FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 					cursor.Refresh();
 					Application.targetFrameRate = FPSaveManager.targetFPS;
@@ -205,7 +205,7 @@ public class MenuDisplay : MonoBehaviour
 			{
 				case 0:
 				{
-					FPSaveManager.screenFiltering = (int)Mathf.Max(FPSaveManager.screenFiltering - 1, 0);
+					FPSaveManager.screenFiltering = Mathf.Max(FPSaveManager.screenFiltering - 1, 0);
 					FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 					cursor.Refresh();
 					FPCamera.stageCamera.UpdateScreenFilter();
@@ -213,7 +213,7 @@ public class MenuDisplay : MonoBehaviour
 				}
 				case 1:
 				{
-					FPSaveManager.screenSize = (int)Mathf.Max(FPSaveManager.screenSize - 1, 1);
+					FPSaveManager.screenSize = Mathf.Max(FPSaveManager.screenSize - 1, 1);
 					FPSaveManager.SetResolution(FPSaveManager.screenSize);
 					FPSaveManager.SavePrefs();
 					FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
@@ -222,14 +222,14 @@ public class MenuDisplay : MonoBehaviour
 				}
 				case 2:
 				{
-					FPSaveManager.autoZoom = (int)Mathf.Max(FPSaveManager.autoZoom - 1, 0);
+					FPSaveManager.autoZoom = Mathf.Max(FPSaveManager.autoZoom - 1, 0);
 					FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 					cursor.Refresh();
 					break;
 				}
 				case 3:
 				{
-					FPSaveManager.targetFPS = (int)Mathf.Max(FPSaveManager.screenFiltering - 300, 60);
+					FPSaveManager.targetFPS = Mathf.Max(FPSaveManager.screenFiltering - 300, 60);
 					FPAudio.PlayMenuSfx(FPAudio.SFX_SLIDER);
 					cursor.Refresh();
 					Application.targetFrameRate = FPSaveManager.targetFPS;
