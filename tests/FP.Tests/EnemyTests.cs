@@ -79,24 +79,23 @@ public class EnemyTests
 	// Presses attack beside the enemy, facing it, until it has no health left.
 	static void AttackUntilDefeated(FPPlayer player, FPBase360Enemy enemy, float dy)
 	{
-		for (int i = 0; i < 20 && enemy.health > 0; i++)
-		{
-			player.position = new Vector2(enemy.position.x - 30, enemy.position.y + dy);
-			Game.Run(1, KeyCode.RightArrow);
-			Game.Press(KeyCode.X, 12);
-		}
-		Assert.True(enemy.health <= 0);
+		AttackUntil(player, enemy, () => enemy.health <= 0, dy);
 	}
 
 	static void AttackUntilDefeated(FPPlayer player, FPBaseEnemy enemy, float dy)
 	{
-		for (int i = 0; i < 20 && enemy.health > 0; i++)
+		AttackUntil(player, enemy, () => enemy.health <= 0, dy);
+	}
+
+	static void AttackUntil(FPPlayer player, FPBaseObject enemy, System.Func<bool> defeated, float dy)
+	{
+		for (int i = 0; i < 20 && !defeated(); i++)
 		{
 			player.position = new Vector2(enemy.position.x - 30, enemy.position.y + dy);
 			Game.Run(1, KeyCode.RightArrow);
 			Game.Press(KeyCode.X, 12);
 		}
-		Assert.True(enemy.health <= 0);
+		Assert.True(defeated());
 	}
 
 	static AudioSource Music()
