@@ -94,16 +94,16 @@ public class MovingTrain : FPBaseObject
 					{
 						active=true;
 
-						// Position is taken from start.x before the offset is added, so the first
-						// run starts without startingXOffset and later runs include it.
-						position.x = start.x;
-
 						if (xOffsetTriggered == false)
 						{
 							start.x+=startingXOffset;
 
 							xOffsetTriggered=true; // Only offset start.x once, otherwise will just keep shifting right
 						}
+
+						// Position is taken from start.x once the offset is added, so every run
+						// starts at the same place.
+						position.x = start.x;
 					}
 				}
 			}

@@ -323,6 +323,25 @@ public class GimmickTests
 		Assert.Equal(pulley.GetComponent<Collider2D>(), player.colliderGround);
 	}
 
+	// A train with a starting offset starts its first run from there too, and is gone after travelling its distance.
+	[Fact]
+	public void TrainStartsItsFirstRunAtItsOffset()
+	{
+		Playing();
+		MovingTrain train = Place<MovingTrain>(X + 500, Y + 100, t =>
+		{
+			t.activationMode = FPActivationMode.ALWAYS_ACTIVE;
+			t.triggerStartX = X - 100;
+			t.triggerEndX = X + 100;
+			t.startingXOffset = 100;
+			t.distanceToTravel = 400;
+		});
+		Game.Until(() => train.position.x > 0, 10);
+		Assert.Equal(X + 600, train.position.x);
+		Game.Run(21);
+		Assert.Equal(-999f, train.position.x);
+	}
+
 	// Standing still in a flat conveyor that pushes 2 a tick, the player is carried 60 in 30 ticks.
 	[Fact]
 	public void ConveyorCarriesThePlayerStandingInIt()
